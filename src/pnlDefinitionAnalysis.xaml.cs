@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using AssaultWare.Business;
+using AssaultWare.Controls;
+using DevExpress.Xpf.Docking;
+
+namespace DorbeRex.Contents
+{
+    /// <summary>
+    /// Interaction logic for pnlDefinitionAnalysis.xaml
+    /// </summary>
+    public partial class pnlDefinitionAnalysis : DocumentPanel
+    {
+
+
+        public pnlDefinitionAnalysis(ReadDescription read)
+        {
+            InitializeComponent();
+            this.anal.LoadDefinition(read);
+        }
+
+        //make gc quicker
+        public void CancelAll()
+        {
+            anal.IsClosing = true;
+            anal.Terminate();
+            anal = null;
+        }
+
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Docking;
+
+namespace DorbeRex.Contents
+{
+    /// <summary>
+    /// Interaction logic for pnlDefinitionDigest.xaml
+    /// </summary>
+    public partial class pnlDefinitionDigest : DocumentPanel
+    {
+        /// <summary>
+        /// Holds an empty grid; only the docking panel is set up.
+        /// </summary>
+        public pnlDefinitionDigest()
+        {
+            this.InitializeComponent();                      
+        }
+    }
+}
