@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+
+namespace RennoRio.Business
+{
+    /// <summary>
+    /// Static state shared by every part of the program.
+    /// </summary>
+    public static class GlobalController
+    {
+        private static readonly List<string> errors = new List<string>();
+
+        /// <summary>
+        /// Raised with each error that is logged.
+        /// </summary>
+        public static event EventHandler<GlobalLogEventArgs> errorOccurred;
+
+        public static ApplicationMode ApplicationMode { get; set; } = ApplicationMode.DorbeRex;
+        public static string ApplicationName { get; set; } = "DorbeRex";
+
+        /// <summary>
+        /// Folder of the output files (word mappings, tags, log); set by the model.
+        /// </summary>
+        public static string OutputPath { get; set; }
+
+        public static bool IsApplicationClosing { get; set; }
+        public static bool IsLogging { get; set; }
+        public static bool IsVerboseLogging { get; set; }
+        public static bool IsForceDetailedGeneralStrength { get; set; }
+        public static bool IsForceSingleThreadedNoteMerging { get; set; }
+        public static bool IsForceTurboProcessor { get; set; }
+        public static bool IsPrintAverageBigBlinds { get; set; }
+        public static bool IsPrintNetBigBlinds { get; set; }
+        public static bool IsPrintPreflopRangeStoveStyle { get; set; }
+
+        /// <summary>
+        /// Note prefixes (groupings) in the order they are printed.
+        /// </summary>
+        public static Dictionary<string, int> OrderedPrefixes { get; set; } = new Dictionary<string, int>();
+
+        /// <summary>
+        /// A copy of the errors logged so far, oldest first.
+        /// </summary>
+        public static List<string> Errors
+        {
+            get { lock (errors) { return new List<string>(errors); } }
+        }
+
+        internal static void AddError(string error)
+        {
+            lock (errors)
+            {
+                errors.Add(error);
+            }
+            errorOccurred?.Invoke(null, new GlobalLogEventArgs(error));
+        }
+    }
+}

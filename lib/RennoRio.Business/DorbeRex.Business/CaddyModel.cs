@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using RennoRio.Business;
+
+namespace DorbeRex.Business
+{
+    /// <summary>
+    /// The application model: paths, settings, definitions and the note-taking machinery that the
+    /// screens work on.
+    /// </summary>
+    public partial class CaddyModel
+    {
+        #region Properties
+
+        /// <summary>
+        /// True when the program runs inside Holdem Manager 2, false for a standalone install.
+        /// </summary>
+        public bool IsEmbedded { get; private set; }
+
+        /// <summary>
+        /// The licence key that the host hands in; null when standalone.
+        /// </summary>
+        public string HM2LicenseKey { get; private set; }
+
+        /// <summary>
+        /// The folder of the user's DorbeRex data.
+        /// </summary>
+        public string AppDataPath { get; private set; }
+
+        /// <summary>
+        /// The folder of the note definition files.
+        /// </summary>
+        public string DefinitionPath { get; private set; }
+
+        /// <summary>
+        /// The folder of the output files: word mappings, tags, colour definitions, log.
+        /// </summary>
+        public string OutputPath { get; private set; }
+
+        public CaddySettings Settings { get; set; }
+
+        #endregion
+
+        #region Init
+
+        /// <summary>
+        /// Creates the model on the user's data folder (by default ApplicationData\DorbeRex) and
+        /// loads its settings.
+        /// </summary>
+        public CaddyModel(bool isEmbedded, string hm2LicenseKey, string appDataPath = null)
+        {
+            IsEmbedded = isEmbedded;
+            HM2LicenseKey = hm2LicenseKey;
+            AppDataPath = appDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DorbeRex");
+            OutputPath = AppDataPath;
+            DefinitionPath = Path.Combine(AppDataPath, "NoteDefinitions");
+            Directory.CreateDirectory(DefinitionPath);
+            GlobalController.OutputPath = OutputPath;
+
+            Settings = CaddySettings.Load(Path.Combine(AppDataPath, "caddysettings.xml"));
+            GlobalController.IsLogging = Settings.EnableLogging;
+        }
+
+        #endregion
+    }
+}
