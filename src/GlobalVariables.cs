@@ -174,7 +174,7 @@ namespace DorbeRex.Contents
         private static void CreateNewMappings()
         {
             // WriteAllText replaces any file already at this path.
-            File.WriteAllText(GlobalController.OutputPath + @"\defaultmappings.xml", Rennorio.Business.DefaultColors.DefaultMappings);
+            File.WriteAllText(GlobalController.OutputPath + @"\defaultmappings.xml", RennoRio.Business.DefaultColors.DefaultMappings);
         }
 
         #endregion

@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Threading;
 
-using AssaultWare.Business;
-using AssaultWare.Controls;
+using RennoRio.Business;
+using RennoRio.Controls;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Charts;
 using DorbeRex.Business;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using AssaultWare.Business;
-using AssaultWare.Controls;
+using RennoRio.Business;
+using RennoRio.Controls;
 using DevExpress.Xpf.Docking;
 
 namespace DorbeRex.Contents

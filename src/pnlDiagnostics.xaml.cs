@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Docking;
-using AssaultWare.Controls;
+using RennoRio.Controls;
 
 namespace DorbeRex.Contents
 {

@@ -36,7 +36,7 @@ namespace RennoRio.Controls
         /// Removes the style of the element and of every element under it, so that they take the
         /// default look.
         /// </summary>
-        public static void SetAllStylesNull(FrameworkElement element)
+        public static void SetAllStylesNull(this FrameworkElement element)
         {
             element.Style = null;
             foreach (object child in LogicalTreeHelper.GetChildren(element))

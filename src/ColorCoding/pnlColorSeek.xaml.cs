@@ -56,7 +56,7 @@ namespace DorbeRex.Contents.ColorCoding
 			try
 			{
 				this.model = model;
-				base.InitializeComponent();
+				InitializeComponent();
 				// Results and hit counts are added from background threads while the grid is bound
 				// to them, so the grid's cross-thread detection is switched off here.
 				DXGridDataController.DisableThreadingProblemsDetection = true;
@@ -143,7 +143,7 @@ namespace DorbeRex.Contents.ColorCoding
 			{
 				this.model = model;
 				this.coder = null;
-				base.InitializeComponent();
+				InitializeComponent();
 				DXGridDataController.DisableThreadingProblemsDetection = true;
 				DataContext = this;
 

@@ -1,5 +1,4 @@
 using RennoRio.Business.Collections;
-using RennoRio.Business.Extensions;
 using DorbeRex.Business.NoteDefinitions;
 using System;
 using System.Diagnostics;

@@ -59,23 +59,39 @@ namespace RennoRio.Business
     }
 
     /// <summary>
-    /// Number of seats at a table. The short names are aliases of the long ones.
+    /// Number of seats at a table: HeadsUp, Short, Medium and Full for definitions, HU, SH and FR
+    /// (SixMax and FullRing) for player statistics.
     /// </summary>
     public enum GameSizes
     {
         None = 0,
-        HU = 1,
-        SixMax = 2,
-        SH = SixMax,
-        FullRing = 3,
-        FR = FullRing
+        HeadsUp,
+        Short,
+        Medium,
+        Full,
+        HU,
+        SH,
+        SixMax = SH,
+        FR,
+        FullRing = FR
     }
 
+    /// <summary>
+    /// Kinds of game; the editor names its check boxes after these.
+    /// </summary>
     public enum TableTypes
     {
         Ring = 0,
-        Tournament = 1,
-        ChipAssault = 2
+        Tournament,
+        ChipAssault,
+        CashGame,
+        StandardTournament,
+        StepsTournament,
+        BountyTournament,
+        HeadsUpTournament,
+        RebuyTournament,
+        ShootoutTournament,
+        DoubleOrNothing
     }
 
     public enum GameTypes

@@ -20,11 +20,27 @@ namespace RennoRio.Business
         /// <summary>
         /// Returns a new stack holding the same items with the top and the bottom swapped.
         /// </summary>
-        public static ConcurrentStack<T> RealReverse<T>(ConcurrentStack<T> stack)
+        public static ConcurrentStack<T> RealReverse<T>(this ConcurrentStack<T> stack)
         {
             // ToArray lists the items from the top; pushing them in that order puts the old top at
             // the bottom.
             return new ConcurrentStack<T>(stack.ToArray());
+        }
+
+        /// <summary>
+        /// The text with everything but letters and digits taken out.
+        /// </summary>
+        public static string ToAlphanumeric(this string text)
+        {
+            return new string(text.Where(char.IsLetterOrDigit).ToArray());
+        }
+
+        /// <summary>
+        /// True when the text contains one of the values.
+        /// </summary>
+        public static bool ContainsAny(this string text, params string[] values)
+        {
+            return values.Any(text.Contains);
         }
     }
 }

@@ -23,6 +23,30 @@ namespace RennoRio.Business
         /// </summary>
         public static string OutputPath { get; set; }
 
+        /// <summary>
+        /// All note definitions of the model.
+        /// </summary>
+        public static List<ReadDescription> NoteDefinitions { get; set; } = new List<ReadDescription>();
+
+        /// <summary>
+        /// The players read so far; the task processor starts a new one for each run.
+        /// </summary>
+        public static PlayerLibrary PlayerLibrary { get; set; } = new PlayerLibrary();
+
+        /// <summary>
+        /// Set by licence authentication; false until it authorises the game.
+        /// </summary>
+        public static bool IsHoldemAuthorized { get; internal set; }
+        public static bool IsOmahaAuthorized { get; internal set; }
+
+        /// <summary>
+        /// Seconds spent in each part of note taking, for the profiler.
+        /// </summary>
+        public static double TimePullingHands { get; set; }
+        public static double TimeComputingStats { get; set; }
+        public static double TimeApplyingDefinitions { get; set; }
+        public static double TimeWritingNotes { get; set; }
+
         public static bool IsApplicationClosing { get; set; }
         public static bool IsLogging { get; set; }
         public static bool IsVerboseLogging { get; set; }
@@ -44,6 +68,32 @@ namespace RennoRio.Business
         public static List<string> Errors
         {
             get { lock (errors) { return new List<string>(errors); } }
+        }
+
+        /// <summary>
+        /// Asks the online service whether a newer version is out; false when it cannot say.
+        /// </summary>
+        public static bool IsNewCaddyVersionAvailable()
+        {
+            try
+            {
+                Version latest = new Version(new ServiceReference1.AuthUpdateSoapClient().GetLatestVersion());
+                return latest > typeof(GlobalController).Assembly.GetName().Version;
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLog("Update check failed: " + ex.Message, true);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Asks the online service to rebuild the coaching pack of the licence key and mail its
+        /// address; throws when the service refuses.
+        /// </summary>
+        public static void RequestNewAdvantageDownloads(string licenseKey)
+        {
+            new ServiceReference1.AuthUpdateSoapClient().RequestNewAdvantageDownloads(licenseKey);
         }
 
         internal static void AddError(string error)

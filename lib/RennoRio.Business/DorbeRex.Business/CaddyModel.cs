@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using RennoRio.Business;
+using RennoRio.Business.Database;
 
 namespace DorbeRex.Business
 {
@@ -39,6 +41,11 @@ namespace DorbeRex.Business
 
         public CaddySettings Settings { get; set; }
 
+        /// <summary>
+        /// The databases notes are made from, as chosen in the settings.
+        /// </summary>
+        public List<AbstractPostgre> Databases { get; private set; } = new List<AbstractPostgre>();
+
         #endregion
 
         #region Init
@@ -59,6 +66,8 @@ namespace DorbeRex.Business
 
             Settings = CaddySettings.Load(Path.Combine(AppDataPath, "caddysettings.xml"));
             GlobalController.IsLogging = Settings.EnableLogging;
+            LoadDefinitionFiles();
+            HeroTableNotes = new HeroTableNotes(this);
         }
 
         #endregion

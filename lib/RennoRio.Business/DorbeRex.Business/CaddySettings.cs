@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
+using RennoRio.Business;
 
 namespace DorbeRex.Business
 {
@@ -17,12 +20,12 @@ namespace DorbeRex.Business
         /// The file the settings were loaded from and are saved to.
         /// </summary>
         [XmlIgnore]
-        public string FileName { get; set; }
+        public string FileName { get; set; } = "";
 
         public bool AddSpaceBetweenGroups { get; set; }
         public bool AutoCheckForUpdate { get; set; }
         public bool AutoStartTakingNotes { get; set; }
-        public string BlackList { get; set; }
+        public string BlackList { get; set; } = "";
         public int BufferSize { get; set; } = 500;
         public int CacheSize { get; set; } = 5000;
         public List<decimal> CaddyColumnWidths { get; set; } = new List<decimal>();
@@ -34,11 +37,11 @@ namespace DorbeRex.Business
         public bool ColorCodeTournamentPlayers { get; set; } = true;
         public DateTime ColorCodingDateTime { get; set; } = DateTime.MinValue;
         public string CurrentDatabaseColorCoding { get; set; } = "";
-        public string DBName { get; set; }
+        public string DBName { get; set; } = "";
         public bool DontShowPendingTaskAdded { get; set; }
         public bool EnableLogging { get; set; }
         public bool ExportColorDefinitionsAsLabels { get; set; }
-        public string FtpNotes { get; set; }
+        public string FtpNotes { get; set; } = "";
         public string Groupings { get; set; } = "";
         public bool HasSeenFilterWarning { get; set; }
         public bool HighlightNotes { get; set; }
@@ -67,7 +70,7 @@ namespace DorbeRex.Business
         public bool IsShowPoolStrengthInSpark { get; set; }
         public bool IsShowTestEnvironmentGameTypeMessage { get; set; } = true;
         public bool IsUseSessionNotes { get; set; }
-        public string LastExportPath { get; set; }
+        public string LastExportPath { get; set; } = "";
         public int LastPlayerColorCoded { get; set; }
         public DateTime MaximumDate { get; set; } = DateTime.MaxValue.Date;
         public int MaximumEnumerationsToShow { get; set; } = 5;
@@ -77,27 +80,79 @@ namespace DorbeRex.Business
         public int MinimumOpportunitiesForDeviation { get; set; } = 10;
         public int MinimumSample { get; set; }
         public int MinimumSparkPoints { get; set; } = 5;
-        public string OnGameNotes { get; set; }
+        public string OnGameNotes { get; set; } = "";
         public bool OverwriteUserColors { get; set; }
-        public string PartyNotes { get; set; }
-        public string Password { get; set; }
+        public string PartyNotes { get; set; } = "";
+        public string Password { get; set; } = "";
         public int PortNumber { get; set; } = 5432;
         public List<string> PriorityList { get; set; } = new List<string>();
         public bool PT3Compression { get; set; }
         public string ServerName { get; set; } = "localhost";
         public bool ShowHeroActiveTableNotes { get; set; }
-        public string SiteList { get; set; }
+        public string SiteList { get; set; } = "";
         public bool SortNotesByStreet { get; set; }
-        public string StakesList { get; set; }
-        public string StarsNotes { get; set; }
-        public string TargetLogPlayer { get; set; }
+        public string StakesList { get; set; } = "";
+        public string StarsNotes { get; set; } = "";
+        public string TargetLogPlayer { get; set; } = "";
         public int ThreadCount { get; set; } = Environment.ProcessorCount;
         public int TimeoutForHM2Stats { get; set; } = 60;
         public bool TurboMode2 { get; set; }
         public bool UseFilters { get; set; }
         public string Username { get; set; } = "postgres";
         public bool VerboseLogging { get; set; }
-        public string VipList { get; set; }
+        public string VipList { get; set; } = "";
+
+        /// <summary>
+        /// The file of hand histories the manual colour wizard compares notes with, and its site.
+        /// </summary>
+        public string HandHistoriesInput { get; set; } = "";
+        public Sites HandHistoriesSite { get; set; }
+
+        /// <summary>
+        /// The VIP players (VipList, separated by ";").
+        /// </summary>
+        [XmlIgnore]
+        public List<string> Vips
+        {
+            get { return Split(VipList); }
+        }
+
+        /// <summary>
+        /// The black-listed players (BlackList, separated by ";").
+        /// </summary>
+        [XmlIgnore]
+        public List<string> Blacks
+        {
+            get { return Split(BlackList); }
+        }
+
+        /// <summary>
+        /// The sites hands are taken from when filtering (SiteList); empty means all.
+        /// </summary>
+        [XmlIgnore]
+        public List<Sites> AllowedSites
+        {
+            get { return Split(SiteList).Select(s => (Sites)Enum.Parse(typeof(Sites), s, true)).ToList(); }
+        }
+
+        /// <summary>
+        /// The cash big blinds hands are taken from when filtering (StakesList holds them times
+        /// 100); empty means all.
+        /// </summary>
+        [XmlIgnore]
+        public List<decimal> AllowedStakes
+        {
+            get { return Split(StakesList).Select(s => decimal.Parse(s, CultureInfo.InvariantCulture) / 100).ToList(); }
+        }
+
+        /// <summary>
+        /// True when notes are grouped by prefix.
+        /// </summary>
+        [XmlIgnore]
+        public bool UseGroupings
+        {
+            get { return !string.IsNullOrEmpty(Groupings); }
+        }
 
         #endregion
 
@@ -135,6 +190,11 @@ namespace DorbeRex.Business
                 File.Delete(FileName);
             }
             File.Move(temp, FileName);
+        }
+
+        private static List<string> Split(string list)
+        {
+            return (list ?? "").Split(';').Select(s => s.Trim()).Where(s => s != "").ToList();
         }
 
         #endregion

@@ -12,7 +12,6 @@ using RennoRio.Business;
 
 using DorbeRex.Business;
 
-using DorbeRex.Contents.Players;
 
 #endregion
 
