@@ -118,6 +118,10 @@ namespace DorbeRex.Business
             CheckNameIsFree(definition, existing);
             AllNoteDefinitions.Remove(existing);
             DeleteDefinitionFile(existing.Name);
+            if (!string.IsNullOrEmpty(oldName) && !AllNoteDefinitions.Any(d => d.Name == oldName))
+            {
+                DeleteDefinitionFile(oldName);
+            }
             definition.ID = existing.ID;
             bool isActive = existing.State != ReadDescriptionStates.Inactive;
             if (isActive && definition.State != ReadDescriptionStates.NewInValidated)
