@@ -111,18 +111,18 @@ namespace DorbeRex.Contents
                 int numDatabases;
                 // Every database on the server is listed. Only types "PT3" and "HEM" get a
                 // handler, and others are ignored.
-                Dictionary<String, String> databases = AbstractPostgre.GetAllDatabases(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "saltine"), out numDatabases);
+                Dictionary<String, String> databases = AbstractPostgre.GetAllDatabases(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"), out numDatabases);
 
                 List<AbstractPostgre> pgs = new List<AbstractPostgre>();
                 foreach (KeyValuePair<String, String> db in databases)
                 {
                     if (db.Value == "PT3")
                     {
-                        pgs.Add(new Pt3Postgre(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "saltine"), db.Key, GlobalController.IsLogging, GlobalVariables.Model.Settings.HighlightNotes, GlobalVariables.Model.Settings.IsShowPercentage, GlobalVariables.Model.Settings.AddSpaceBetweenGroups));
+                        pgs.Add(new Pt3Postgre(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"), db.Key, GlobalController.IsLogging, GlobalVariables.Model.Settings.HighlightNotes, GlobalVariables.Model.Settings.IsShowPercentage, GlobalVariables.Model.Settings.AddSpaceBetweenGroups));
                     }
                     else if (db.Value == "HEM")
                     {
-                        pgs.Add(new HemPostgre(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "saltine"), db.Key, GlobalController.IsLogging, GlobalVariables.Model.Settings.HighlightNotes, GlobalVariables.Model.Settings.IsShowPercentage, GlobalVariables.Model.Settings.AddSpaceBetweenGroups));
+                        pgs.Add(new HemPostgre(GlobalVariables.Model.Settings.ServerName, GlobalVariables.Model.Settings.PortNumber, GlobalVariables.Model.Settings.Username, RennoRio.Business.Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"), db.Key, GlobalController.IsLogging, GlobalVariables.Model.Settings.HighlightNotes, GlobalVariables.Model.Settings.IsShowPercentage, GlobalVariables.Model.Settings.AddSpaceBetweenGroups));
                     }
                 }
                 

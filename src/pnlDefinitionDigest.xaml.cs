@@ -10,7 +10,7 @@ namespace DorbeRex.Contents
     public partial class pnlDefinitionDigest : DocumentPanel
     {
         /// <summary>
-        /// Holds an empty grid; only the docking panel is set up.
+        /// Hosts the definition digest.
         /// </summary>
         public pnlDefinitionDigest()
         {
