@@ -5,6 +5,9 @@ using DorbeRex.Business;
 using RennoRio.Business;
 using Xunit;
 
+// The program keeps its state in statics (GlobalController, Logger), so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeRex.Tests
 {
     public class CoreTests

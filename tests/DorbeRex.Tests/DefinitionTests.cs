@@ -119,9 +119,9 @@ namespace DorbeRex.Tests
             model.ColorManager.Definitions.Add(new ColorDefinition { Description = "Rock", Priority = 1, IsInactive = true });
             model.ColorManager.Save();
             model.WordMappings.Words["Button"] = "BTN";
-            model.WordMappings.SaveToFile(Path.Combine(GlobalController.OutputPath, "defaultmappings.xml"));
+            model.WordMappings.SaveToFile(Path.Combine(model.OutputPath, "defaultmappings.xml"));
             model.TagCollection.Tags.Add("aggression");
-            model.TagCollection.SaveToFile(model.OutputPath + "\\DorbeRexTags.xml".Replace('\\', Path.DirectorySeparatorChar));
+            model.TagCollection.SaveToFile(Path.Combine(model.OutputPath, "DorbeRexTags.xml"));
             model.Settings.SiteList = "Stars;FullTilt";
             model.Settings.StakesList = "25;100";
             model.Settings.VipList = "alice;bob";
