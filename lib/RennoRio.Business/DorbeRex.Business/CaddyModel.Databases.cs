@@ -19,6 +19,7 @@ namespace DorbeRex.Business
         public void LoadDatabases()
         {
             Databases.Clear();
+            AbstractPostgre.LoadedDatabases = Databases;
             string[] names = (Settings.DBName ?? "").Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (names.Length == 0)
             {

@@ -90,11 +90,27 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Deletes every note DorbeRex made from the databases; raises notesReset when done.
+        /// Deletes every note DorbeRex made from the databases (the user's own note text stays)
+        /// and starts note taking over from the first hand; the pending tasks are dropped and
+        /// notesReset is raised when done. Runs on a pool thread: a failure is logged as an error
+        /// and notesReset is not raised.
         /// </summary>
         public void ResetNotes(object state)
         {
-            throw new NotImplementedException("Resetting notes comes with step 3 of 7");
+            try
+            {
+                foreach (RennoRio.Business.Database.AbstractPostgre database in Databases.ToArray())
+                {
+                    database.ResetNotes();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteError("Resetting the notes failed: " + ex.Message);
+                return;
+            }
+            requestClearTasks?.Invoke(this, EventArgs.Empty);
+            notesReset?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -61,20 +61,77 @@ namespace RennoRio.Business
         }
 
         /// <summary>
-        /// True when the player's statistics in some game meet every range of the definition.
+        /// True when the player's statistics in some game and size the definition allows meet
+        /// every range of the definition; players on the VIP list always meet it.
         /// </summary>
         public bool IsStatsMeetCriteria(Player player)
         {
-            throw new NotImplementedException("Colour criteria come with step 3 of 7");
+            List<KeyValuePair<GameSizes, PlayerStats>> stats = new List<KeyValuePair<GameSizes, PlayerStats>>();
+            if (IsHoldem)
+            {
+                stats.AddRange(player.HoldemCashStats);
+                stats.AddRange(player.HoldemTournamentStats);
+            }
+            if (IsOmaha)
+            {
+                stats.AddRange(player.OmahaCashStats);
+                stats.AddRange(player.OmahaTournamentStats);
+            }
+            string reason;
+            return VIPList.Contains(player.Name) || stats.Exists(s => IsStatsMeetCriteria(player.Name, player.Site, s.Value, null, false, out reason, false));
         }
 
         /// <summary>
         /// True when the statistics meet every range of the definition; reason tells which did
         /// not.
         /// </summary>
+        /// <remarks>
+        /// The statistics must be of a size of the definition, of an allowed game (when GameType
+        /// is Holdem or Omaha) and of at least one hand; each range's statistic ("Vpip",
+        /// "BetRaisePre", "AggressionFactor", "AggressionPercent", "WinRate"; no other is known)
+        /// must lie within it. When isExplain, the reason lists the ranges met on success.
+        /// </remarks>
         public bool IsStatsMeetCriteria(string playerName, Sites site, PlayerStats stats, List<RennoRio.Business.Database.AbstractPostgre> databases, bool isLogging, out string reason, bool isExplain)
         {
-            throw new NotImplementedException("Colour criteria come with step 3 of 7");
+            string failure = null, explanation = "";
+            if (VIPList.Contains(playerName))
+            {
+                explanation = playerName + " is on the VIP list\r\n";
+            }
+            else if (!GameSizes.Contains(stats.GameSize))
+            {
+                failure = "game size " + stats.GameSize + " is not one of the definition";
+            }
+            else if ((stats.GameType == GameTypes.Holdem && !IsHoldem) || (stats.GameType == GameTypes.Omaha && !IsOmaha))
+            {
+                failure = stats.GameType + " is not a game of the definition";
+            }
+            else if (stats.Hands < 1)
+            {
+                failure = "there are no hands";
+            }
+            else
+            {
+                foreach (ColorStatRange range in ColorStatRanges)
+                {
+                    double? value = RennoRio.Business.Database.AbstractPostgre.GetStatValue(stats, range.Stat);
+                    bool isMet = value >= range.Minimum && value <= range.Maximum;
+                    string line = value == null ? range.Stat + " is not a statistic DorbeRex computes" : string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                        "{0} {1:0.##} is {2}between {3:0.##} and {4:0.##}", range.Stat, value, isMet ? "" : "not ", range.Minimum, range.Maximum);
+                    if (!isMet)
+                    {
+                        failure = line;
+                        break;
+                    }
+                    explanation += line + "\r\n";
+                }
+            }
+            reason = failure ?? (isExplain ? explanation : "");
+            if (isLogging)
+            {
+                Logger.WriteLog("Colour " + Description + " for " + playerName + ": " + (failure ?? "met"));
+            }
+            return failure == null;
         }
 
         /// <summary>

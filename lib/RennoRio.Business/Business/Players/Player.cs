@@ -57,7 +57,20 @@ namespace RennoRio.Business
         /// </summary>
         public Player GetPlayer(int playerID, AbstractPostgre database)
         {
-            throw new NotImplementedException("Player notes come with step 5 of 7");
+            string key = database.DbName + "|#" + playerID;
+            lock (players)
+            {
+                Player player;
+                if (!players.TryGetValue(key, out player))
+                {
+                    player = database.GetPlayerWithNotes(playerID);
+                    if (player != null)
+                    {
+                        players[key] = player;
+                    }
+                }
+                return player;
+            }
         }
 
         /// <summary>

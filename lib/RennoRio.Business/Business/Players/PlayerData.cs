@@ -71,9 +71,33 @@ namespace RennoRio.Business
     /// </summary>
     public static class CacheManager
     {
-        public static List<PlayerStats> GetPlayerStats(Player player, List<AbstractPostgre> databases, Sites site, bool isHoldem, bool isOmaha, bool isCash, bool isTournament)
+        /// <summary>
+        /// The player's statistics (GameType Holdem or Omaha) in every database: his own for his
+        /// database, those of the player of that name and site, read once (PlayerLibrary), for
+        /// the others. The first pair of flags chooses cash and/or tournament statistics, the
+        /// second hold'em and/or omaha; a pair that is all false takes both.
+        /// </summary>
+        public static List<PlayerStats> GetPlayerStats(Player player, List<AbstractPostgre> databases, Sites site, bool isCash, bool isTournament, bool isHoldem, bool isOmaha)
         {
-            throw new NotImplementedException("Player statistics come with step 3 of 7");
+            bool allTables = !isCash && !isTournament, allGames = !isHoldem && !isOmaha;
+            List<PlayerStats> stats = new List<PlayerStats>();
+            foreach (AbstractPostgre database in databases)
+            {
+                Player found = database == player.Database ? player : GlobalController.PlayerLibrary.GetPlayer(player.Name, site, database);
+                if (found == null)
+                {
+                    continue;
+                }
+                foreach (var list in new[] { Tuple.Create(found.HoldemCashStats, true, true), Tuple.Create(found.HoldemTournamentStats, true, false),
+                    Tuple.Create(found.OmahaCashStats, false, true), Tuple.Create(found.OmahaTournamentStats, false, false) })
+                {
+                    if ((allGames || (list.Item2 ? isHoldem : isOmaha)) && (allTables || (list.Item3 ? isCash : isTournament)))
+                    {
+                        stats.AddRange(list.Item1.ConvertAll(s => s.Value));
+                    }
+                }
+            }
+            return stats;
         }
     }
 
