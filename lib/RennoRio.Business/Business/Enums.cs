@@ -25,7 +25,11 @@ namespace RennoRio.Business
         Bodog = 11,
         D2C = 12,
         PokerStrategy = 13,
-        BoardGameGeek = 14
+        BoardGameGeek = 14,
+        iPoker = 15,
+        Merge = 16,
+        Boss = 17,
+        Everest = 18
     }
 
     /// <summary>

@@ -572,12 +572,64 @@ namespace RennoRio.Business.Database
         /// </summary>
         public List<DataHand> GetHands(long afterID, int count)
         {
-            return Rows(Query("SELECT {H.id}, {H.site}, {H.text}, {H.date}, {H.tourney} FROM {H} WHERE {H.id} > @after ORDER BY 1 LIMIT @count", "after", afterID, "count", count))
+            return GetHands(afterID, count, null);
+        }
+
+        /// <summary>
+        /// Up to count hands whose ID is above afterID and that pass the filter, in ID order.
+        /// </summary>
+        public List<DataHand> GetHands(long afterID, int count, HandFilter filter)
+        {
+            List<object> args = new List<object> { "after", afterID, "count", count };
+            return Rows(Query("SELECT {H.id}, {H.site}, {H.text}, {H.date}, {H.tourney} FROM {H} WHERE {H.id} > @after" + FilterSql(filter, args) + " ORDER BY 1 LIMIT @count", args.ToArray()))
                 .Select(r => new DataHand
                 {
                     Database = this, ID = Convert.ToInt64(r[0]), Site = GetSiteFromHEM((HEMSites)Convert.ToInt32(r[1])), Text = r[2] as string,
                     Date = r[3] as DateTime? ?? DateTime.MinValue, TableType = r[4] as bool? == true ? TableTypes.Tournament : TableTypes.Ring
                 }).ToList();
+        }
+
+        /// <summary>
+        /// The number of hands whose ID is above afterID and that pass the filter.
+        /// </summary>
+        public int CountHands(long afterID, HandFilter filter)
+        {
+            List<object> args = new List<object> { "after", afterID };
+            return Convert.ToInt32(Query("SELECT count(*) FROM {H} WHERE {H.id} > @after" + FilterSql(filter, args), args.ToArray()).Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The conditions of the user's hand filters (nothing when they are off), with their
+        /// parameters added to args.
+        /// </summary>
+        private static string FilterSql(HandFilter filter, List<object> args)
+        {
+            if (filter == null)
+            {
+                return "";
+            }
+            string sql = "";
+            if (!filter.IsHoldem) sql += " AND {H.game} <> 0";
+            if (!filter.IsOmaha) sql += " AND {H.game} <> 1";
+            if (!filter.UseFilters)
+            {
+                return sql;
+            }
+            sql += " AND {H.date} BETWEEN @from AND @to";
+            args.AddRange(new object[] { "from", filter.MinimumDate, "to", filter.MaximumDate });
+            if (!filter.IncludeTournaments) sql += " AND NOT {H.tourney}";
+            if (!filter.IncludeCash) sql += " AND {H.tourney}";
+            if (filter.AllowedSites.Count > 0)
+            {
+                sql += " AND {H.site} = ANY(@sites)";
+                args.AddRange(new object[] { "sites", filter.AllowedSites.Select(GetHemSite).ToArray() });
+            }
+            if (filter.AllowedStakes.Count > 0)
+            {
+                sql += " AND ({H.tourney} OR {H.bb} = ANY(@stakes))";
+                args.AddRange(new object[] { "stakes", filter.AllowedStakes.ToArray() });
+            }
+            return sql;
         }
 
         /// <summary>
@@ -730,6 +782,40 @@ namespace RennoRio.Business.Database
                 Logger.WriteError("Reading the notes of " + player.Name + " from " + Name + " failed: " + ex.Message);
                 isSuccessful = false;
                 return new List<NoteDetails>();
+            }
+        }
+
+        /// <summary>
+        /// The totals stored for the players' notes of one read key: instances, opportunities,
+        /// net big blinds and guilty hands, by player ID.
+        /// </summary>
+        public Dictionary<int, NoteDetails> GetNoteTotals(string readKey, IEnumerable<int> playerIDs)
+        {
+            return Rows(Query("SELECT player_id, instances, opportunities, net_bb, guilty_hands FROM dorberex_notes WHERE read_key = @key AND player_id = ANY(@players)",
+                    "key", readKey, "players", playerIDs.ToArray()))
+                .ToDictionary(r => Convert.ToInt32(r[0]), r => new NoteDetails
+                {
+                    Instances = (int)D(r[1]), Opportunities = (int)D(r[2]), NetBigBlinds = (decimal)D(r[3]),
+                    GuiltyHands = (r[4] as string ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList()
+                });
+        }
+
+        /// <summary>
+        /// Deletes the notes of one read key (a definition's notes) and rewrites the host notes of
+        /// their players.
+        /// </summary>
+        public void RemoveDefinitionNotes(string readKey)
+        {
+            lock (writeLock)
+            using (NpgsqlConnection connection = Open())
+            using (NpgsqlTransaction transaction = connection.BeginTransaction())
+            {
+                List<int> players = Rows(Query(connection, "DELETE FROM dorberex_notes WHERE read_key = @key RETURNING player_id", "key", readKey)).Select(r => Convert.ToInt32(r[0])).ToList();
+                foreach (int player in players.Distinct())
+                {
+                    WriteHostNote(connection, player);
+                }
+                transaction.Commit();
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using DorbeRex.Business.NoteDefinitions;
 using DorbeRex.Business.Tables;
 using DorbeRex.Model;
@@ -23,9 +24,16 @@ namespace DorbeRex.Business
         /// </summary>
         public event EventHandler<EventArgs> terminating;
 
+        /// <summary>
+        /// Asks the host program (Holdem Manager 2) to replay hands in its replayer.
+        /// </summary>
+        public event EventHandler<ReplayerRequestEventArgs> replayerRequested;
+
         #endregion
 
         #region Note taking properties
+
+        private readonly object noteTakingLock = new object();
 
         /// <summary>
         /// The main note taker; null when none has been started.
@@ -59,34 +67,81 @@ namespace DorbeRex.Business
 
         #region Note taking methods
 
-        public void StartMainNoteTaking(bool isResume)
+        /// <summary>
+        /// Starts the main note taking with the active definitions, from where it stopped, unless
+        /// it runs; isAutomatic: started by the program, not by the user (raises
+        /// noteProcessStarted so that the screen shows it).
+        /// </summary>
+        public void StartMainNoteTaking(bool isAutomatic)
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            lock (noteTakingLock)
+            {
+                if (NoteTaker != null && !NoteTaker.IsFinished)
+                {
+                    return;
+                }
+                NoteTaker = new NoteTaker(this, ActiveNoteDefinitions.Where(d => !d.IsComposite), true);
+                NoteTaker.handProcessed += (s, e) => handProcessed?.Invoke(this, e);
+                NoteTaker.notesFound += (s, e) =>
+                {
+                    foreach (NoteDetails note in e.Notes)
+                    {
+                        caddyReportItemReady?.Invoke(this, new CaddyReportEventArgs(e.Hand, note, note.PlayerName));
+                    }
+                };
+                NoteTaker.Start();
+            }
+            if (isAutomatic)
+            {
+                noteProcessStarted?.Invoke(this, EventArgs.Empty);
+            }
         }
 
+        /// <summary>
+        /// Stops the main note taking after the page of hands it is on; the next start goes on
+        /// from there.
+        /// </summary>
         public void PauseMainNoteTaking2()
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            if (NoteTaker != null)
+            {
+                NoteTaker.Stop();
+            }
+            handProcessingStopped?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// A note taker that makes the definitions' notes from every hand of the databases.
+        /// </summary>
         public NoteTaker GetTaskNoteTaker(ObservableCollection<ReadDescription> definitions)
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            return new NoteTaker(this, definitions, false);
         }
 
+        /// <summary>
+        /// A note taker that makes the definitions' notes from the hand history files of a folder.
+        /// </summary>
         public NoteTaker GetTaskNoteTaker(ObservableCollection<ReadDescription> definitions, string handHistoryFolder)
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            return new NoteTaker(this, definitions, handHistoryFolder);
         }
 
+        /// <summary>
+        /// A processor that finds, in every hand of the databases, the notes of the definitions
+        /// without writing them.
+        /// </summary>
         public NoteProcessor GetSeekProcessor(ObservableCollection<ReadDescription> definitions)
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            return new NoteProcessor(this, definitions, true, false) { IsSeek = true };
         }
 
+        /// <summary>
+        /// The active definitions shown in the notes popup of that name: those whose grouping is
+        /// the name, or all that are shown in the popup when the name is empty.
+        /// </summary>
         public List<ReadDescription> GetDefinitionsForPopup(string popupName)
         {
-            throw new NotImplementedException("Note taking comes with step 5 of 7");
+            return ActiveNoteDefinitions.Where(d => d.IsShowInNotesPopup && (string.IsNullOrEmpty(popupName) || string.Equals(d.Category, popupName, StringComparison.OrdinalIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -118,7 +173,9 @@ namespace DorbeRex.Business
         /// </summary>
         public bool RequestReplayer(List<string> hands, NoteDetails note)
         {
-            throw new NotImplementedException("The replayer comes with step 5 of 7");
+            ReplayerRequestEventArgs request = new ReplayerRequestEventArgs { Hands = hands, Note = note };
+            replayerRequested?.Invoke(this, request);
+            return request.IsShown;
         }
 
         /// <summary>
@@ -130,5 +187,15 @@ namespace DorbeRex.Business
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// Hands to replay in the host's replayer; the host sets IsShown when it shows them.
+    /// </summary>
+    public class ReplayerRequestEventArgs : EventArgs
+    {
+        public List<string> Hands { get; set; }
+        public NoteDetails Note { get; set; }
+        public bool IsShown { get; set; }
     }
 }

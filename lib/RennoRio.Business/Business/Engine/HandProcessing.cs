@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using RennoRio.Business.Database;
+using RennoRio.Business.Tables;
 
 namespace RennoRio.Business
 {
@@ -27,6 +32,22 @@ namespace RennoRio.Business
     }
 
     /// <summary>
+    /// Which hands of a database are read: the user's filters.
+    /// </summary>
+    public class HandFilter
+    {
+        public bool UseFilters { get; set; }
+        public bool IncludeTournaments { get; set; } = true;
+        public bool IncludeCash { get; set; } = true;
+        public bool IsHoldem { get; set; } = true;
+        public bool IsOmaha { get; set; } = true;
+        public List<Sites> AllowedSites { get; set; } = new List<Sites>();
+        public List<decimal> AllowedStakes { get; set; } = new List<decimal>();
+        public DateTime MinimumDate { get; set; } = DateTime.MinValue;
+        public DateTime MaximumDate { get; set; } = DateTime.MaxValue;
+    }
+
+    /// <summary>
     /// A hand read and parsed, ready for the definitions.
     /// </summary>
     public class HandReadyEventArgs : EventArgs
@@ -46,57 +67,304 @@ namespace RennoRio.Business
     }
 
     /// <summary>
-    /// Reads the hands of the databases in order, from where the last run stopped, within the
-    /// user's filters.
+    /// Reads the hands of the databases in the order they were stored, a page at a time, within
+    /// the user's filters: all of them, or only those after the point where the last run
+    /// stopped.
     /// </summary>
     public class DatabaseHandStreamer
     {
-        public StreamStates State { get; protected set; }
-        public List<AbstractPostgre> Databases { get; protected set; }
-        public bool IsPersistenceRequired { get; protected set; }
+        /// <summary>
+        /// How many hands are read from the database at once.
+        /// </summary>
+        public const int PageSize = 200;
 
+        private readonly HandFilter filter;
+        private readonly bool isAllHands;
+        private readonly Dictionary<AbstractPostgre, long> lastIds = new Dictionary<AbstractPostgre, long>();
+        private readonly Queue<DataHand> buffer = new Queue<DataHand>();
+        private int databaseIndex;
+
+        public StreamStates State { get; internal set; }
+        public List<AbstractPostgre> Databases { get; private set; }
+
+        /// <summary>
+        /// True when the notes made from the hands are written to the databases.
+        /// </summary>
+        public bool IsPersistenceRequired { get; private set; }
+
+        /// <summary>
+        /// The number of hands to read, counted when the streamer is made.
+        /// </summary>
+        public int TotalHands { get; private set; }
+
+        public int HandsRead { get; private set; }
+
+        /// <summary>
+        /// Makes a streamer. isProcessedHands: read every hand, not only those after the point
+        /// where note taking stopped. isTribbles is not used by this edition.
+        /// </summary>
         public DatabaseHandStreamer(List<AbstractPostgre> databases, bool isTribbles, bool isProcessedHands, bool useFilters, bool includeTournaments, bool includeCash,
             bool isHoldem, bool isOmaha, List<Sites> allowedSites, List<decimal> allowedStakes, DateTime minimumDate, DateTime maximumDate, bool isPersistenceRequired)
         {
-            throw new NotImplementedException("Hand streaming comes with step 5 of 7");
+            Databases = databases;
+            isAllHands = isProcessedHands;
+            IsPersistenceRequired = isPersistenceRequired;
+            filter = new HandFilter
+            {
+                UseFilters = useFilters, IncludeTournaments = includeTournaments, IncludeCash = includeCash, IsHoldem = isHoldem, IsOmaha = isOmaha,
+                AllowedSites = allowedSites ?? new List<Sites>(), AllowedStakes = allowedStakes ?? new List<decimal>(), MinimumDate = minimumDate, MaximumDate = maximumDate
+            };
+            foreach (AbstractPostgre database in databases)
+            {
+                lastIds[database] = isAllHands ? 0 : database.GetLastHandID();
+                TotalHands += database.CountHands(lastIds[database], filter);
+            }
+            State = StreamStates.Streaming;
         }
 
+        /// <summary>
+        /// A streamer that only counts the hands given to its processor from elsewhere.
+        /// </summary>
+        protected DatabaseHandStreamer(List<AbstractPostgre> databases, int totalHands)
+        {
+            Databases = databases;
+            TotalHands = totalHands;
+            IsPersistenceRequired = true;
+            State = StreamStates.Streaming;
+        }
+
+        /// <summary>
+        /// Starts over at the first database, from where each one stands, to read the hands
+        /// stored since; the total grows by their number.
+        /// </summary>
+        public void Rewind()
+        {
+            lock (lastIds)
+            {
+                databaseIndex = 0;
+                foreach (AbstractPostgre database in Databases)
+                {
+                    TotalHands += database.CountHands(lastIds[database], filter);
+                }
+                State = StreamStates.Streaming;
+            }
+        }
+
+        /// <summary>
+        /// The next hand, or null when every database has been read.
+        /// </summary>
         public DataHand GetNextHand()
         {
-            throw new NotImplementedException("Hand streaming comes with step 5 of 7");
+            lock (buffer)
+            {
+                if (buffer.Count == 0)
+                {
+                    foreach (DataHand hand in GetNextPage())
+                    {
+                        buffer.Enqueue(hand);
+                    }
+                }
+                return buffer.Count > 0 ? buffer.Dequeue() : null;
+            }
+        }
+
+        /// <summary>
+        /// The next hands of the current database; empty when every database has been read.
+        /// </summary>
+        public List<DataHand> GetNextPage()
+        {
+            lock (lastIds)
+            {
+                while (databaseIndex < Databases.Count)
+                {
+                    AbstractPostgre database = Databases[databaseIndex];
+                    List<DataHand> page = database.GetHands(lastIds[database], PageSize, filter);
+                    if (page.Count > 0)
+                    {
+                        lastIds[database] = page.Max(h => h.ID);
+                        HandsRead += page.Count;
+                        return page;
+                    }
+                    databaseIndex++;
+                }
+                State = StreamStates.Stopped;
+                return new List<DataHand>();
+            }
         }
     }
 
     /// <summary>
-    /// Streams hands from the databases and parses them on several threads.
+    /// Reads the hands of the databases and parses them on several threads, a page at a time.
     /// </summary>
     public class HandProcessor
     {
         public event EventHandler<HandReadyEventArgs> handReady;
         public event EventHandler<ErrorEventArgs> errorFound;
 
-        public double HandsPerSecond { get; protected set; }
-        public double PercentComplete { get; protected set; }
+        private Thread thread;
+        private readonly Stopwatch clock = new Stopwatch();
+        private long handsDone;
+
+        /// <summary>
+        /// Set to stop after the page being processed.
+        /// </summary>
+        protected volatile bool IsStopRequested;
+
+        public DatabaseHandStreamer Streamer { get; protected set; }
+        public int ThreadCount { get; set; } = 1;
+
+        public double HandsPerSecond
+        {
+            get { return clock.Elapsed.TotalSeconds > 0 ? Math.Round(Interlocked.Read(ref handsDone) / clock.Elapsed.TotalSeconds, 1) : 0; }
+        }
+
+        public double PercentComplete
+        {
+            get
+            {
+                if (Streamer == null || Streamer.State == StreamStates.Stopped && thread != null && !thread.IsAlive) return 100;
+                return Streamer.TotalHands == 0 ? 0 : Math.Min(99, Math.Floor(100.0 * Interlocked.Read(ref handsDone) / Streamer.TotalHands));
+            }
+        }
 
         protected HandProcessor() { }
 
+        /// <summary>
+        /// isProcessedHands: every hand, not only those not yet taken notes from;
+        /// isUnprocessedOnly overrules it.
+        /// </summary>
         public HandProcessor(int threadCount, bool isProcessedHands, List<AbstractPostgre> databases, bool isTribbles, bool isUnprocessedOnly, bool useFilters,
             bool includeTournaments, bool includeCash, bool isHoldem, bool isOmaha, List<Sites> allowedSites, List<decimal> allowedStakes, DateTime minimumDate, DateTime maximumDate, bool isPersistenceRequired)
         {
-            throw new NotImplementedException("Hand processing comes with step 5 of 7");
+            ThreadCount = threadCount;
+            Streamer = new DatabaseHandStreamer(databases, isTribbles, isProcessedHands && !isUnprocessedOnly, useFilters, includeTournaments, includeCash, isHoldem, isOmaha,
+                allowedSites, allowedStakes, minimumDate, maximumDate, isPersistenceRequired);
         }
 
         public virtual void Start()
         {
-            throw new NotImplementedException("Hand processing comes with step 5 of 7");
+            IsStopRequested = false;
+            clock.Start();
+            thread = new Thread(Run) { IsBackground = true, Name = GetType().Name };
+            thread.Start();
         }
 
+        /// <summary>
+        /// Stops after the page being processed and waits for it.
+        /// </summary>
         public virtual void Stop()
         {
-            throw new NotImplementedException("Hand processing comes with step 5 of 7");
+            IsStopRequested = true;
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+            clock.Stop();
+            if (Streamer != null)
+            {
+                Streamer.State = StreamStates.Stopped;
+            }
         }
 
-        protected void OnHandReady(Hand hand) { handReady?.Invoke(this, new HandReadyEventArgs(hand)); }
-        protected void OnErrorFound(Exception error, string hand) { errorFound?.Invoke(this, new ErrorEventArgs(error, hand)); }
+        /// <summary>
+        /// True once the processor has ended, stopped or done.
+        /// </summary>
+        public bool IsFinished
+        {
+            get { return thread != null && !thread.IsAlive; }
+        }
+
+        private void Run()
+        {
+            try
+            {
+                while (!IsStopRequested && !GlobalController.IsApplicationClosing)
+                {
+                    List<DataHand> page = NextPage();
+                    if (page.Count == 0)
+                    {
+                        break;
+                    }
+                    Parallel.ForEach(page, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, ThreadCount) }, data =>
+                    {
+                        try
+                        {
+                            Hand hand = Parse(data);
+                            ProcessHand(hand);
+                            handReady?.Invoke(this, new HandReadyEventArgs(hand));
+                        }
+                        catch (Exception ex)
+                        {
+                            errorFound?.Invoke(this, new ErrorEventArgs(ex, data.Text));
+                        }
+                        Interlocked.Increment(ref handsDone);
+                    });
+                    PageDone(page);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteError("Hand processing stopped: " + ex);
+                errorFound?.Invoke(this, new ErrorEventArgs(ex, ""));
+            }
+            finally
+            {
+                if (Streamer != null)
+                {
+                    Streamer.State = StreamStates.Stopped;
+                }
+                Finished();
+            }
+        }
+
+        /// <summary>
+        /// The next hands to process.
+        /// </summary>
+        protected virtual List<DataHand> NextPage()
+        {
+            return Streamer.GetNextPage();
+        }
+
+        /// <summary>
+        /// Called for each parsed hand, on a worker thread.
+        /// </summary>
+        protected virtual void ProcessHand(Hand hand) { }
+
+        /// <summary>
+        /// Called when every hand of a page has been processed.
+        /// </summary>
+        protected virtual void PageDone(List<DataHand> page) { }
+
+        /// <summary>
+        /// Called once when processing ends.
+        /// </summary>
+        protected virtual void Finished() { }
+
+        /// <summary>
+        /// Turns a hand history into a hand, the way the test environment does.
+        /// </summary>
+        public static Hand Parse(DataHand data)
+        {
+            MineTable table = MineTable.GetTableFromHandText(data.Text, false);
+            if (table.GetType().In(new Type[] { typeof(IPokerMineTable), typeof(MicroGamingMineTable), typeof(MergeMineTable), typeof(BossMineTable), typeof(EverestMineTable) }))
+            {
+                foreach (TableAction action in table.GetActionSequence(data.Text))
+                {
+                    table.ProcessAction(action, false);
+                }
+            }
+            else
+            {
+                foreach (string line in data.Text.Split('\n').Where(l => l.Trim() != ""))
+                {
+                    table.ProcessLine(line.Trim(), false);
+                }
+            }
+            Hand hand = table.CurrentHand;
+            hand.FinalizeHand();
+            hand.ID = data.ID;
+            hand.Database = data.Database;
+            return hand;
+        }
     }
 }

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using RennoRio.Business;
 using RennoRio.Business.Database;
 
@@ -27,12 +31,16 @@ namespace DorbeRex.Business
     }
 
     /// <summary>
-    /// Evaluates definitions on the hands a hand processor reads and reports the notes found.
+    /// Evaluates definitions on every player of the hands a hand processor reads and reports the
+    /// notes found: handProcessed with every note of a hand (earned or only an opportunity),
+    /// notesFound with the earned ones.
     /// </summary>
     public class NoteProcessor : HandProcessor
     {
         public event EventHandler<NotesFoundEventArgs> handProcessed;
         public event EventHandler<NotesFoundEventArgs> notesFound;
+
+        protected readonly CaddyModel Model;
 
         public List<ReadDescription> Definitions { get; protected set; }
 
@@ -41,19 +49,249 @@ namespace DorbeRex.Business
         /// </summary>
         public bool IsSeek { get; set; }
 
-        public long TotalHandsProcessed { get; protected set; }
+        public long TotalHandsProcessed { get; private set; }
 
-        protected void OnHandProcessed(Hand hand, List<NoteDetails> notes) { handProcessed?.Invoke(this, new NotesFoundEventArgs(hand, notes)); }
-        protected void OnNotesFound(Hand hand, List<NoteDetails> notes) { notesFound?.Invoke(this, new NotesFoundEventArgs(hand, notes)); }
+        /// <summary>
+        /// A processor over the model's databases and filters; isAllHands reads every hand, not
+        /// only those after the point where note taking stopped.
+        /// </summary>
+        public NoteProcessor(CaddyModel model, IEnumerable<ReadDescription> definitions, bool isAllHands, bool isPersistenceRequired)
+        {
+            Model = model;
+            Definitions = definitions.ToList();
+            ThreadCount = model.Settings.ThreadCount;
+            CaddySettings s = model.Settings;
+            Streamer = new DatabaseHandStreamer(model.Databases, false, isAllHands, s.UseFilters, s.IncludeTournamentHands, s.IncludeCashHands, s.IsProcessHoldem, s.IsProcessOmaha,
+                s.AllowedSites, s.AllowedStakes, s.MinimumDate, s.MaximumDate, isPersistenceRequired);
+        }
+
+        protected NoteProcessor(CaddyModel model, IEnumerable<ReadDescription> definitions)
+        {
+            Model = model;
+            Definitions = definitions.ToList();
+            ThreadCount = model.Settings.ThreadCount;
+        }
+
+        protected override void ProcessHand(Hand hand)
+        {
+            List<NoteDetails> notes = new List<NoteDetails>();
+            foreach (TablePlayer player in hand.PlayersByName.Values.Where(p => p.CurrentHand != null))
+            {
+                foreach (ReadDescription definition in Definitions)
+                {
+                    NoteDetails note = definition.GetNoteFromHand(player.CurrentHand, Model.ColorManager.Definitions, Model.Databases);
+                    if (note != null)
+                    {
+                        note.PlayerName = player.Name;
+                        note.Player = note.Player ?? player.Player;
+                        notes.Add(note);
+                    }
+                }
+            }
+            lock (this)
+            {
+                TotalHandsProcessed++;
+            }
+            NotesTaken(hand, notes);
+            handProcessed?.Invoke(this, new NotesFoundEventArgs(hand, notes));
+            List<NoteDetails> earned = notes.Where(n => n.Instances > 0).ToList();
+            if (earned.Count > 0)
+            {
+                notesFound?.Invoke(this, new NotesFoundEventArgs(hand, earned));
+            }
+        }
+
+        /// <summary>
+        /// Called with the notes of each hand, on a worker thread.
+        /// </summary>
+        protected virtual void NotesTaken(Hand hand, List<NoteDetails> notes) { }
     }
 
     /// <summary>
-    /// Makes notes from the hands of the databases (or of hand history files) and writes them.
+    /// Makes notes from the hands of the databases (or of a folder of hand history files) and
+    /// writes them: after each page of hands, the notes of the page go to the databases, the
+    /// definitions' totals grow, and the point where note taking stands moves on, so that a
+    /// stopped run starts again where it stopped.
     /// </summary>
     public class NoteTaker : NoteProcessor
     {
-        public DatabaseHandStreamer Streamer { get; protected set; }
-        public string LongStatus { get; protected set; }
-        public int ThreadCount { get; set; }
+        private readonly Dictionary<string, NoteDetails> pending = new Dictionary<string, NoteDetails>();
+        private readonly string handHistoryFolder;
+        private readonly bool isMain;
+        private List<DataHand> fileHands;
+
+        public string LongStatus { get; protected set; } = "";
+
+        /// <summary>
+        /// A note taker over the model's databases. isMain: the continuous note taking, which
+        /// reads only the hands after the point where it stopped and moves that point on; a task
+        /// note taker reads every hand for its definitions, whose old notes it removes first.
+        /// </summary>
+        public NoteTaker(CaddyModel model, IEnumerable<ReadDescription> definitions, bool isMain)
+            : base(model, definitions, !isMain, true)
+        {
+            this.isMain = isMain;
+        }
+
+        /// <summary>
+        /// A note taker over the hand history files of a folder; notes go to the database that
+        /// knows the player.
+        /// </summary>
+        public NoteTaker(CaddyModel model, IEnumerable<ReadDescription> definitions, string handHistoryFolder)
+            : base(model, definitions)
+        {
+            this.handHistoryFolder = handHistoryFolder;
+        }
+
+        public override void Start()
+        {
+            if (handHistoryFolder != null)
+            {
+                fileHands = ReadFolder(handHistoryFolder);
+                Streamer = new FileHandStreamer(Model.Databases, fileHands.Count);
+            }
+            else if (!isMain)
+            {
+                foreach (AbstractPostgre database in Model.Databases)
+                {
+                    foreach (ReadDescription definition in Definitions)
+                    {
+                        database.RemoveDefinitionNotes(definition.ID.ToString());
+                    }
+                }
+                Definitions.ForEach(d => d.TotalInstances = d.TotalOpportunities = d.TotalNetBigBlinds = 0);
+            }
+            LongStatus = "Taking notes with " + Definitions.Count + " definition(s)";
+            base.Start();
+        }
+
+        protected override List<DataHand> NextPage()
+        {
+            if (fileHands == null)
+            {
+                List<DataHand> next = base.NextPage();
+                // The main note taking keeps watching for the hands stored while it runs.
+                while (isMain && next.Count == 0 && !IsStopRequested && !GlobalController.IsApplicationClosing)
+                {
+                    LongStatus = "Waiting for new hands; " + TotalHandsProcessed + " hands processed";
+                    for (int i = 0; i < 50 && !IsStopRequested; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                    if (IsStopRequested)
+                    {
+                        break;
+                    }
+                    Streamer.Rewind();
+                    next = base.NextPage();
+                }
+                return next;
+            }
+            List<DataHand> page = fileHands.Take(DatabaseHandStreamer.PageSize).ToList();
+            fileHands.RemoveRange(0, page.Count);
+            return page;
+        }
+
+        protected override void NotesTaken(Hand hand, List<NoteDetails> notes)
+        {
+            lock (pending)
+            {
+                foreach (NoteDetails note in notes)
+                {
+                    string key = hand.Database?.Name + "|" + note.PlayerName + "|" + hand.Site + "|" + note.Definition.ID;
+                    NoteDetails total;
+                    if (!pending.TryGetValue(key, out total))
+                    {
+                        pending[key] = total = new NoteDetails { Definition = note.Definition, PlayerName = note.PlayerName, Text = note.Text, Player = new Player(hand.Database) { Name = note.PlayerName, Site = hand.Site } };
+                    }
+                    total.Instances += note.Instances;
+                    total.Opportunities += note.Opportunities;
+                    total.NetBigBlinds += note.NetBigBlinds;
+                    total.GuiltyHands.AddRange(note.GuiltyHands);
+                    total.SparkRange.AddRange(note.SparkRange);
+                    if (note.Instances > 0)
+                    {
+                        total.Text = note.Text;
+                    }
+                }
+            }
+        }
+
+        protected override void PageDone(List<DataHand> page)
+        {
+            List<NoteDetails> notes;
+            lock (pending)
+            {
+                notes = pending.Values.ToList();
+                pending.Clear();
+            }
+            if (IsStopRequested && handHistoryFolder == null)
+            {
+                return;
+            }
+            foreach (var group in notes.GroupBy(n => n.Player.Database))
+            {
+                foreach (NoteDetails note in group)
+                {
+                    AbstractPostgre database = group.Key ?? Model.Databases.FirstOrDefault(d => d.GetPlayerID(note.PlayerName, note.Player.Site) != -1);
+                    int playerID = database == null ? -1 : database.GetPlayerID(note.PlayerName, note.Player.Site);
+                    if (playerID != -1)
+                    {
+                        database.QueueNote(playerID, note.Definition.ID.ToString(), note.Definition.ID.ToString(), note.Text, note.Definition.NotePriority,
+                            note.Instances, note.Opportunities, note.NetBigBlinds, note.GuiltyHands);
+                    }
+                }
+            }
+            foreach (ReadDescription definition in Definitions)
+            {
+                List<NoteDetails> mine = notes.Where(n => n.Definition == definition).ToList();
+                definition.TotalInstances += mine.Sum(n => n.Instances);
+                definition.TotalOpportunities += mine.Sum(n => n.Opportunities);
+                definition.TotalNetBigBlinds += (int)Math.Round(mine.Sum(n => n.NetBigBlinds));
+            }
+            foreach (AbstractPostgre database in Model.Databases)
+            {
+                database.ProcessPendingInserts(false);
+                if (isMain)
+                {
+                    long last = page.Where(h => h.Database == database).Select(h => h.ID).DefaultIfEmpty(-1).Max();
+                    if (last >= 0)
+                    {
+                        database.SetLastHandID(last);
+                    }
+                }
+            }
+            LongStatus = "Processed " + TotalHandsProcessed + " hands, " + HandsPerSecond + " hands a second";
+        }
+
+        protected override void Finished()
+        {
+            LongStatus = IsStopRequested ? "Stopped after " + TotalHandsProcessed + " hands" : "Finished: " + TotalHandsProcessed + " hands";
+        }
+
+        /// <summary>
+        /// The hands of the hand history files of a folder and its subfolders: each file is cut
+        /// where a new hand's first line starts.
+        /// </summary>
+        private static List<DataHand> ReadFolder(string folder)
+        {
+            List<DataHand> hands = new List<DataHand>();
+            foreach (string file in Directory.GetFiles(folder, "*.*", SearchOption.AllDirectories).Where(f => f.EndsWith(".txt", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)))
+            {
+                foreach (string text in Regex.Split(File.ReadAllText(file), @"(?:\r?\n){2,}(?=\S)").Where(t => t.Trim() != ""))
+                {
+                    hands.Add(new DataHand { ID = hands.Count + 1, Text = text.Trim(), Date = File.GetLastWriteTime(file) });
+                }
+            }
+            return hands;
+        }
+
+        /// <summary>
+        /// The streamer of a note taker over files: it only counts.
+        /// </summary>
+        private class FileHandStreamer : DatabaseHandStreamer
+        {
+            public FileHandStreamer(List<AbstractPostgre> databases, int hands) : base(databases, hands) { }
+        }
     }
 }
