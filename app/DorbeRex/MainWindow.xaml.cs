@@ -11,8 +11,8 @@ namespace DorbeRex
 {
     /// <summary>
     /// The main window of a standalone install: the model on the user's data folder, the licence
-    /// authentication (which ends, authorised or not), the databases of the settings, and the
-    /// main screen.
+    /// authentication (which ends, authorised or not), the databases of the settings, the main
+    /// screen, and the note taking when the settings start it.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -32,6 +32,10 @@ namespace DorbeRex
                     Logger.WriteError("Could not open the databases: " + ex.Message);
                 }
                 Content = new CaddyInterface(model);
+                if (model.Settings.AutoStartTakingNotes && !model.Settings.IsNoteCreationManuallyStopped && model.Databases.Count > 0)
+                {
+                    model.StartMainNoteTaking(true);
+                }
                 Closing += (s, e) => { GlobalController.IsApplicationClosing = true; Logger.FlushLogs(); };
             }
             catch (Exception ex)

@@ -15,7 +15,7 @@ namespace RennoRio.Business.Database
     /// {H} the hands, {S} a player's statistics per hand, {N} the host notes, {P.name} a column...)
     /// that each kind of database maps to its own names (TableNames).
     /// </summary>
-    public abstract class AbstractPostgre
+    public abstract partial class AbstractPostgre
     {
         public string ServerName { get; protected set; }
         public int PortNumber { get; protected set; }
@@ -740,12 +740,26 @@ namespace RennoRio.Business.Database
 
         /// <summary>
         /// Rewrites the player's host note: his own text, then the marker and his DorbeRex notes
-        /// by priority and text (no marker when he has none); an empty note is deleted.
+        /// (no marker when he has none; notes stored without text are not shown), grouped by their definitions' groupings in the order of
+        /// GlobalController.OrderedPrefixes (notes of other groupings last), by priority and text
+        /// within a group, with an empty line between groups when AddSpaceBetweenGroups; an empty
+        /// note is deleted.
         /// </summary>
         private void WriteHostNote(NpgsqlConnection connection, int playerID)
         {
-            List<string> lines = Rows(Query(connection, "SELECT note FROM dorberex_notes WHERE player_id = @player ORDER BY priority, note", "player", playerID))
-                .Select(r => (string)r[0]).ToList();
+            Dictionary<string, string> groups = (GlobalController.NoteDefinitions ?? new List<ReadDescription>()).ToDictionary(d => d.ID.ToString(), d => d.Category ?? "");
+            Func<string, int> groupOrder = group => GlobalController.OrderedPrefixes.ContainsKey(group) ? GlobalController.OrderedPrefixes[group] : int.MaxValue;
+            List<string> lines = new List<string>();
+            foreach (var group in Rows(Query(connection, "SELECT note, definition_id FROM dorberex_notes WHERE player_id = @player ORDER BY priority, note", "player", playerID))
+                .Select(r => new { Text = r[0] as string ?? "", Group = groups.TryGetValue(r[1] as string ?? "", out string g) ? g : "" }).Where(n => n.Text != "")
+                .GroupBy(n => n.Group).OrderBy(g => groupOrder(g.Key)).ThenBy(g => g.Key))
+            {
+                if (lines.Count > 0 && AddSpaceBetweenGroups)
+                {
+                    lines.Add("");
+                }
+                lines.AddRange(group.Select(n => n.Text));
+            }
             string own = Rows(Query(connection, Sql("SELECT {N.text} FROM {N} WHERE {N.player} = @player"), "player", playerID)).Select(r => r[0] as string).FirstOrDefault() ?? "";
             own = (own.Contains(NoteMarker) ? own.Substring(0, own.IndexOf(NoteMarker)) : own).TrimEnd('\r', '\n');
             string text = lines.Count == 0 ? own : (own.Length > 0 ? own + "\r\n" : "") + NoteMarker + "\r\n" + string.Join("\r\n", lines);
@@ -753,6 +767,24 @@ namespace RennoRio.Business.Database
                 "INSERT INTO {N} ({N.player}, {N.date}, {N.text}, {N.special}) VALUES (@player, now(), @text, @special) " +
                 "ON CONFLICT ({N.player}) DO UPDATE SET {N.date} = now(), {N.text} = @text, {N.special} = COALESCE(@special, {N}.{N.special})"),
                 "player", playerID, "text", text, "special", HighlightNotes ? "R" : null);
+        }
+
+        /// <summary>
+        /// Rewrites the host note of every player with DorbeRex notes (after the groupings
+        /// changed); progress gets the percentage done.
+        /// </summary>
+        public void RewriteHostNotes(Action<int> progress)
+        {
+            lock (writeLock)
+            using (NpgsqlConnection connection = Open())
+            {
+                List<int> players = Rows(Query(connection, "SELECT DISTINCT player_id FROM dorberex_notes ORDER BY 1")).Select(r => Convert.ToInt32(r[0])).ToList();
+                for (int i = 0; i < players.Count; i++)
+                {
+                    WriteHostNote(connection, players[i]);
+                    progress?.Invoke(100 * (i + 1) / players.Count);
+                }
+            }
         }
 
         /// <summary>
@@ -787,22 +819,22 @@ namespace RennoRio.Business.Database
 
         /// <summary>
         /// The totals stored for the players' notes of one read key: instances, opportunities,
-        /// net big blinds and guilty hands, by player ID.
+        /// net big blinds, guilty hands and the note as stored, by player ID.
         /// </summary>
         public Dictionary<int, NoteDetails> GetNoteTotals(string readKey, IEnumerable<int> playerIDs)
         {
-            return Rows(Query("SELECT player_id, instances, opportunities, net_bb, guilty_hands FROM dorberex_notes WHERE read_key = @key AND player_id = ANY(@players)",
+            return Rows(Query("SELECT player_id, instances, opportunities, net_bb, guilty_hands, note FROM dorberex_notes WHERE read_key = @key AND player_id = ANY(@players)",
                     "key", readKey, "players", playerIDs.ToArray()))
                 .ToDictionary(r => Convert.ToInt32(r[0]), r => new NoteDetails
                 {
-                    Instances = (int)D(r[1]), Opportunities = (int)D(r[2]), NetBigBlinds = (decimal)D(r[3]),
+                    Instances = (int)D(r[1]), Opportunities = (int)D(r[2]), NetBigBlinds = (decimal)D(r[3]), Text = r[5] as string ?? "",
                     GuiltyHands = (r[4] as string ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList()
                 });
         }
 
         /// <summary>
-        /// Deletes the notes of one read key (a definition's notes) and rewrites the host notes of
-        /// their players.
+        /// Deletes the notes of one read key, or of one definition (all its partitions), and
+        /// rewrites the host notes of their players.
         /// </summary>
         public void RemoveDefinitionNotes(string readKey)
         {
@@ -810,7 +842,7 @@ namespace RennoRio.Business.Database
             using (NpgsqlConnection connection = Open())
             using (NpgsqlTransaction transaction = connection.BeginTransaction())
             {
-                List<int> players = Rows(Query(connection, "DELETE FROM dorberex_notes WHERE read_key = @key RETURNING player_id", "key", readKey)).Select(r => Convert.ToInt32(r[0])).ToList();
+                List<int> players = Rows(Query(connection, "DELETE FROM dorberex_notes WHERE read_key = @key OR definition_id = @key RETURNING player_id", "key", readKey)).Select(r => Convert.ToInt32(r[0])).ToList();
                 foreach (int player in players.Distinct())
                 {
                     WriteHostNote(connection, player);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using DorbeRex.Business.NoteDefinitions;
 using RennoRio.Business;
 
 namespace DorbeRex.Business
@@ -73,6 +74,8 @@ namespace DorbeRex.Business
         private void LoadDefinitionFiles()
         {
             WordMappings = WordMappings.LoadFromFile(Path.Combine(OutputPath, "defaultmappings.xml"));
+            NoteFormatter = new NoteFormatter(WordMappings);
+            NoteFormatter.Default = NoteFormatter;
             TagCollection = TagCollection.LoadFromFile(Path.Combine(OutputPath, "DorbeRexTags.xml"));
             BadgeMappings = Enumerable.Range(1, 38).Select(i => new Badge { ImageSource = "badge" + i + ".png", Text = i.ToString() }).ToList();
             ColorManager = ColorManager.Load(Path.Combine(OutputPath, "colordefinitions.xml"));

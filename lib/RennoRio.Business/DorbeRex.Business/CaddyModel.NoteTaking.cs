@@ -29,6 +29,11 @@ namespace DorbeRex.Business
         /// </summary>
         public event EventHandler<ReplayerRequestEventArgs> replayerRequested;
 
+        /// <summary>
+        /// Asks the host program (Holdem Manager 2) for the value of one of its statistics.
+        /// </summary>
+        public event EventHandler<HM2StatValueRequestEventArgs> hostStatValueRequested;
+
         #endregion
 
         #region Note taking properties
@@ -40,7 +45,7 @@ namespace DorbeRex.Business
         /// </summary>
         public NoteTaker NoteTaker { get; private set; }
 
-        public NoteFormatter NoteFormatter { get; private set; } = new NoteFormatter();
+        public NoteFormatter NoteFormatter { get; private set; }
         public PlayerNotes PlayerNotes { get; private set; } = new PlayerNotes();
         public HeroTableNotes HeroTableNotes { get; private set; }
         public CyborgNotes CyborgNotes { get; private set; } = new CyborgNotes();
@@ -84,8 +89,17 @@ namespace DorbeRex.Business
                 NoteTaker.handProcessed += (s, e) => handProcessed?.Invoke(this, e);
                 NoteTaker.notesFound += (s, e) =>
                 {
+                    if (!((NoteTaker)s).IsCaughtUp)
+                    {
+                        return;
+                    }
+                    if (Settings.IsUseSessionNotes)
+                    {
+                        SessionNotes.SeenTable(e.Hand.Table.Name ?? "", e.Hand.Date);
+                    }
                     foreach (NoteDetails note in e.Notes)
                     {
+                        CyborgNotes.Add(e.Hand.Table.Name ?? "", note);
                         caddyReportItemReady?.Invoke(this, new CaddyReportEventArgs(e.Hand, note, note.PlayerName));
                     }
                 };
@@ -179,11 +193,12 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Answers a colour definition's request for the value of a host statistic.
+        /// Answers a colour definition's request for the value of a host statistic by asking the
+        /// host program (hostStatValueRequested); without a host the value stays unknown (NaN).
         /// </summary>
         public void cd_requestStatValue(object sender, HM2StatValueRequestEventArgs e)
         {
-            throw new NotImplementedException("Host statistics come with step 7 of 7");
+            hostStatValueRequested?.Invoke(sender, e);
         }
 
         #endregion

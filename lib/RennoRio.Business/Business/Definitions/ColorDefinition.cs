@@ -114,7 +114,7 @@ namespace RennoRio.Business
             {
                 foreach (ColorStatRange range in ColorStatRanges)
                 {
-                    double? value = RennoRio.Business.Database.AbstractPostgre.GetStatValue(stats, range.Stat);
+                    double? value = RennoRio.Business.Database.AbstractPostgre.GetStatValue(stats, range.Stat) ?? RequestStatValue(range.Stat, playerName);
                     bool isMet = value >= range.Minimum && value <= range.Maximum;
                     string line = value == null ? range.Stat + " is not a statistic DorbeRex computes" : string.Format(System.Globalization.CultureInfo.InvariantCulture,
                         "{0} {1:0.##} is {2}between {3:0.##} and {4:0.##}", range.Stat, value, isMet ? "" : "not ", range.Minimum, range.Maximum);
@@ -132,6 +132,17 @@ namespace RennoRio.Business
                 Logger.WriteLog("Colour " + Description + " for " + playerName + ": " + (failure ?? "met"));
             }
             return failure == null;
+        }
+
+        /// <summary>
+        /// Asks the host program for a statistic DorbeRex does not compute; null when nobody
+        /// answers.
+        /// </summary>
+        private double? RequestStatValue(string stat, string playerName)
+        {
+            HM2StatValueRequestEventArgs request = new HM2StatValueRequestEventArgs { Stat = stat, PlayerName = playerName, Value = double.NaN };
+            requestStatValue?.Invoke(this, request);
+            return double.IsNaN(request.Value) ? (double?)null : request.Value;
         }
 
         /// <summary>

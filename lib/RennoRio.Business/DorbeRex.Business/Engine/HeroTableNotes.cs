@@ -1,11 +1,11 @@
-using System;
 using System.Collections.Generic;
 using RennoRio.Business;
 
 namespace DorbeRex.Business
 {
     /// <summary>
-    /// The notes of the hero's active tables, for the HUD popup.
+    /// The notes of the hero's active tables, for the HUD popup: those earned at the table in
+    /// this session.
     /// </summary>
     public class HeroTableNotes
     {
@@ -18,7 +18,7 @@ namespace DorbeRex.Business
 
         public List<NoteDetails> GetHeroTableNotes(string databaseName, string tableName)
         {
-            throw new NotImplementedException("Hero table notes come with step 5 of 7");
+            return model == null ? new List<NoteDetails>() : model.CyborgNotes.GetNotes(tableName);
         }
     }
 }

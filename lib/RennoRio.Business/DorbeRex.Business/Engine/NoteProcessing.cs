@@ -123,6 +123,12 @@ namespace DorbeRex.Business
         public string LongStatus { get; protected set; } = "";
 
         /// <summary>
+        /// True once the main note taking has read every hand stored before it started: the
+        /// hands after are those of the session being played.
+        /// </summary>
+        public bool IsCaughtUp { get; private set; }
+
+        /// <summary>
         /// A note taker over the model's databases. isMain: the continuous note taking, which
         /// reads only the hands after the point where it stopped and moves that point on; a task
         /// note taker reads every hand for its definitions, whose old notes it removes first.
@@ -173,6 +179,7 @@ namespace DorbeRex.Business
                 // The main note taking keeps watching for the hands stored while it runs.
                 while (isMain && next.Count == 0 && !IsStopRequested && !GlobalController.IsApplicationClosing)
                 {
+                    IsCaughtUp = true;
                     LongStatus = "Waiting for new hands; " + TotalHandsProcessed + " hands processed";
                     for (int i = 0; i < 50 && !IsStopRequested; i++)
                     {
@@ -198,25 +205,22 @@ namespace DorbeRex.Business
             {
                 foreach (NoteDetails note in notes)
                 {
-                    string key = hand.Database?.Name + "|" + note.PlayerName + "|" + hand.Site + "|" + note.Definition.ID;
+                    string key = hand.Database?.Name + "|" + note.PlayerName + "|" + hand.Site + "|" + note.Definition.ID + note.Partition;
                     NoteDetails total;
                     if (!pending.TryGetValue(key, out total))
                     {
-                        pending[key] = total = new NoteDetails { Definition = note.Definition, PlayerName = note.PlayerName, Text = note.Text, Player = new Player(hand.Database) { Name = note.PlayerName, Site = hand.Site } };
+                        pending[key] = total = new NoteDetails { Definition = note.Definition, PlayerName = note.PlayerName, Partition = note.Partition, Player = new Player(hand.Database) { Name = note.PlayerName, Site = hand.Site } };
                     }
-                    total.Instances += note.Instances;
-                    total.Opportunities += note.Opportunities;
-                    total.NetBigBlinds += note.NetBigBlinds;
-                    total.GuiltyHands.AddRange(note.GuiltyHands);
-                    total.SparkRange.AddRange(note.SparkRange);
-                    if (note.Instances > 0)
-                    {
-                        total.Text = note.Text;
-                    }
+                    total.Add(note);
                 }
             }
         }
 
+        /// <summary>
+        /// Writes the notes of the page: each player's note of a definition (and partition) gets
+        /// the page's counts added to those stored, and is printed as the host shows it ("" when
+        /// its definition's limits hide it).
+        /// </summary>
         protected override void PageDone(List<DataHand> page)
         {
             List<NoteDetails> notes;
@@ -229,17 +233,22 @@ namespace DorbeRex.Business
             {
                 return;
             }
-            foreach (var group in notes.GroupBy(n => n.Player.Database))
+            CaddySettings settings = Model.Settings;
+            foreach (var group in notes.Select(n => new { Note = n, Database = n.Player.Database ?? Model.Databases.FirstOrDefault(d => d.GetPlayerID(n.PlayerName, n.Player.Site) != -1) })
+                .Where(n => n.Database != null).GroupBy(n => new { n.Database, Key = n.Note.Definition.ID + n.Note.Partition }))
             {
-                foreach (NoteDetails note in group)
+                AbstractPostgre database = group.Key.Database;
+                var players = group.Select(n => new { n.Note, ID = database.GetPlayerID(n.Note.PlayerName, n.Note.Player.Site) }).Where(p => p.ID != -1).ToList();
+                Dictionary<int, NoteDetails> stored = database.GetNoteTotals(group.Key.Key, players.Select(p => p.ID));
+                foreach (var player in players)
                 {
-                    AbstractPostgre database = group.Key ?? Model.Databases.FirstOrDefault(d => d.GetPlayerID(note.PlayerName, note.Player.Site) != -1);
-                    int playerID = database == null ? -1 : database.GetPlayerID(note.PlayerName, note.Player.Site);
-                    if (playerID != -1)
-                    {
-                        database.QueueNote(playerID, note.Definition.ID.ToString(), note.Definition.ID.ToString(), note.Text, note.Definition.NotePriority,
-                            note.Instances, note.Opportunities, note.NetBigBlinds, note.GuiltyHands);
-                    }
+                    NoteDetails total = stored.ContainsKey(player.ID) ? stored[player.ID] : new NoteDetails();
+                    total.Definition = player.Note.Definition;
+                    total.Add(player.Note);
+                    string context;
+                    string text = total.IsFitToBeShown() ? total.ToString(settings.IsShowPercentage, settings.MaximumEnumerationsToShow, out context) : "";
+                    database.QueueNote(player.ID, group.Key.Key, total.Definition.ID.ToString(), text, total.Definition.NotePriority,
+                        total.Instances, total.Opportunities, total.NetBigBlinds, total.GuiltyHands);
                 }
             }
             foreach (ReadDescription definition in Definitions)
@@ -248,6 +257,8 @@ namespace DorbeRex.Business
                 definition.TotalInstances += mine.Sum(n => n.Instances);
                 definition.TotalOpportunities += mine.Sum(n => n.Opportunities);
                 definition.TotalNetBigBlinds += (int)Math.Round(mine.Sum(n => n.NetBigBlinds));
+                definition.TotalStrength += mine.Sum(n => n.SparkRange.Sum());
+                definition.StrengthInstances += mine.Sum(n => n.SparkRange.Count);
             }
             foreach (AbstractPostgre database in Model.Databases)
             {

@@ -1,31 +1,114 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RennoRio.Business;
 
 namespace DorbeRex.Business.Tables
 {
     /// <summary>
-    /// The notes made during the current session, per table, for the caddy report.
+    /// For each table played in the session, from when its notes are shown: all notes, the whole
+    /// session at the table, or since a moment.
     /// </summary>
     public class SessionNotes
     {
-        public List<KeyValuePair<string, string>> TableSessionStates { get; private set; } = new List<KeyValuePair<string, string>>();
+        private readonly Dictionary<string, DateTime> sessionStarts = new Dictionary<string, DateTime>();
+        private readonly Dictionary<string, DateTime> since = new Dictionary<string, DateTime>();
+        private readonly Dictionary<string, string> descriptions = new Dictionary<string, string>();
 
-        public void ClearTableSessionNotes() { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void ClearTableSessionNotes(string tableName) { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void EntireTableSession() { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void EntireTableSession(string tableName) { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void LastTableMinutes(int minutes) { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void LastTableMinutes(string tableName, int minutes) { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void SetAllNotes() { throw new NotImplementedException("Session notes come with step 5 of 7"); }
-        public void SetAllNotes(string tableName) { throw new NotImplementedException("Session notes come with step 5 of 7"); }
+        /// <summary>
+        /// Each table with the description of what is shown for it.
+        /// </summary>
+        public List<KeyValuePair<string, string>> TableSessionStates
+        {
+            get { lock (since) { return sessionStarts.Keys.OrderBy(t => t).Select(t => new KeyValuePair<string, string>(t, descriptions.TryGetValue(t, out string d) ? d : "Entire Session")).ToList(); } }
+        }
+
+        /// <summary>
+        /// Records a hand played at a table; the first one starts the table's session.
+        /// </summary>
+        public void SeenTable(string tableName, DateTime time)
+        {
+            lock (since)
+            {
+                if (!sessionStarts.ContainsKey(tableName))
+                {
+                    sessionStarts[tableName] = time;
+                }
+            }
+        }
+
+        /// <summary>
+        /// From when the notes of a table are shown (DateTime.MinValue: all).
+        /// </summary>
+        public DateTime GetSince(string tableName)
+        {
+            lock (since)
+            {
+                return since.TryGetValue(tableName ?? "", out DateTime time) ? time : sessionStarts.TryGetValue(tableName ?? "", out time) ? time : DateTime.MinValue;
+            }
+        }
+
+        public void ClearTableSessionNotes() { ForAll(ClearTableSessionNotes); }
+        public void ClearTableSessionNotes(string tableName) { Set(tableName, DateTime.Now, "Since " + DateTime.Now.ToShortTimeString()); }
+        public void EntireTableSession() { ForAll(EntireTableSession); }
+        public void EntireTableSession(string tableName) { lock (since) { since.Remove(tableName); descriptions.Remove(tableName); } }
+        public void LastTableMinutes(int minutes) { ForAll(t => LastTableMinutes(t, minutes)); }
+        public void LastTableMinutes(string tableName, int minutes) { Set(tableName, DateTime.Now.AddMinutes(-minutes), "Since " + minutes + " Minutes"); }
+        public void SetAllNotes() { ForAll(SetAllNotes); }
+        public void SetAllNotes(string tableName) { Set(tableName, DateTime.MinValue, "All Notes"); }
+
+        private void Set(string tableName, DateTime time, string description)
+        {
+            lock (since)
+            {
+                since[tableName] = time;
+                descriptions[tableName] = description;
+            }
+        }
+
+        private void ForAll(Action<string> action)
+        {
+            List<string> tables;
+            lock (since)
+            {
+                tables = sessionStarts.Keys.ToList();
+            }
+            tables.ForEach(action);
+        }
     }
 
     /// <summary>
-    /// The notes of the hands being played now (the "cyborg" notes).
+    /// The notes earned in the hands being played now (the "cyborg" notes), by table.
     /// </summary>
     public class CyborgNotes
     {
-        public void ClearAllCyborgNotes() { throw new NotImplementedException("Cyborg notes come with step 5 of 7"); }
+        private readonly List<KeyValuePair<string, NoteDetails>> notes = new List<KeyValuePair<string, NoteDetails>>();
+
+        public void Add(string tableName, NoteDetails note)
+        {
+            lock (notes)
+            {
+                notes.Add(new KeyValuePair<string, NoteDetails>(tableName, note));
+            }
+        }
+
+        /// <summary>
+        /// The notes earned at a table in this session.
+        /// </summary>
+        public List<NoteDetails> GetNotes(string tableName)
+        {
+            lock (notes)
+            {
+                return notes.Where(n => n.Key == tableName).Select(n => n.Value).ToList();
+            }
+        }
+
+        public void ClearAllCyborgNotes()
+        {
+            lock (notes)
+            {
+                notes.Clear();
+            }
+        }
     }
 }
