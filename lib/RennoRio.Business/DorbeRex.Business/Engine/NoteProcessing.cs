@@ -275,9 +275,28 @@ namespace DorbeRex.Business
             LongStatus = "Processed " + TotalHandsProcessed + " hands, " + HandsPerSecond + " hands a second";
         }
 
+        /// <summary>
+        /// Keeps the definitions' totals in their files; a task's definitions, whose notes are
+        /// now made, are saved as read (ToRead).
+        /// </summary>
         protected override void Finished()
         {
             LongStatus = IsStopRequested ? "Stopped after " + TotalHandsProcessed + " hands" : "Finished: " + TotalHandsProcessed + " hands";
+            foreach (ReadDescription definition in Definitions)
+            {
+                try
+                {
+                    if (!isMain && !IsStopRequested)
+                    {
+                        definition.State = ReadDescriptionStates.ToRead;
+                    }
+                    definition.SaveToFile(Path.Combine(Model.DefinitionPath, definition.Name));
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteError("Saving the totals of " + definition.Name + " failed: " + ex.Message);
+                }
+            }
         }
 
         /// <summary>
