@@ -17,7 +17,7 @@ namespace DorbeRex.Tests
     public class EvaluationTests
     {
         // H1: 4 players, 100 bb each. Dan (button) steals, Bob (hero, big blind, Kh Qh) calls, check-calls a medium flop bet, wins on the river.
-        const string H1 = @"PokerStars Hand #3001: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:00:00 ET
+        internal const string H1 = @"PokerStars Hand #3001: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:00:00 ET
 Table 'Gamma' 6-max Seat #4 is the button
 Seat 1: Ann ($10 in chips)
 Seat 2: Bob ($10 in chips)
@@ -45,7 +45,7 @@ Uncalled bet ($1) returned to Bob
 Bob collected $1.45 from pot";
 
         // H2: Dan (UTG) opens, Ann (button) calls, Bob (hero, small blind, Ac Ad) 3-bets, Ann calls; flop Bob bets, Ann shoves, Bob calls; Ann's flush wins.
-        const string H2 = @"PokerStars Hand #3002: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:05:00 ET
+        internal const string H2 = @"PokerStars Hand #3002: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:05:00 ET
 Table 'Gamma' 6-max Seat #1 is the button
 Seat 1: Ann ($10 in chips)
 Seat 2: Bob ($10 in chips)

@@ -18,85 +18,10 @@ namespace DorbeRex.Tests
     /// </summary>
     public class NoteTakingTests : IClassFixture<DatabaseFixture>
     {
-        const string H1 = @"PokerStars Hand #3001: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:00:00 ET
-Table 'Gamma' 6-max Seat #4 is the button
-Seat 1: Ann ($10 in chips)
-Seat 2: Bob ($10 in chips)
-Seat 3: Cid ($10 in chips)
-Seat 4: Dan ($10 in chips)
-Ann: posts small blind $0.05
-Bob: posts big blind $0.10
-*** HOLE CARDS ***
-Dealt to Bob [Kh Qh]
-Cid: folds
-Dan: raises $0.20 to $0.30
-Ann: folds
-Bob: calls $0.20
-*** FLOP *** [Qs 7d 2c]
-Bob: checks
-Dan: bets $0.40
-Bob: calls $0.40
-*** TURN *** [Qs 7d 2c] [5h]
-Bob: checks
-Dan: checks
-*** RIVER *** [Qs 7d 2c 5h] [Jc]
-Bob: bets $1
-Dan: folds
-Uncalled bet ($1) returned to Bob
-Bob collected $1.45 from pot";
+        const string H1 = EvaluationTests.H1, H2 = EvaluationTests.H2;
 
-        const string H2 = @"PokerStars Hand #3002: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:05:00 ET
-Table 'Gamma' 6-max Seat #1 is the button
-Seat 1: Ann ($10 in chips)
-Seat 2: Bob ($10 in chips)
-Seat 3: Cid ($4 in chips)
-Seat 4: Dan ($10 in chips)
-Bob: posts small blind $0.05
-Cid: posts big blind $0.10
-*** HOLE CARDS ***
-Dealt to Bob [Ac Ad]
-Dan: raises $0.20 to $0.30
-Ann: calls $0.30
-Bob: raises $0.90 to $1.20
-Cid: folds
-Dan: folds
-Ann: calls $0.90
-*** FLOP *** [Ah 9h 4c]
-Bob: bets $1.50
-Ann: raises $7.30 to $8.80 and is all-in
-Bob: calls $7.30
-*** TURN *** [Ah 9h 4c] [2h]
-*** RIVER *** [Ah 9h 4c 2h] [Kh]
-*** SHOW DOWN ***
-Bob: shows [Ac Ad] (three of a kind, Aces)
-Ann: shows [Jh Th] (a flush, Ace high)
-Ann collected $20.40 from pot";
-
-        const string H3 = @"PokerStars Hand #3004: Hold'em No Limit ($0.05/$0.10 USD) - 2010/05/03 10:15:00 ET
-Table 'Gamma' 6-max Seat #4 is the button
-Seat 1: Ann ($10 in chips)
-Seat 2: Bob ($10 in chips)
-Seat 3: Cid ($10 in chips)
-Seat 4: Dan ($10 in chips)
-Ann: posts small blind $0.05
-Bob: posts big blind $0.10
-*** HOLE CARDS ***
-Cid: folds
-Dan: raises $0.20 to $0.30
-Ann: folds
-Bob: calls $0.20
-*** FLOP *** [Qs 7d 2c]
-Bob: checks
-Dan: bets $0.40
-Bob: calls $0.40
-*** TURN *** [Qs 7d 2c] [5h]
-Bob: checks
-Dan: checks
-*** RIVER *** [Qs 7d 2c 5h] [Jc]
-Bob: bets $1
-Dan: folds
-Uncalled bet ($1) returned to Bob
-Bob collected $1.45 from pot";
+        // Hand 1 again, as another hand without the hero's cards.
+        static readonly string H3 = H1.Replace("#3001", "#3004").Replace("10:00:00", "10:15:00").Replace("Dealt to Bob [Kh Qh]\r\n", "").Replace("Dealt to Bob [Kh Qh]\n", "");
 
         private readonly DatabaseFixture fixture;
         private readonly string database;
