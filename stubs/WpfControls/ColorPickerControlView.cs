@@ -1,7 +1,6 @@
 // Stand-in for a third-party control that cannot be had (the CustomWPFColorPicker colour
 // picker), written for this project from the way DorbeRex uses it.
 using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -11,7 +10,9 @@ namespace CustomWPFColorPicker
     /// <summary>
     /// A colour swatch whose palette is a context menu, opened by a left or right click. Picking a
     /// colour sets <see cref="CurrentColor"/>; closing the palette raises ContextMenuClosing, which
-    /// is how the owner learns of a change.
+    /// is how the owner learns of a change. ContextMenuClosing is the control's own event with a
+    /// RoutedEventHandler, so that a XAML handler (object, RoutedEventArgs) binds to it when the
+    /// page loads.
     /// </summary>
     public class ColorPickerControlView : UserControl
     {
@@ -24,7 +25,6 @@ namespace CustomWPFColorPicker
 
         private readonly Border swatch = new Border { Width = 60, Height = 20, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1) };
         private SolidColorBrush currentColor;
-        private bool openedByClick;
 
         /// <summary>Builds the swatch and its palette.</summary>
         public ColorPickerControlView()
@@ -38,20 +38,15 @@ namespace CustomWPFColorPicker
                 colours.Children.Add(pick);
             }
             menu.Items.Add(colours);
-            // A menu opened by a right click goes through ContextMenuService, which raises
-            // ContextMenuClosing itself; one opened here by a left click needs it raised by hand.
-            menu.Closed += (s, e) =>
-            {
-                if (openedByClick)
-                    RaiseEvent((ContextMenuEventArgs)Activator.CreateInstance(typeof(ContextMenuEventArgs),
-                        BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this, false }, null));
-                openedByClick = false;
-            };
+            menu.Closed += (s, e) => ContextMenuClosing?.Invoke(this, new RoutedEventArgs());
             ContextMenu = menu;
-            swatch.MouseLeftButtonUp += (s, e) => { openedByClick = true; menu.IsOpen = true; };
+            swatch.MouseLeftButtonUp += (s, e) => menu.IsOpen = true;
             Content = swatch;
             CurrentColor = new SolidColorBrush(Colors.Black);
         }
+
+        /// <summary>Raised when the palette closes.</summary>
+        public new event RoutedEventHandler ContextMenuClosing;
 
         /// <summary>The chosen colour.</summary>
         public SolidColorBrush CurrentColor
