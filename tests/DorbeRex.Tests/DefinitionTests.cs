@@ -4,6 +4,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
+using Ionic.Zip;
+using ZipFile = Ionic.Zip.ZipFile;
 using DorbeRex.Business;
 using RennoRio.Business;
 using Xunit;
@@ -137,6 +139,47 @@ namespace DorbeRex.Tests
             Assert.Equal(new[] { Sites.Stars, Sites.FullTilt }, again.Settings.AllowedSites.ToArray());
             Assert.Equal(new[] { 0.25m, 1m }, again.Settings.AllowedStakes.ToArray());
             Assert.Equal(new[] { "alice", "bob" }, again.Settings.Vips.ToArray());
+        }
+
+        [Fact]
+        public void CoachingPackSettingsAndColourDefinitionsAreTakenInAndItsUnlicensedDefinitionRefused()
+        {
+            // The pack is read the way mnuImportAdvantage_Click reads it: unzipped, then each file
+            // taken in by its kind.
+            string pack = CoreTests.NewFolder(), unpacked = CoreTests.NewFolder();
+            CaddySettings coachSettings = CaddySettings.Load(Path.Combine(pack, "caddysettings.xml"));
+            coachSettings.Groupings = "PF;F";
+            coachSettings.PriorityList.Add("Steal");
+            coachSettings.Save();
+            ColorManager coachColours = ColorManager.Load(Path.Combine(pack, "colordefinitions.xml"));
+            coachColours.Definitions.Add(new ColorDefinition { Description = "Maniac" });
+            coachColours.Save();
+            ReadDescription coach = Steal("Coach");
+            coach.IsBinary = true;
+            coach.LicenseKeys.Add("coach-key");
+            coach.SaveToFile(Path.Combine(pack, "Coach"));
+            using (ZipFile zip = new ZipFile())
+            {
+                zip.AddDirectory(pack);
+                zip.Save(Path.Combine(unpacked, "pack.zip"));
+            }
+            CaddyModel model = NewModel();
+
+            foreach (ZipEntry entry in ZipFile.Read(Path.Combine(unpacked, "pack.zip")))
+            {
+                entry.Extract(unpacked, ExtractExistingFileAction.OverwriteSilently);
+            }
+            CaddySettings load = CaddySettings.Load(Path.Combine(unpacked, "caddysettings.xml"));
+            model.Settings.Groupings = load.Groupings;
+            model.Settings.PriorityList = load.PriorityList;
+            model.ColorManager.Definitions.AddRange(ColorManager.Load(Path.Combine(unpacked, "colordefinitions.xml")).Definitions);
+            ReadDescription rdNew = ReadDescription.LoadFromFile(Path.Combine(unpacked, "Coach.n2d"));
+
+            Assert.Equal("PF;F", model.Settings.Groupings);
+            Assert.Equal(new[] { "Steal" }, model.Settings.PriorityList.ToArray());
+            Assert.Equal("Maniac", model.ColorManager.Definitions.Single().Description);
+            // ImportCoachDefinition's licence check: the standalone key is no key of the pack.
+            Assert.True(!rdNew.LicenseKeys.Contains(model.HM2LicenseKey.ToLower().Trim()) && rdNew.LicenseKeys[0].ToLower().Trim() != model.HM2LicenseKey.ToLower().Trim());
         }
     }
 }
