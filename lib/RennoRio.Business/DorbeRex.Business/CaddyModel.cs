@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using RennoRio.Business;
 using RennoRio.Business.Database;
 
@@ -51,8 +52,8 @@ namespace DorbeRex.Business
         #region Init
 
         /// <summary>
-        /// Creates the model on the user's data folder (by default ApplicationData\DorbeRex) and
-        /// loads its settings.
+        /// Creates the model on the user's data folder (by default ApplicationData\DorbeRex), loads
+        /// its settings (and hands the global ones to GlobalController) and its definitions.
         /// </summary>
         public CaddyModel(bool isEmbedded, string hm2LicenseKey, string appDataPath = null)
         {
@@ -66,6 +67,14 @@ namespace DorbeRex.Business
 
             Settings = CaddySettings.Load(Path.Combine(AppDataPath, "caddysettings.xml"));
             GlobalController.IsLogging = Settings.EnableLogging;
+            GlobalController.IsVerboseLogging = Settings.VerboseLogging;
+            GlobalController.IsForceTurboProcessor = Settings.IsForceTurboProcessor;
+            GlobalController.IsForceSingleThreadedNoteMerging = Settings.IsForceSingleThreadedNoteMerging;
+            GlobalController.IsPrintNetBigBlinds = Settings.IsPrintNetBigBlinds;
+            GlobalController.IsPrintAverageBigBlinds = Settings.IsPrintAverageBigBlinds;
+            GlobalController.IsPrintPreflopRangeStoveStyle = Settings.IsPrintPreflopRangeStoveStyle;
+            GlobalController.OrderedPrefixes = Settings.Groupings.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select((grouping, index) => new { grouping, index }).GroupBy(g => g.grouping).ToDictionary(g => g.Key, g => g.First().index);
             LoadDefinitionFiles();
             HeroTableNotes = new HeroTableNotes(this);
         }
