@@ -204,8 +204,8 @@ namespace DorbeRex.Contents
 
         void GlobalVariables_colorCodingChanged(object sender, EventArgs e)
         {
-            // The PartyPoker block below also tests StarsNotes, so both sites are queued or
-            // skipped together. At most one task of each type is queued per site.
+            // Each site's tasks are queued only when its notes file is set. At most one task of
+            // each type is queued per site.
             if (!string.IsNullOrEmpty(model.Settings.StarsNotes))
             {
                 if (pendingTasks.Where(p => p.TaskType == ProcessTaskTypes.UpdateNumberCodingNotes && p.Site == Sites.StarsOfPoker).Count() == 0)
@@ -215,7 +215,7 @@ namespace DorbeRex.Contents
                     pendingTasks.Add(new ProcessTask(null, ProcessTaskTypes.UpdateLetterNotesNotes, true, Sites.StarsOfPoker));
             }
 
-            if (!string.IsNullOrEmpty(model.Settings.StarsNotes))
+            if (!string.IsNullOrEmpty(model.Settings.PartyNotes))
             {
                 if (pendingTasks.Where(p => p.TaskType == ProcessTaskTypes.UpdateNumberCodingNotes && p.Site == Sites.PartyPoker).Count() == 0)
                     pendingTasks.Add(new ProcessTask(null, ProcessTaskTypes.UpdateNumberCodingNotes, true, Sites.PartyPoker));
