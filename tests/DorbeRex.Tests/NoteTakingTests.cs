@@ -114,7 +114,8 @@ namespace DorbeRex.Tests
         {
             List<long> found = new List<long>();
             NoteProcessor seek = model.GetSeekProcessor(new ObservableCollection<ReadDescription> { threeBet });
-            seek.notesFound += (s, e) => { lock (found) found.Add(e.Hand.HandNumber); };
+            // The seek screen stops the processor from its own handler, as ucSeek does at 25 hits.
+            seek.notesFound += (s, e) => { lock (found) found.Add(e.Hand.HandNumber); seek.Stop(); };
             seek.Start();
             WaitFor(() => seek.IsFinished);
             Assert.Equal(new[] { 3002L }, found.ToArray());

@@ -203,6 +203,12 @@ namespace RennoRio.Business
 
         private Thread thread;
         private readonly Stopwatch clock = new Stopwatch();
+
+        /// <summary>
+        /// True on the threads that process hands, where Stop must not wait for them.
+        /// </summary>
+        [ThreadStatic]
+        private static bool isProcessingThread;
         private long handsDone;
 
         /// <summary>
@@ -250,12 +256,13 @@ namespace RennoRio.Business
         }
 
         /// <summary>
-        /// Stops after the page being processed and waits for it.
+        /// Stops after the page being processed and waits for it, unless called from a handler of
+        /// the processor's own events (then it only asks to stop).
         /// </summary>
         public virtual void Stop()
         {
             IsStopRequested = true;
-            if (thread != null && thread != Thread.CurrentThread)
+            if (thread != null && !isProcessingThread)
             {
                 thread.Join();
             }
@@ -276,6 +283,7 @@ namespace RennoRio.Business
 
         private void Run()
         {
+            isProcessingThread = true;
             try
             {
                 while (!IsStopRequested && !GlobalController.IsApplicationClosing)
@@ -287,6 +295,8 @@ namespace RennoRio.Business
                     }
                     Parallel.ForEach(page, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, ThreadCount) }, data =>
                     {
+                        bool wasProcessingThread = isProcessingThread;
+                        isProcessingThread = true;
                         try
                         {
                             Hand hand = Parse(data);
@@ -296,6 +306,10 @@ namespace RennoRio.Business
                         catch (Exception ex)
                         {
                             errorFound?.Invoke(this, new ErrorEventArgs(ex, data.Text));
+                        }
+                        finally
+                        {
+                            isProcessingThread = wasProcessingThread;
                         }
                         Interlocked.Increment(ref handsDone);
                     });
