@@ -137,5 +137,27 @@ namespace DorbeRex.Tests
             Assert.NotNull(Note("Dan", threeBet));
             Assert.DoesNotContain("steals", (string)DatabaseFixture.Run(database, "SELECT note FROM notes WHERE player_id = 4"));
         }
+
+        [Fact]
+        public void ApplyingGroupingsOrdersEachPlayersNotesByTheirGroups()
+        {
+            steal.Category = "Steals";
+            threeBet.Category = "Threebets";
+            GlobalController.OrderedPrefixes = new Dictionary<string, int> { { "Steals", 0 }, { "Threebets", 1 } };
+            NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal, threeBet });
+            taker.Start();
+            WaitFor(() => taker.IsFinished);
+            Func<string> danNote = () => (string)DatabaseFixture.Run(database, "SELECT note FROM notes WHERE player_id = 4");
+            Assert.True(danNote().IndexOf("steals") < danNote().IndexOf("3-bets"));
+
+            GlobalController.OrderedPrefixes = new Dictionary<string, int> { { "Threebets", 0 }, { "Steals", 1 } };
+            GroupApplier applier = new GroupApplier(model.Databases, false, true, false, false);
+            bool done = false;
+            applier.RunWorkerCompleted += (s, e) => done = true;
+            applier.RunWorkerAsync();
+            WaitFor(() => done);
+            Assert.True(danNote().IndexOf("3-bets") < danNote().IndexOf("steals"));
+            GlobalController.OrderedPrefixes = new Dictionary<string, int>();
+        }
     }
 }
