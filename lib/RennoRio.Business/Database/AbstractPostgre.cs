@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Npgsql;
 using RennoRio.Business.Collections;
-using RennoRio.Business.Tables;
 
 namespace RennoRio.Business.Database
 {
@@ -546,39 +545,14 @@ namespace RennoRio.Business.Database
             {
                 return null;
             }
-            MineTable table = MineTable.GetTableFromHandText(text, GlobalController.IsLogging);
-            if (table.GetType().In(typeof(IPokerMineTable), typeof(MicroGamingMineTable), typeof(MergeMineTable), typeof(BossMineTable), typeof(EverestMineTable)))
-            {
-                foreach (TableAction action in table.GetActionSequence(text))
-                {
-                    table.ProcessAction(action, false);
-                }
-            }
-            else
-            {
-                foreach (string line in text.Split('\n').Where(l => l.Trim().Length > 0))
-                {
-                    table.ProcessLine(line.Trim(), false);
-                }
-            }
-            table.CurrentHand.FinalizeHand();
-            table.CurrentHand.ID = id;
-            table.CurrentHand.Database = this;
-            return table.CurrentHand;
+            return HandProcessor.Parse(new DataHand { ID = id, Text = text, Database = this }, GlobalController.IsLogging);
         }
 
         /// <summary>
-        /// Up to count hands whose ID is above afterID, in ID order, for note taking.
+        /// Up to count hands whose ID is above afterID and that pass the filter (all when none),
+        /// in ID order.
         /// </summary>
-        public List<DataHand> GetHands(long afterID, int count)
-        {
-            return GetHands(afterID, count, null);
-        }
-
-        /// <summary>
-        /// Up to count hands whose ID is above afterID and that pass the filter, in ID order.
-        /// </summary>
-        public List<DataHand> GetHands(long afterID, int count, HandFilter filter)
+        public List<DataHand> GetHands(long afterID, int count, HandFilter filter = null)
         {
             List<object> args = new List<object> { "after", afterID, "count", count };
             return Rows(Query("SELECT {H.id}, {H.site}, {H.text}, {H.date}, {H.tourney} FROM {H} WHERE {H.id} > @after" + FilterSql(filter, args) + " ORDER BY 1 LIMIT @count", args.ToArray()))

@@ -357,9 +357,9 @@ namespace RennoRio.Business
         /// <summary>
         /// Turns a hand history into a hand, the way the test environment does.
         /// </summary>
-        public static Hand Parse(DataHand data)
+        public static Hand Parse(DataHand data, bool isLogging = false)
         {
-            MineTable table = MineTable.GetTableFromHandText(data.Text, false);
+            MineTable table = MineTable.GetTableFromHandText(data.Text, isLogging);
             if (table.GetType().In(new Type[] { typeof(IPokerMineTable), typeof(MicroGamingMineTable), typeof(MergeMineTable), typeof(BossMineTable), typeof(EverestMineTable) }))
             {
                 foreach (TableAction action in table.GetActionSequence(data.Text))
