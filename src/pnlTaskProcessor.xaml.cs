@@ -567,7 +567,7 @@ namespace DorbeRex.Contents
                             ReadDescription def = model.AllNoteDefinitions.Where(d => d.ID == rd.ID).First();
                             def.State = ReadDescriptionStates.ToRead;
 
-                            if (this.currentTask != null)
+                            if (this.currentTask != null && currentTask.Definition != null)
                             {
                                 def = currentTask.Definition;
                                 def.State = ReadDescriptionStates.ToRead;

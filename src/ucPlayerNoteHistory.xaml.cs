@@ -320,11 +320,11 @@ namespace DorbeRex.Contents
                 status = "1";
                 var nd = new NoteDetails();
                 status = "2";
-                var hh = (HistoryHolder) notesGrid.GetFocusedRow();
+                var hh = notesGrid.GetFocusedRow() as HistoryHolder;
                 status = "3";
                 // A note matches when its definition name equals the focused row's Definition
                 // text.
-                if (player.DbNotes.Where(d => d.Definition.Name.ToString() == hh.Definition).Count() > 0)
+                if (hh != null && player.DbNotes.Where(d => d.Definition.Name.ToString() == hh.Definition).Count() > 0)
                     nd = player.DbNotes.First(d => d.Definition.Name.ToString() == hh.Definition);
             }
             catch (NonFatalException ex)
@@ -437,7 +437,7 @@ namespace DorbeRex.Contents
     }
 
     /// <summary>
-    /// notesGrid rows are cast to this type in view_SelectionChanged.
+    /// A focused notesGrid row of this type is matched with the player's note in view_SelectionChanged.
     /// </summary>
     public class HistoryHolder
     {

@@ -55,6 +55,7 @@ namespace DorbeRex.Contents
             this.Processor = model.GetSeekProcessor(new ObservableCollection<ReadDescription> { description });
             this.Processor.handProcessed += new EventHandler<NotesFoundEventArgs>(Processor_handProcessed);
             this.Processor.notesFound += new EventHandler<NotesFoundEventArgs>(Processor_notesFound);
+            this.Processor.allHandsProcessed += new EventHandler(Processor_allHandsProcessed);
             this.Processor.Start();
             // The list is redrawn from this 500 ms timer rather than from each note event, so
             // bursts of results cost one redraw per tick.

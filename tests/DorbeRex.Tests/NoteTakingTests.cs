@@ -73,6 +73,8 @@ namespace DorbeRex.Tests
         [Fact]
         public void MainNoteTakingGivesTheRightPlayersTheirNotesAndGoesOnWhereItStopped()
         {
+            threeBet.IsShowOpportunities = false;
+            model.SaveDefinition(threeBet, threeBet.Name);
             model.StartMainNoteTaking(false);
             WaitFor(() => model.NoteTaker.IsCaughtUp);
             model.PauseMainNoteTaking2();
@@ -87,6 +89,7 @@ namespace DorbeRex.Tests
             string hostNote = (string)DatabaseFixture.Run(database, "SELECT note FROM notes WHERE player_id = 4");
             Assert.StartsWith(AbstractPostgre.NoteMarker, hostNote);
             Assert.Contains("steals 1/1 (100%)", hostNote);
+            Assert.DoesNotContain("3-bets", hostNote);
 
             AddHand(3, H3);
             model.StartMainNoteTaking(false);
@@ -95,39 +98,58 @@ namespace DorbeRex.Tests
             Assert.Equal(2, Note("Dan", steal).Instances);
             Assert.Equal(3, Note("Bob", threeBet).Opportunities);
             Assert.Equal(3L, model.Databases[0].GetLastHandID());
+            Assert.EndsWith(AbstractPostgre.NoteMarker + "\r\nsteals 2/2 (100%)", (string)DatabaseFixture.Run(database, "SELECT note FROM notes WHERE player_id = 4"));
         }
 
         [Fact]
         public void TaskNoteTakerOnAFolderOfHandFilesNotesItsPlayers()
         {
             string folder = CoreTests.NewFolder();
-            File.WriteAllText(Path.Combine(folder, "session.txt"), H1 + "\r\n\r\n\r\n" + H3);
+            File.WriteAllText(Path.Combine(folder, "session.txt"), H1 + "\r\n\r\n\r\n" + H3 + "\r\n\r\nnot a hand");
             NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal }, folder);
             taker.Start();
             WaitFor(() => taker.IsFinished);
             Assert.Equal(2, Note("Dan", steal).Instances);
+            Assert.Empty(Note("Dan", steal).GuiltyHands);
             Assert.Null(Note("Dan", threeBet));
+            Assert.Contains(GlobalController.Errors, e => e.EndsWith("not a hand"));
         }
 
         [Fact]
         public void SeekFindsExactlyTheHandsWhereTheDefinitionFires()
         {
+            AddHand(3, H3);
+            model.Settings.ThreadCount = 1;
             List<long> found = new List<long>();
+            bool complete = false;
             NoteProcessor seek = model.GetSeekProcessor(new ObservableCollection<ReadDescription> { threeBet });
-            // The seek screen stops the processor from its own handler, as ucSeek does at 25 hits.
-            seek.notesFound += (s, e) => { lock (found) found.Add(e.Hand.HandNumber); seek.Stop(); };
+            // Opportunities as negative hand numbers; the seek screen stops the processor from its own handler, as ucSeek does at 25 hits.
+            seek.notesFound += (s, e) => { found.AddRange(e.Notes.Select(n => n.Instances > 0 ? e.Hand.HandNumber : -e.Hand.HandNumber)); if (found.Any(n => n > 0)) seek.Stop(); };
+            seek.allHandsProcessed += (s, e) => complete = true;
             seek.Start();
             WaitFor(() => seek.IsFinished);
-            Assert.Equal(new[] { 3002L }, found.ToArray());
+            Assert.Contains(-3001L, found);
+            Assert.Equal(new[] { 3002L }, found.Where(n => n > 0).ToArray());
+            Assert.DoesNotContain(found, n => Math.Abs(n) == 3004);
+            Assert.False(complete);
             Assert.Null(Note("Bob", threeBet));
         }
 
         [Fact]
         public void RemovingADefinitionsNotesLeavesTheOthers()
         {
+            // A task reads the hands up to where the main note taking stands, here hand 1.
+            model.Databases[0].SetLastHandID(1);
             NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal, threeBet });
+            double percent = 0;
+            bool complete = false;
+            taker.handProcessed += (s, e) => percent = Math.Max(percent, taker.PercentComplete);
+            taker.allHandsProcessed += (s, e) => complete = true;
             taker.Start();
             WaitFor(() => taker.IsFinished);
+            Assert.Equal(100, percent);
+            Assert.True(complete);
+            Assert.Equal(1, Note("Bob", threeBet).Opportunities);
             NoteRemover remover = new NoteRemover(model, model.Databases, steal, false, true, false);
             bool done = false;
             remover.RunWorkerCompleted += (s, e) => done = true;
@@ -144,6 +166,7 @@ namespace DorbeRex.Tests
             steal.Category = "Steals";
             threeBet.Category = "Threebets";
             GlobalController.OrderedPrefixes = new Dictionary<string, int> { { "Steals", 0 }, { "Threebets", 1 } };
+            model.Databases[0].SetLastHandID(2);
             NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal, threeBet });
             taker.Start();
             WaitFor(() => taker.IsFinished);

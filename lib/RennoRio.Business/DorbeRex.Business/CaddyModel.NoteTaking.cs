@@ -87,6 +87,7 @@ namespace DorbeRex.Business
                 }
                 NoteTaker = new NoteTaker(this, ActiveNoteDefinitions.Where(d => !d.IsComposite), true);
                 NoteTaker.handProcessed += (s, e) => handProcessed?.Invoke(this, e);
+                NoteTaker.errorFound += NoteTaker_errorFound;
                 NoteTaker.notesFound += (s, e) =>
                 {
                     if (!((NoteTaker)s).IsCaughtUp)
@@ -99,7 +100,7 @@ namespace DorbeRex.Business
                     }
                     foreach (NoteDetails note in e.Notes)
                     {
-                        CyborgNotes.Add(e.Hand.Table.Name ?? "", note);
+                        CyborgNotes.Add(e.Hand.Table.Name ?? "", note, e.Hand.Date);
                         caddyReportItemReady?.Invoke(this, new CaddyReportEventArgs(e.Hand, note, note.PlayerName));
                     }
                 };
@@ -129,7 +130,9 @@ namespace DorbeRex.Business
         /// </summary>
         public NoteTaker GetTaskNoteTaker(ObservableCollection<ReadDescription> definitions)
         {
-            return new NoteTaker(this, definitions, false);
+            NoteTaker taker = new NoteTaker(this, definitions, false);
+            taker.errorFound += NoteTaker_errorFound;
+            return taker;
         }
 
         /// <summary>
@@ -137,7 +140,17 @@ namespace DorbeRex.Business
         /// </summary>
         public NoteTaker GetTaskNoteTaker(ObservableCollection<ReadDescription> definitions, string handHistoryFolder)
         {
-            return new NoteTaker(this, definitions, handHistoryFolder);
+            NoteTaker taker = new NoteTaker(this, definitions, handHistoryFolder);
+            taker.errorFound += NoteTaker_errorFound;
+            return taker;
+        }
+
+        /// <summary>
+        /// A hand a note taker could not process goes to the log and GlobalController.Errors.
+        /// </summary>
+        private void NoteTaker_errorFound(object sender, ErrorEventArgs e)
+        {
+            Logger.WriteError("Hand not processed: " + e.Error.Message + "\r\n" + e.Hand);
         }
 
         /// <summary>

@@ -121,7 +121,8 @@ namespace RennoRio.Business
             if (earned)
             {
                 note.NetBigBlinds = h.BigBlind > 0 ? hand.Stats.NetAmount / h.BigBlind : 0;
-                note.GuiltyHands.Add((int)h.ID);
+                if (h.ID > 0)
+                    note.GuiltyHands.Add((int)h.ID);
                 int? spark = SparkValue(hand, LastStreet(e.Rules, r => r.IsAnySet));
                 if (spark != null)
                     note.SparkRange.Add(spark.Value);

@@ -15,7 +15,14 @@ namespace RennoRio.Business
     public enum StreamStates
     {
         Stopped,
-        Streaming
+        /// <summary>
+        /// Reading the hands stored since the streamer caught up (the session being played).
+        /// </summary>
+        Streaming,
+        /// <summary>
+        /// Reading the hands stored before the streamer was made.
+        /// </summary>
+        CatchingUp
     }
 
     /// <summary>
@@ -81,6 +88,7 @@ namespace RennoRio.Business
         private readonly HandFilter filter;
         private readonly bool isAllHands;
         private readonly Dictionary<AbstractPostgre, long> lastIds = new Dictionary<AbstractPostgre, long>();
+        private readonly Dictionary<AbstractPostgre, long> untilIds = new Dictionary<AbstractPostgre, long>();
         private readonly Queue<DataHand> buffer = new Queue<DataHand>();
         private int databaseIndex;
 
@@ -101,12 +109,14 @@ namespace RennoRio.Business
 
         /// <summary>
         /// Makes a streamer. isProcessedHands: read every hand, not only those after the point
-        /// where note taking stopped. isTribbles is not used by this edition.
+        /// where note taking stopped; with isPersistenceRequired (a task that writes notes) only
+        /// up to that point, as the main note taking reads the hands after it. isTribbles is not
+        /// used by this edition.
         /// </summary>
         public DatabaseHandStreamer(List<AbstractPostgre> databases, bool isTribbles, bool isProcessedHands, bool useFilters, bool includeTournaments, bool includeCash,
             bool isHoldem, bool isOmaha, List<Sites> allowedSites, List<decimal> allowedStakes, DateTime minimumDate, DateTime maximumDate, bool isPersistenceRequired)
         {
-            Databases = databases;
+            Databases = databases.ToList();
             isAllHands = isProcessedHands;
             IsPersistenceRequired = isPersistenceRequired;
             filter = new HandFilter
@@ -117,9 +127,10 @@ namespace RennoRio.Business
             foreach (AbstractPostgre database in databases)
             {
                 lastIds[database] = isAllHands ? 0 : database.GetLastHandID();
-                TotalHands += database.CountHands(lastIds[database], filter);
+                untilIds[database] = isAllHands && isPersistenceRequired ? database.GetLastHandID() : long.MaxValue;
+                TotalHands += database.CountHands(lastIds[database], filter) - (untilIds[database] == long.MaxValue ? 0 : database.CountHands(untilIds[database], filter));
             }
-            State = StreamStates.Streaming;
+            State = StreamStates.CatchingUp;
         }
 
         /// <summary>
@@ -127,10 +138,10 @@ namespace RennoRio.Business
         /// </summary>
         protected DatabaseHandStreamer(List<AbstractPostgre> databases, int totalHands)
         {
-            Databases = databases;
+            Databases = databases.ToList();
             TotalHands = totalHands;
             IsPersistenceRequired = true;
-            State = StreamStates.Streaming;
+            State = StreamStates.CatchingUp;
         }
 
         /// <summary>
@@ -178,7 +189,7 @@ namespace RennoRio.Business
                 while (databaseIndex < Databases.Count)
                 {
                     AbstractPostgre database = Databases[databaseIndex];
-                    List<DataHand> page = database.GetHands(lastIds[database], PageSize, filter);
+                    List<DataHand> page = database.GetHands(lastIds[database], PageSize, filter).Where(h => h.ID <= untilIds[database]).ToList();
                     if (page.Count > 0)
                     {
                         lastIds[database] = page.Max(h => h.ID);
@@ -201,6 +212,16 @@ namespace RennoRio.Business
         public event EventHandler<HandReadyEventArgs> handReady;
         public event EventHandler<ErrorEventArgs> errorFound;
 
+        /// <summary>
+        /// Raised once every hand has been read and processed (not when stopped).
+        /// </summary>
+        public event EventHandler allHandsProcessed;
+
+        /// <summary>
+        /// Held while an event is raised, so that a subscriber gets one event at a time.
+        /// </summary>
+        protected readonly object EventLock = new object();
+
         private Thread thread;
         private readonly Stopwatch clock = new Stopwatch();
 
@@ -212,9 +233,14 @@ namespace RennoRio.Business
         private long handsDone;
 
         /// <summary>
-        /// Set to stop after the page being processed.
+        /// Set to stop: no further hand of the page being processed is started.
         /// </summary>
         protected volatile bool IsStopRequested;
+
+        /// <summary>
+        /// False in PageDone when the page was cut short by a stop.
+        /// </summary>
+        protected bool IsPageComplete { get; private set; }
 
         public DatabaseHandStreamer Streamer { get; protected set; }
         public int ThreadCount { get; set; } = 1;
@@ -229,7 +255,7 @@ namespace RennoRio.Business
             get
             {
                 if (Streamer == null || Streamer.State == StreamStates.Stopped && thread != null && !thread.IsAlive) return 100;
-                return Streamer.TotalHands == 0 ? 0 : Math.Min(99, Math.Floor(100.0 * Interlocked.Read(ref handsDone) / Streamer.TotalHands));
+                return Streamer.TotalHands == 0 ? 0 : Math.Min(100, Math.Floor(100.0 * Interlocked.Read(ref handsDone) / Streamer.TotalHands));
             }
         }
 
@@ -256,8 +282,8 @@ namespace RennoRio.Business
         }
 
         /// <summary>
-        /// Stops after the page being processed and waits for it, unless called from a handler of
-        /// the processor's own events (then it only asks to stop).
+        /// Stops within the page being processed and waits for its hands under way, unless called
+        /// from a handler of the processor's own events (then it only asks to stop).
         /// </summary>
         public virtual void Stop()
         {
@@ -291,28 +317,45 @@ namespace RennoRio.Business
                     List<DataHand> page = NextPage();
                     if (page.Count == 0)
                     {
+                        if (!IsStopRequested)
+                        {
+                            allHandsProcessed?.Invoke(this, EventArgs.Empty);
+                        }
                         break;
                     }
-                    Parallel.ForEach(page, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, ThreadCount) }, data =>
+                    ParallelLoopResult result = Parallel.ForEach(page, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, ThreadCount) }, (data, loop) =>
                     {
+                        if (IsStopRequested)
+                        {
+                            loop.Stop();
+                            return;
+                        }
+                        // counted before its events, so that the last hand's events see 100 percent
+                        Interlocked.Increment(ref handsDone);
                         bool wasProcessingThread = isProcessingThread;
                         isProcessingThread = true;
                         try
                         {
                             Hand hand = Parse(data);
                             ProcessHand(hand);
-                            handReady?.Invoke(this, new HandReadyEventArgs(hand));
+                            lock (EventLock)
+                            {
+                                handReady?.Invoke(this, new HandReadyEventArgs(hand));
+                            }
                         }
                         catch (Exception ex)
                         {
-                            errorFound?.Invoke(this, new ErrorEventArgs(ex, data.Text));
+                            lock (EventLock)
+                            {
+                                errorFound?.Invoke(this, new ErrorEventArgs(ex, data.Text));
+                            }
                         }
                         finally
                         {
                             isProcessingThread = wasProcessingThread;
                         }
-                        Interlocked.Increment(ref handsDone);
                     });
+                    IsPageComplete = result.IsCompleted;
                     PageDone(page);
                 }
             }

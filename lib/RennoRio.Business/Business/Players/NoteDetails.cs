@@ -149,7 +149,7 @@ namespace RennoRio.Business
             GuiltyHands.AddRange(other.GuiltyHands);
             SparkRange.AddRange(other.SparkRange);
             if (other.Instances > 0 || string.IsNullOrEmpty(Text))
-                Text = wasEarned ? NoteFormatter.MergeRanges(Text, other.Text) : other.Text;
+                Text = wasEarned && !string.IsNullOrEmpty(Text) ? NoteFormatter.MergeRanges(Text, other.Text) : other.Text;
         }
     }
 }

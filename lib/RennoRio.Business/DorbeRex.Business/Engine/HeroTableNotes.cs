@@ -5,7 +5,7 @@ namespace DorbeRex.Business
 {
     /// <summary>
     /// The notes of the hero's active tables, for the HUD popup: those earned at the table in
-    /// this session.
+    /// this session, since the moment the caddy report's choice for the table names.
     /// </summary>
     public class HeroTableNotes
     {
@@ -18,7 +18,7 @@ namespace DorbeRex.Business
 
         public List<NoteDetails> GetHeroTableNotes(string databaseName, string tableName)
         {
-            return model == null ? new List<NoteDetails>() : model.CyborgNotes.GetNotes(tableName);
+            return model == null ? new List<NoteDetails>() : model.CyborgNotes.GetNotes(tableName, model.SessionNotes.GetSince(tableName));
         }
     }
 }

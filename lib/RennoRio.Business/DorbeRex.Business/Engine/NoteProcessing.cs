@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using RennoRio.Business;
+using DorbeRex.Business.NoteDefinitions;
 using RennoRio.Business.Database;
 
 namespace DorbeRex.Business
@@ -33,7 +34,7 @@ namespace DorbeRex.Business
     /// <summary>
     /// Evaluates definitions on every player of the hands a hand processor reads and reports the
     /// notes found: handProcessed with every note of a hand (earned or only an opportunity),
-    /// notesFound with the earned ones.
+    /// notesFound with the earned ones (with the opportunities too when IsSeek).
     /// </summary>
     public class NoteProcessor : HandProcessor
     {
@@ -93,11 +94,14 @@ namespace DorbeRex.Business
                 TotalHandsProcessed++;
             }
             NotesTaken(hand, notes);
-            handProcessed?.Invoke(this, new NotesFoundEventArgs(hand, notes));
-            List<NoteDetails> earned = notes.Where(n => n.Instances > 0).ToList();
-            if (earned.Count > 0)
+            List<NoteDetails> earned = notes.Where(n => n.Instances > 0 || IsSeek).ToList();
+            lock (EventLock)
             {
-                notesFound?.Invoke(this, new NotesFoundEventArgs(hand, earned));
+                handProcessed?.Invoke(this, new NotesFoundEventArgs(hand, notes));
+                if (earned.Count > 0)
+                {
+                    notesFound?.Invoke(this, new NotesFoundEventArgs(hand, earned));
+                }
             }
         }
 
@@ -219,7 +223,8 @@ namespace DorbeRex.Business
         /// <summary>
         /// Writes the notes of the page: each player's note of a definition (and partition) gets
         /// the page's counts added to those stored, and is printed as the host shows it ("" when
-        /// its definition's limits hide it).
+        /// its definition's limits hide it, or when it holds only opportunities and its definition
+        /// does not show them).
         /// </summary>
         protected override void PageDone(List<DataHand> page)
         {
@@ -229,12 +234,12 @@ namespace DorbeRex.Business
                 notes = pending.Values.ToList();
                 pending.Clear();
             }
-            if (IsStopRequested && handHistoryFolder == null)
+            if (!IsPageComplete && handHistoryFolder == null)
             {
                 return;
             }
             CaddySettings settings = Model.Settings;
-            foreach (var group in notes.Select(n => new { Note = n, Database = n.Player.Database ?? Model.Databases.FirstOrDefault(d => d.GetPlayerID(n.PlayerName, n.Player.Site) != -1) })
+            foreach (var group in notes.Select(n => new { Note = n, Database = n.Player.Database ?? Streamer.Databases.FirstOrDefault(d => d.GetPlayerID(n.PlayerName, n.Player.Site) != -1) })
                 .Where(n => n.Database != null).GroupBy(n => new { n.Database, Key = n.Note.Definition.ID + n.Note.Partition }))
             {
                 AbstractPostgre database = group.Key.Database;
@@ -244,9 +249,10 @@ namespace DorbeRex.Business
                 {
                     NoteDetails total = stored.ContainsKey(player.ID) ? stored[player.ID] : new NoteDetails();
                     total.Definition = player.Note.Definition;
+                    total.Text = NoteFormatter.Body(total, total.Text);
                     total.Add(player.Note);
                     string context;
-                    string text = total.IsFitToBeShown() ? total.ToString(settings.IsShowPercentage, settings.MaximumEnumerationsToShow, out context) : "";
+                    string text = total.IsFitToBeShown() && (total.Instances > 0 || total.Definition.IsShowOpportunities) ? total.ToString(settings.IsShowPercentage, settings.MaximumEnumerationsToShow, out context) : "";
                     database.QueueNote(player.ID, group.Key.Key, total.Definition.ID.ToString(), text, total.Definition.NotePriority,
                         total.Instances, total.Opportunities, total.NetBigBlinds, total.GuiltyHands);
                 }
@@ -260,7 +266,7 @@ namespace DorbeRex.Business
                 definition.TotalStrength += mine.Sum(n => n.SparkRange.Sum());
                 definition.StrengthInstances += mine.Sum(n => n.SparkRange.Count);
             }
-            foreach (AbstractPostgre database in Model.Databases)
+            foreach (AbstractPostgre database in Streamer.Databases)
             {
                 database.ProcessPendingInserts(false);
                 if (isMain)
@@ -310,7 +316,7 @@ namespace DorbeRex.Business
             {
                 foreach (string text in Regex.Split(File.ReadAllText(file), @"(?:\r?\n){2,}(?=\S)").Where(t => t.Trim() != ""))
                 {
-                    hands.Add(new DataHand { ID = hands.Count + 1, Text = text.Trim(), Date = File.GetLastWriteTime(file) });
+                    hands.Add(new DataHand { Text = text.Trim(), Date = File.GetLastWriteTime(file) });
                 }
             }
             return hands;

@@ -166,7 +166,7 @@ namespace DorbeRex.Business.NoteDefinitions
         /// The text without a prefix or counts that an earlier Decorate of this note added (the
         /// stored note text is the printed one).
         /// </summary>
-        private static string Body(NoteDetails note, string text)
+        internal static string Body(NoteDetails note, string text)
         {
             text = text ?? "";
             if (note.Prefix != "" && text.StartsWith(note.Prefix + ": "))

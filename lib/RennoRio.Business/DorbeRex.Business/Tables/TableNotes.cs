@@ -82,24 +82,27 @@ namespace DorbeRex.Business.Tables
     /// </summary>
     public class CyborgNotes
     {
-        private readonly List<KeyValuePair<string, NoteDetails>> notes = new List<KeyValuePair<string, NoteDetails>>();
+        private readonly List<Tuple<string, NoteDetails, DateTime>> notes = new List<Tuple<string, NoteDetails, DateTime>>();
 
-        public void Add(string tableName, NoteDetails note)
+        /// <summary>
+        /// Keeps a note earned at a table in a hand played at that time.
+        /// </summary>
+        public void Add(string tableName, NoteDetails note, DateTime time)
         {
             lock (notes)
             {
-                notes.Add(new KeyValuePair<string, NoteDetails>(tableName, note));
+                notes.Add(Tuple.Create(tableName, note, time));
             }
         }
 
         /// <summary>
-        /// The notes earned at a table in this session.
+        /// The notes earned at a table in this session, in hands played since that time.
         /// </summary>
-        public List<NoteDetails> GetNotes(string tableName)
+        public List<NoteDetails> GetNotes(string tableName, DateTime since)
         {
             lock (notes)
             {
-                return notes.Where(n => n.Key == tableName).Select(n => n.Value).ToList();
+                return notes.Where(n => n.Item1 == tableName && n.Item3 >= since).Select(n => n.Item2).ToList();
             }
         }
 
