@@ -292,7 +292,7 @@ namespace DorbeRex.Business
             {
                 try
                 {
-                    if (!isMain && !IsStopRequested)
+                    if (!isMain && (!IsStopRequested || PercentComplete == 100))
                     {
                         definition.State = ReadDescriptionStates.ToRead;
                     }
