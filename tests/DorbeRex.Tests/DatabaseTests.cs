@@ -198,12 +198,19 @@ namespace DorbeRex.Tests
             AbstractPostgre pt3 = fx.Open(fx.Pt3);
             pt3.QueueNote(1, "k", null, "gone", 0, 0, 0, 0, null);
             pt3.ProcessPendingInserts(false);
+            pt3.SetLastHandID(6);
             pt3.TruncateNotes();
             pt3.InsertRawRecord(2, "saved", new DateTime(2011, 5, 6), "R");
 
             DataRow row = Assert.Single(pt3.RunManualQuery("SELECT * FROM notes").Rows.Cast<DataRow>());
             Assert.Equal(new object[] { 2, new DateTime(2011, 5, 6), "saved", "R" }, row.ItemArray);
             Assert.Empty(pt3.GetPlayersWithNotes());
+            Assert.Equal(0L, pt3.GetLastHandID());
+
+            AbstractPostgre never = fx.Open(fx.Create("hem", false));
+            never.InsertRawRecord(1, "saved", DateTime.Now, null);
+            never.TruncateNotes();
+            Assert.Empty(never.RunManualQuery("SELECT * FROM notes").Rows);
         }
 
         [Fact]

@@ -826,11 +826,12 @@ namespace RennoRio.Business.Database
         }
 
         /// <summary>
-        /// Deletes every DorbeRex note and every host note (before a restore).
+        /// Deletes every DorbeRex note and every host note (before a restore); a database configured
+        /// for DorbeRex takes its notes again from the first hand.
         /// </summary>
         public virtual void TruncateNotes()
         {
-            Execute("DELETE FROM dorberex_notes; DELETE FROM {N}");
+            Execute((IsDBConfigured(ServerName, PortNumber, Username, Password, Name) ? "DELETE FROM dorberex_notes; DELETE FROM dorberex_progress; INSERT INTO dorberex_progress VALUES (0); " : "") + "DELETE FROM {N}");
         }
 
         /// <summary>
