@@ -124,6 +124,10 @@ namespace DorbeRex.Tests
             Assert.Single(stats("Alice"), s => s.GameType == GameTypes.Tournament && s.GameSize == GameSizes.HU);
             Assert.False(definition.IsStatsMeetCriteria("Bob", Sites.Stars, stats("Bob").Single(), databases, false, out reason, true));
             Assert.Equal("Vpip 25 is not between 50 and 100", reason);
+            DataTable omaha = databases[1].GetPlayerCashStats("Alice", DateTime.MinValue, DateTime.MaxValue, Sites.Stars);
+            omaha.Rows[0]["game"] = 1;
+            Assert.False(definition.IsStatsMeetCriteria("Alice", Sites.Stars, databases[0].GetAggregateStats(new List<DataTable> { omaha }).Single(), databases, false, out reason, true));
+            Assert.Equal("Omaha is not a game of the definition", reason);
         }
 
         [Fact]

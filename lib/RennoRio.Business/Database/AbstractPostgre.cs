@@ -328,15 +328,15 @@ namespace RennoRio.Business.Database
         /// Statistics from the summed counts: Vpip and BetRaisePre in % of the hands, the
         /// aggression factor (bets+raises)/calls (bets+raises when there is no call), the
         /// aggression % (bets+raises)/(bets+raises+calls) and the win rate in big blinds per 100
-        /// hands.
+        /// hands; IsOmaha for Omaha hands (type Omaha, or isOmaha).
         /// </summary>
-        private static PlayerStats ToStats(Func<string, double> sum, GameTypes type, GameSizes size)
+        private static PlayerStats ToStats(Func<string, double> sum, GameTypes type, GameSizes size, bool isOmaha = false)
         {
             double hands = sum("hands"), aggressive = sum("bets") + sum("raises"), calls = sum("calls");
             Func<double, double, double> percent = (part, whole) => whole > 0 ? 100 * part / whole : 0;
             return new PlayerStats
             {
-                GameType = type, GameSize = size, Hands = (int)hands, Vpip = percent(sum("vpip"), hands), BetRaisePre = percent(sum("pfr"), hands),
+                GameType = type, IsOmaha = isOmaha || type == GameTypes.Omaha, GameSize = size, Hands = (int)hands, Vpip = percent(sum("vpip"), hands), BetRaisePre = percent(sum("pfr"), hands),
                 AggressionFactor = calls > 0 ? aggressive / calls : aggressive, AggressionPercent = percent(aggressive, aggressive + calls),
                 WinRate = percent(sum("netbb"), hands)
             };
@@ -473,13 +473,13 @@ namespace RennoRio.Business.Database
         /// <summary>
         /// Sums the rows of the tables (of GetPlayerCashStats/GetPlayerTournamentStats, from any
         /// database) per cash or tournament, game and size, into statistics whose GameType is
-        /// Cash or Tournament.
+        /// Cash or Tournament (IsOmaha tells the game).
         /// </summary>
         public virtual List<PlayerStats> GetAggregateStats(List<DataTable> stats)
         {
             return stats.SelectMany(Rows).GroupBy(r => Tuple.Create(r["tourney"] as bool? == true, D(r["game"]), (string)r["size"]))
                 .OrderBy(g => g.Key).Select(g => ToStats(c => g.Sum(r => D(r[c])), g.Key.Item1 ? GameTypes.Tournament : GameTypes.Cash,
-                    (GameSizes)Enum.Parse(typeof(GameSizes), g.Key.Item3))).ToList();
+                    (GameSizes)Enum.Parse(typeof(GameSizes), g.Key.Item3), g.Key.Item2 == 1)).ToList();
         }
 
         /// <summary>

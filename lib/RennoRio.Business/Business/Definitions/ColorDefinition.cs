@@ -86,8 +86,8 @@ namespace RennoRio.Business
         /// not.
         /// </summary>
         /// <remarks>
-        /// The statistics must be of a size of the definition, of an allowed game (when GameType
-        /// is Holdem or Omaha) and of at least one hand; each range's statistic ("Vpip",
+        /// The statistics must be of a size of the definition, of an allowed game (hold'em or
+        /// Omaha) and of at least one hand; each range's statistic ("Vpip",
         /// "BetRaisePre", "AggressionFactor", "AggressionPercent", "WinRate"; no other is known)
         /// must lie within it. When isExplain, the reason lists the ranges met on success.
         /// </remarks>
@@ -102,9 +102,9 @@ namespace RennoRio.Business
             {
                 failure = "game size " + stats.GameSize + " is not one of the definition";
             }
-            else if ((stats.GameType == GameTypes.Holdem && !IsHoldem) || (stats.GameType == GameTypes.Omaha && !IsOmaha))
+            else if (stats.IsOmaha ? !IsOmaha : !IsHoldem)
             {
-                failure = stats.GameType + " is not a game of the definition";
+                failure = (stats.IsOmaha ? GameTypes.Omaha : GameTypes.Holdem) + " is not a game of the definition";
             }
             else if (stats.Hands < 1)
             {

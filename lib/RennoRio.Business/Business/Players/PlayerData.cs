@@ -19,6 +19,11 @@ namespace RennoRio.Business
         public double WinRate { get; set; }
 
         /// <summary>
+        /// True for statistics of Omaha hands, false for hold'em.
+        /// </summary>
+        public bool IsOmaha { get; set; }
+
+        /// <summary>
         /// The number of hands the statistics come from.
         /// </summary>
         public int VpipSample { get { return Hands; } }
