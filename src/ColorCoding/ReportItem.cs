@@ -13,7 +13,7 @@ namespace DorbeRex.Contents.ColorCoding
         public string Category { get; set; }
 
         /// <summary>
-        /// Not set by the panel code.
+        /// The player the seek loaded, with his statistics.
         /// </summary>
         public Player Player { get; set; }
         public string SiteName { get; set; }

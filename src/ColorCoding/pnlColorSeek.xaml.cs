@@ -274,6 +274,7 @@ namespace DorbeRex.Contents.ColorCoding
                             definitionHits[cd.Description] = definitionHits[cd.Description] + 1;
                             rItem = new ReportItem();
                             rItem.PlayerName = player.Name;
+                            rItem.Player = player;
                             rItem.Category = cd.Description;
                             rItem.SiteName = player.SiteAsString;
                             rItem.DatabaseName = dimon.Name;
@@ -287,6 +288,7 @@ namespace DorbeRex.Contents.ColorCoding
                         definitionHits["uncolored"] = definitionHits["uncolored"] + 1;
                         rItem = new ReportItem();
                         rItem.PlayerName = player.Name;
+                        rItem.Player = player;
                         rItem.Category = "Uncolored";
                         rItem.SiteName = player.SiteAsString;
                         rItem.DatabaseName = dimon.Name;
@@ -373,12 +375,7 @@ namespace DorbeRex.Contents.ColorCoding
 		{
 			try
 			{
-				string playerName = (string)((Hyperlink)sender).Tag;
-				// Built from name and site alone; the loops below report whatever stats the Player
-				// object exposes for it.
-				Player player = new Player(default(AbstractPostgre));
-				player.Name = playerName;
-				player.Site = this.site;
+				Player player = (Player)((Hyperlink)sender).Tag;
 				this.txtExplain.Text = "";
 				string str = "";
 
