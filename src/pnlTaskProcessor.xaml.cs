@@ -169,7 +169,7 @@ namespace DorbeRex.Contents
                         break;
                     case ProcessTaskTypes.ExportToTextFile:
                         actionText = ".  Exporting notes to text file";
-                        worker = new NoteExporter(model.Databases, false);
+                        worker = new NoteExporter(model.Databases, task.IsSelected);
                         worker.ProgressChanged += new ProgressChangedEventHandler(colorRemover_ProgressChanged);
                         worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(colorRemover_RunWorkerCompleted);
                         worker.RunWorkerAsync();
