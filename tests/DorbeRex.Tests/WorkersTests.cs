@@ -88,14 +88,15 @@ namespace DorbeRex.Tests
         {
             AbstractPostgre db = NotedDatabase();
             string file = Path.Combine(CoreTests.NewFolder(), "notes.xml");
-            File.WriteAllText(file, "<notes version=\"1\"><note player=\"alice\" label=\"3\">alice own</note><note player=\"Zed\" label=\"1\">zed</note></notes>");
+            File.WriteAllText(file, "<notes version=\"1\"><note player=\"alice\" label=\"3\">alice own</note><note player=\"Zed\" label=\"1\">zed\n</note></notes>");
             Tuple<object, List<string>> run = Run(Synchronizer(Sites.Stars, db, file, true, true, true));
 
             Assert.Null(run.Item1);
             Assert.Equal("synchronised PokerStars notes: 1 own notes written to the databases, 2 client notes changed", run.Item2.Last());
             Assert.Equal("alice own\r\n--- DorbeRex ---\r\nloose", HostNote(db, 1));
-            Assert.Equal(new[] { "alice|3|alice own\r\n--- DorbeRex ---\r\nloose", "Zed|1|zed", "Bob|-1|bob own\r\n--- DorbeRex ---\r\ncalls" },
+            Assert.Equal(new[] { "alice|3|alice own\r\n--- DorbeRex ---\r\nloose", "Zed|1|zed\n", "Bob|-1|bob own\r\n--- DorbeRex ---\r\ncalls" },
                 PokerStarsNotes.LoadFile(file).znotes.Select(n => n.player + "|" + n.label + "|" + n.Note));
+            Assert.EndsWith(" 0 client notes changed", Run(Synchronizer(Sites.Stars, db, file, false, false, false)).Item2.Last());
             Assert.Equal("--- DorbeRex ---\r\ntilt", HostNote(db, 3));
         }
 

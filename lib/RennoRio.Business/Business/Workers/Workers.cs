@@ -162,7 +162,7 @@ namespace RennoRio.Business
                     AbstractPostgre.SplitNote(client, out own, out part);
                     string text = AbstractPostgre.JoinNote(isManualToClient && manual.TryGetValue(name, out hostOwn) ? hostOwn : own,
                         !isCaddyToClient ? part : dorbeRex.TryGetValue(name, out hostPart) ? hostPart : "");
-                    if (text != (client ?? "") && (client != null || text.Length > 0))
+                    if (text != AbstractPostgre.JoinNote(own, part))
                     {
                         book.Notes[name] = text;
                         toClient++;
