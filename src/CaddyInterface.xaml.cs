@@ -882,8 +882,14 @@ namespace DorbeRex.Contents {
 
     private void mnuSynchronizeTilt_Click(object sender, RoutedEventArgs e) {
       try {
-        ProcessTask task = new ProcessTask(null, ProcessTaskTypes.Backup, true, Sites.FullTilt);
-        GlobalVariables.ProcessTasksNow(model, new List<ProcessTask>() { task });
+        frmOptions frm = new ColorCoding.frmOptions(Sites.FullTilt);
+        if (frm.ShowDialog() == true) {
+          ProcessTask task = new ProcessTask(null, ProcessTaskTypes.Backup, true, Sites.FullTilt);
+          task.IsCaddyToClient = frm.cbCaddyToClient.IsChecked == true;
+          task.IsClientToManul = frm.cbClientToManual.IsChecked == true;
+          task.IsManualToClient = frm.cbManualToClient.IsChecked == true;
+          GlobalVariables.ProcessTasksNow(model, new List<ProcessTask>() { task });
+        }
       } catch (NonFatalException ex) {
         MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
       } catch (Exception ex) {
