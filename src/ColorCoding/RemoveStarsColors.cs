@@ -44,7 +44,7 @@ namespace DorbeRex.Contents.ColorCoding
                             {
                                 continue;
                             }
-                            note.label = "0";
+                            note.label = "-1";
                         }
                         if (GlobalVariables.Model.Settings.OverwriteUserColors && !note.Note.Contains("_"))
                         {
@@ -52,7 +52,7 @@ namespace DorbeRex.Contents.ColorCoding
                             {
                                 continue;
                             }
-                            note.label = "0";
+                            note.label = "-1";
                         }
                     }
                     // Unlike Full Tilt, a progress failure here goes to the outer catch and the
