@@ -124,6 +124,10 @@ namespace DorbeRex.Tests
             Assert.Single(stats("Alice"), s => s.GameType == GameTypes.Tournament && s.GameSize == GameSizes.HU);
             Assert.False(definition.IsStatsMeetCriteria("Bob", Sites.Stars, stats("Bob").Single(), databases, false, out reason, true));
             Assert.Equal("Vpip 25 is not between 50 and 100", reason);
+            DataTable omaha = databases[1].GetPlayerCashStats("Alice", DateTime.MinValue, DateTime.MaxValue, Sites.Stars);
+            omaha.Rows[0]["game"] = 1;
+            Assert.False(definition.IsStatsMeetCriteria("Alice", Sites.Stars, databases[0].GetAggregateStats(new List<DataTable> { omaha }).Single(), databases, false, out reason, true));
+            Assert.Equal("Omaha is not a game of the definition", reason);
         }
 
         [Fact]
@@ -198,12 +202,19 @@ namespace DorbeRex.Tests
             AbstractPostgre pt3 = fx.Open(fx.Pt3);
             pt3.QueueNote(1, "k", null, "gone", 0, 0, 0, 0, null);
             pt3.ProcessPendingInserts(false);
+            pt3.SetLastHandID(6);
             pt3.TruncateNotes();
             pt3.InsertRawRecord(2, "saved", new DateTime(2011, 5, 6), "R");
 
             DataRow row = Assert.Single(pt3.RunManualQuery("SELECT * FROM notes").Rows.Cast<DataRow>());
             Assert.Equal(new object[] { 2, new DateTime(2011, 5, 6), "saved", "R" }, row.ItemArray);
             Assert.Empty(pt3.GetPlayersWithNotes());
+            Assert.Equal(0L, pt3.GetLastHandID());
+
+            AbstractPostgre never = fx.Open(fx.Create("hem", false));
+            never.InsertRawRecord(1, "saved", DateTime.Now, null);
+            never.TruncateNotes();
+            Assert.Empty(never.RunManualQuery("SELECT * FROM notes").Rows);
         }
 
         [Fact]
