@@ -58,6 +58,14 @@ namespace DorbeRex.Tests
             model.SaveDefinition(steal, "Steal");
             Assert.Equal(new[] { "Other.xml", "Steal wide.xml" }, Directory.GetFiles(model.DefinitionPath).Select(Path.GetFileName).OrderBy(f => f).ToArray());
 
+            // Save As New from the lists: the editor writes the new name into the listed definition, then copies it.
+            steal.Name = "Steal copy";
+            model.SaveDefinitionAs((ReadDescription)steal.Clone());
+            // A new definition opened under a name in use is saved beside that definition.
+            model.SaveDefinition(Steal("Second"), "Other");
+            Assert.Equal(new[] { "Other", "Second", "Steal copy", "Steal wide" }, model.AllNoteDefinitions.Select(d => d.Name).OrderBy(n => n).ToArray());
+            Assert.Equal(new[] { "Other.xml", "Second.xml", "Steal copy.xml", "Steal wide.xml" }, Directory.GetFiles(model.DefinitionPath).Select(Path.GetFileName).OrderBy(f => f).ToArray());
+
             steal.Name = "Other";
             Assert.Throws<NonFatalException>(() => model.SaveDefinition(steal, "Steal wide"));
         }

@@ -106,13 +106,12 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Saves a definition opened under oldName: it replaces the definition of the same ID (or
-        /// of that name), or is added as a new one. A renamed definition's old file is removed.
+        /// Saves a definition opened under oldName: it replaces the definition of the same ID, or
+        /// is added as a new one. A renamed definition's old file is removed.
         /// </summary>
         public void SaveDefinition(ReadDescription definition, string oldName)
         {
-            ReadDescription existing = AllNoteDefinitions.FirstOrDefault(d => d.ID == definition.ID)
-                ?? AllNoteDefinitions.FirstOrDefault(d => d.Name == oldName);
+            ReadDescription existing = AllNoteDefinitions.FirstOrDefault(d => d.ID == definition.ID);
             if (existing == null)
             {
                 SaveNewDefinition(definition);
@@ -145,10 +144,12 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Saves the definition as a new one, with a new ID.
+        /// Saves the definition as a new one, with a new ID. The definitions are read again from
+        /// their files first, as the editor writes its fields into the listed definition it copies.
         /// </summary>
         public void SaveDefinitionAs(ReadDescription definition)
         {
+            LoadNoteDefinitions();
             definition.ID = Guid.NewGuid();
             SaveNewDefinition(definition);
         }
