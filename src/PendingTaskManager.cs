@@ -117,7 +117,7 @@ namespace DorbeRex.Contents
             foreach (var validatedDefinition in validatedDefinitions)
                 createNames.Add(validatedDefinition.Name);
 
-            var activateTasks = pendingTasks.Where(d => (Extensions.In(d.Definition.Name, createNames.ToArray()) && d.TaskType == ProcessTaskTypes.Activate)).ToList();
+            var activateTasks = pendingTasks.Where(d => (d.TaskType == ProcessTaskTypes.Activate && Extensions.In(d.Definition.Name, createNames.ToArray()))).ToList();
             foreach (var activateTask in activateTasks)
                 pendingTasks.Remove(activateTask);
 
