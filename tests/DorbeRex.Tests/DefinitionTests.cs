@@ -119,6 +119,11 @@ namespace DorbeRex.Tests
 
             rdNew.SaveToFile(Path.Combine(folder, "Copy"));
             Assert.True(ReadDescription.LoadFromFile(Path.Combine(folder, "Copy.n2d")).IsBinary);
+
+            // Copied into the definition folder by hand, it is not loaded either.
+            File.Copy(file, Path.Combine(model.DefinitionPath, "Coach.n2d"));
+            model.LoadNoteDefinitions();
+            Assert.Empty(model.AllNoteDefinitions);
         }
 
         [Fact]

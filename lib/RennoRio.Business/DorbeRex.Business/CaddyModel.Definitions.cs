@@ -85,7 +85,8 @@ namespace DorbeRex.Business
 
         /// <summary>
         /// Reads every definition file (.xml, .n2d) in the definition folder into the lists.
-        /// A file that is no definition is logged and skipped.
+        /// A file that is no definition is logged and skipped; a binary definition not licensed to
+        /// the key is skipped.
         /// </summary>
         public void LoadNoteDefinitions()
         {
@@ -94,7 +95,11 @@ namespace DorbeRex.Business
             {
                 try
                 {
-                    AllNoteDefinitions.Add(ReadDescription.LoadFromFile(file));
+                    ReadDescription definition = ReadDescription.LoadFromFile(file);
+                    if (!definition.IsBinary || definition.LicenseKeys.Contains(HM2LicenseKey.ToLower().Trim()))
+                    {
+                        AllNoteDefinitions.Add(definition);
+                    }
                 }
                 catch (Exception ex)
                 {
