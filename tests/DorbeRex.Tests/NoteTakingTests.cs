@@ -143,7 +143,10 @@ namespace DorbeRex.Tests
         {
             steal.Category = "Steals";
             threeBet.Category = "Threebets";
-            GlobalController.OrderedPrefixes = new Dictionary<string, int> { { "Steals", 0 }, { "Threebets", 1 } };
+            GlobalController.OrderedPrefixes = new Dictionary<string, int> { { "Steals", 0 } };
+            // Saving adds the category of an active definition that the order lacks at its end.
+            model.SaveDefinition(threeBet, threeBet.Name);
+            Assert.Equal(1, GlobalController.OrderedPrefixes["Threebets"]);
             NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal, threeBet });
             taker.Start();
             WaitFor(() => taker.IsFinished);

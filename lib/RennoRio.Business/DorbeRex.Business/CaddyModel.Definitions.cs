@@ -281,6 +281,10 @@ namespace DorbeRex.Business
             }
         }
 
+        /// <summary>
+        /// Fills the active and inactive lists; a category of an active definition that the order
+        /// of groupings lacks is added at its end.
+        /// </summary>
         private void RefreshDefinitionLists()
         {
             ActiveNoteDefinitions.Clear();
@@ -288,6 +292,10 @@ namespace DorbeRex.Business
             foreach (ReadDescription definition in AllNoteDefinitions.OrderBy(d => d.Name))
             {
                 (definition.State == ReadDescriptionStates.Inactive ? InactiveNoteDefinitions : ActiveNoteDefinitions).Add(definition);
+            }
+            foreach (string category in ActiveNoteDefinitions.Select(d => d.Category).Distinct().Where(c => !GlobalController.OrderedPrefixes.ContainsKey(c)).ToList())
+            {
+                GlobalController.OrderedPrefixes.Add(category, GlobalController.OrderedPrefixes.Values.DefaultIfEmpty(-1).Max() + 1);
             }
         }
 
