@@ -46,7 +46,7 @@ namespace DorbeRex.Contents.SetupWizard
                     GlobalVariables.Model.Settings.ServerName,
                     GlobalVariables.Model.Settings.PortNumber,
                     GlobalVariables.Model.Settings.Username,
-                    Security.DecryptString(GlobalVariables.Model.Settings.Password, "ENCRYPTION_KEY_PLACEHOLDER"),
+                    Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"),
                     out databaseSize);
 
                 List<AbstractPostgre> databases = new List<AbstractPostgre>();
@@ -59,7 +59,7 @@ namespace DorbeRex.Contents.SetupWizard
                             GlobalVariables.Model.Settings.ServerName,
                             GlobalVariables.Model.Settings.PortNumber,
                             GlobalVariables.Model.Settings.Username,
-                            Security.DecryptString(GlobalVariables.Model.Settings.Password, "ENCRYPTION_KEY_PLACEHOLDER"),
+                            Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"),
                             kvp.Key,
                             GlobalController.IsLogging,
                             GlobalVariables.Model.Settings.HighlightNotes,
@@ -72,7 +72,7 @@ namespace DorbeRex.Contents.SetupWizard
                             GlobalVariables.Model.Settings.ServerName,
                             GlobalVariables.Model.Settings.PortNumber,
                             GlobalVariables.Model.Settings.Username,
-                            Security.DecryptString(GlobalVariables.Model.Settings.Password, "ENCRYPTION_KEY_PLACEHOLDER"),
+                            Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"),
                             kvp.Key,
                             GlobalController.IsLogging,
                             GlobalVariables.Model.Settings.HighlightNotes,
