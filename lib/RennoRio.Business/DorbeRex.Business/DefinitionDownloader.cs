@@ -14,8 +14,8 @@ namespace DorbeRex.Business
     /// </summary>
     public enum GameType : long
     {
-        NLHECampa = 1,
-        NLHEMalkovich = 2
+        NLHECampa = 4,
+        NLHEMalkovich = 5
     }
 
     /// <summary>
