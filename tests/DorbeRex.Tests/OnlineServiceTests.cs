@@ -22,9 +22,9 @@ namespace DorbeRex.Tests
         }
 
         [Fact]
-        public void UpdateCheckFindsNoNewVersionAndCoachingPackRequestFails()
+        public void UpdateCheckAndCoachingPackRequestFail()
         {
-            Assert.False(GlobalController.IsNewCaddyVersionAvailable());
+            Assert.Throws<WebException>(() => GlobalController.IsNewCaddyVersionAvailable());
             Assert.Throws<WebException>(() => GlobalController.RequestNewAdvantageDownloads("ABCD-1234"));
         }
 

@@ -71,20 +71,12 @@ namespace RennoRio.Business
         }
 
         /// <summary>
-        /// Asks the online service whether a newer version is out; false when it cannot say.
+        /// Asks the online service whether a newer version is out; throws when the service refuses.
         /// </summary>
         public static bool IsNewCaddyVersionAvailable()
         {
-            try
-            {
-                Version latest = new Version(new ServiceReference1.AuthUpdateSoapClient().GetLatestVersion());
-                return latest > typeof(GlobalController).Assembly.GetName().Version;
-            }
-            catch (Exception ex)
-            {
-                Logger.WriteLog("Update check failed: " + ex.Message, true);
-                return false;
-            }
+            Version latest = new Version(new ServiceReference1.AuthUpdateSoapClient().GetLatestVersion());
+            return latest > typeof(GlobalController).Assembly.GetName().Version;
         }
 
         /// <summary>
