@@ -57,7 +57,7 @@ namespace DorbeRex.Tests
                 Logger.logReady -= onLog;
                 GlobalController.errorOccurred -= onError;
             }
-            Assert.Contains(logged, l => l.EndsWith("ERROR disk full"));
+            Assert.Contains(logged, l => l.EndsWith("ERROR disk full" + Environment.NewLine));
             Assert.Equal(new List<string> { "disk full" }, raised);
             Assert.Contains("disk full", GlobalController.Errors);
             Assert.Contains("ERROR disk full", File.ReadAllText(Logger.LogFile));
@@ -83,9 +83,9 @@ namespace DorbeRex.Tests
                 GlobalController.IsLogging = wasLogging;
                 Logger.logReady -= onLog;
             }
-            Assert.DoesNotContain(logged, l => l.EndsWith("quiet"));
-            Assert.Contains(logged, l => l.EndsWith("important"));
-            Assert.Contains(logged, l => l.EndsWith("loud"));
+            Assert.DoesNotContain(logged, l => l.EndsWith("quiet" + Environment.NewLine));
+            Assert.Contains(logged, l => l.EndsWith("important" + Environment.NewLine));
+            Assert.Contains(logged, l => l.EndsWith("loud" + Environment.NewLine));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace RennoRio.Business
         private static readonly object logLock = new object();
 
         /// <summary>
-        /// Raised with each message that is written.
+        /// Raised with each message that is written, as a line with its line end.
         /// </summary>
         public static event EventHandler<GlobalLogEventArgs> logReady;
 
@@ -83,7 +83,7 @@ namespace RennoRio.Business
                 pending.AppendLine(line);
                 flush = pending.Length > 8192;
             }
-            logReady?.Invoke(null, new GlobalLogEventArgs(line));
+            logReady?.Invoke(null, new GlobalLogEventArgs(line + Environment.NewLine));
             if (flush)
             {
                 FlushLogs();
