@@ -36,7 +36,7 @@ namespace DorbeRex
                 {
                     model.StartMainNoteTaking(true);
                 }
-                Closing += (s, e) => { GlobalController.IsApplicationClosing = true; Logger.FlushLogs(); };
+                Closing += (s, e) => { model.Terminate(); GlobalController.IsApplicationClosing = true; Logger.FlushLogs(); };
             }
             catch (Exception ex)
             {

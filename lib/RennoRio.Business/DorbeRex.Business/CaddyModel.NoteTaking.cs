@@ -20,7 +20,7 @@ namespace DorbeRex.Business
         public event EventHandler<EventArgs> notesReset;
 
         /// <summary>
-        /// Raised when the host program closes.
+        /// Raised when the program closes (Terminate).
         /// </summary>
         public event EventHandler<EventArgs> terminating;
 
@@ -180,6 +180,14 @@ namespace DorbeRex.Business
             }
             requestClearTasks?.Invoke(this, EventArgs.Empty);
             notesReset?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Tells the subscribers (terminating) that the program closes.
+        /// </summary>
+        public void Terminate()
+        {
+            terminating?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
