@@ -85,7 +85,8 @@ namespace DorbeRex.Business
 
         /// <summary>
         /// Reads every definition file (.xml, .n2d) in the definition folder into the lists.
-        /// A file that is no definition is logged and skipped.
+        /// A file that is no definition is logged and skipped; a binary definition not licensed to
+        /// the key is skipped.
         /// </summary>
         public void LoadNoteDefinitions()
         {
@@ -94,7 +95,11 @@ namespace DorbeRex.Business
             {
                 try
                 {
-                    AllNoteDefinitions.Add(ReadDescription.LoadFromFile(file));
+                    ReadDescription definition = ReadDescription.LoadFromFile(file);
+                    if (!definition.IsBinary || definition.LicenseKeys.Contains(HM2LicenseKey.ToLower().Trim()))
+                    {
+                        AllNoteDefinitions.Add(definition);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -106,13 +111,12 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Saves a definition opened under oldName: it replaces the definition of the same ID (or
-        /// of that name), or is added as a new one. A renamed definition's old file is removed.
+        /// Saves a definition opened under oldName: it replaces the definition of the same ID, or
+        /// is added as a new one. A renamed definition's old file is removed.
         /// </summary>
         public void SaveDefinition(ReadDescription definition, string oldName)
         {
-            ReadDescription existing = AllNoteDefinitions.FirstOrDefault(d => d.ID == definition.ID)
-                ?? AllNoteDefinitions.FirstOrDefault(d => d.Name == oldName);
+            ReadDescription existing = AllNoteDefinitions.FirstOrDefault(d => d.ID == definition.ID);
             if (existing == null)
             {
                 SaveNewDefinition(definition);
@@ -145,10 +149,12 @@ namespace DorbeRex.Business
         }
 
         /// <summary>
-        /// Saves the definition as a new one, with a new ID.
+        /// Saves the definition as a new one, with a new ID. The definitions are read again from
+        /// their files first, as the editor writes its fields into the listed definition it copies.
         /// </summary>
         public void SaveDefinitionAs(ReadDescription definition)
         {
+            LoadNoteDefinitions();
             definition.ID = Guid.NewGuid();
             SaveNewDefinition(definition);
         }
@@ -275,6 +281,10 @@ namespace DorbeRex.Business
             }
         }
 
+        /// <summary>
+        /// Fills the active and inactive lists; a category of an active definition that the order
+        /// of groupings lacks is added at its end.
+        /// </summary>
         private void RefreshDefinitionLists()
         {
             ActiveNoteDefinitions.Clear();
@@ -282,6 +292,10 @@ namespace DorbeRex.Business
             foreach (ReadDescription definition in AllNoteDefinitions.OrderBy(d => d.Name))
             {
                 (definition.State == ReadDescriptionStates.Inactive ? InactiveNoteDefinitions : ActiveNoteDefinitions).Add(definition);
+            }
+            foreach (string category in ActiveNoteDefinitions.Select(d => d.Category).Distinct().Where(c => !GlobalController.OrderedPrefixes.ContainsKey(c)).ToList())
+            {
+                GlobalController.OrderedPrefixes.Add(category, GlobalController.OrderedPrefixes.Values.DefaultIfEmpty(-1).Max() + 1);
             }
         }
 
