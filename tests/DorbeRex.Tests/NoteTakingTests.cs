@@ -109,7 +109,13 @@ namespace DorbeRex.Tests
             NoteTaker taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal }, folder);
             taker.Start();
             WaitFor(() => taker.IsFinished);
-            Assert.Equal(2, Note("Dan", steal).Instances);
+            // Hand 1 is in the database, past where the main note taking stands: it is left to it.
+            Assert.Equal(1, Note("Dan", steal).Instances);
+            model.Databases[0].SetLastHandID(2);
+            taker = model.GetTaskNoteTaker(new ObservableCollection<ReadDescription> { steal }, folder);
+            taker.Start();
+            WaitFor(() => taker.IsFinished);
+            Assert.Equal(3, Note("Dan", steal).Instances);
             Assert.Empty(Note("Dan", steal).GuiltyHands);
             Assert.Null(Note("Dan", threeBet));
             Assert.Contains(GlobalController.Errors, e => e.EndsWith("not a hand"));

@@ -549,6 +549,14 @@ namespace RennoRio.Business.Database
         }
 
         /// <summary>
+        /// The ID of the site's hand of that number; -1 when the database has none.
+        /// </summary>
+        public long GetHandID(long handNumber, Sites site)
+        {
+            return Rows(Query("SELECT {H.id} FROM {H} WHERE {H.no} = @no AND {H.site} = @site", "no", handNumber, "site", GetHemSite(site))).Select(r => Convert.ToInt64(r[0])).DefaultIfEmpty(-1).First();
+        }
+
+        /// <summary>
         /// Up to count hands whose ID is above afterID and that pass the filter (all when none),
         /// in ID order.
         /// </summary>

@@ -175,6 +175,18 @@ namespace DorbeRex.Business
             base.Start();
         }
 
+        /// <summary>
+        /// A hand of the files that a database holds past where the main note taking stands is
+        /// left to the main note taking.
+        /// </summary>
+        protected override void ProcessHand(Hand hand)
+        {
+            if (fileHands == null || !Streamer.Databases.Any(d => d.GetHandID(hand.HandNumber, hand.Site) > d.GetLastHandID()))
+            {
+                base.ProcessHand(hand);
+            }
+        }
+
         protected override List<DataHand> NextPage()
         {
             if (fileHands == null)
