@@ -123,6 +123,7 @@ namespace DorbeRex.Business
         private readonly string handHistoryFolder;
         private readonly bool isMain;
         private List<DataHand> fileHands;
+        private Dictionary<AbstractPostgre, long> resumePoints;
 
         public string LongStatus { get; protected set; } = "";
 
@@ -159,6 +160,7 @@ namespace DorbeRex.Business
             {
                 fileHands = ReadFolder(handHistoryFolder);
                 Streamer = new FileHandStreamer(Model.Databases, fileHands.Count);
+                resumePoints = Streamer.Databases.ToDictionary(d => d, d => d.GetLastHandID());
             }
             else if (!isMain)
             {
@@ -181,7 +183,7 @@ namespace DorbeRex.Business
         /// </summary>
         protected override void ProcessHand(Hand hand)
         {
-            if (fileHands == null || !Streamer.Databases.Any(d => d.GetHandID(hand.HandNumber, hand.Site) > d.GetLastHandID()))
+            if (fileHands == null || !resumePoints.Any(d => d.Key.GetHandID(hand.HandNumber, hand.Site) > d.Value))
             {
                 base.ProcessHand(hand);
             }
