@@ -137,6 +137,8 @@ namespace DorbeRex.Contents
                     }
                 }
                 int currentDatabase = 0;
+                // The notes and the resume point are emptied below, so the main note taking stops first.
+                GlobalVariables.Model.PauseMainNoteTaking2();
 
                 foreach (AbstractPostgre db in databasesToRestore)
                 {

@@ -102,6 +102,34 @@ namespace DorbeRex.Tests
         }
 
         [Fact]
+        public void ResetWhileNotesAreBeingMadeStopsAndTheNextStartMakesThemFromEveryHand()
+        {
+            model.StartMainNoteTaking(false);
+            WaitFor(() => model.NoteTaker.IsCaughtUp);
+            bool isStopped = false;
+            model.handProcessingStopped += (s, e) => isStopped = true;
+            model.ResetNotes(null);
+            Assert.True(isStopped && model.NoteTaker.IsFinished);
+            AddHand(3, H3);
+            model.StartMainNoteTaking(false);
+            WaitFor(() => model.NoteTaker.IsCaughtUp);
+            model.PauseMainNoteTaking2();
+            Assert.Equal(2, Note("Dan", steal).Instances);
+        }
+
+        [Fact]
+        public void SinceNowShowsTheTableNotesOfTheHandsPlayedFromNowOn()
+        {
+            model.Settings.IsUseSessionNotes = true;
+            model.StartMainNoteTaking(false);
+            WaitFor(() => model.NoteTaker.IsCaughtUp);
+            model.SessionNotes.ClearTableSessionNotes("Gamma");
+            AddHand(3, H3);
+            WaitFor(() => model.HeroTableNotes.GetHeroTableNotes(database, "Gamma").Any(n => n.PlayerName == "Dan"));
+            model.PauseMainNoteTaking2();
+        }
+
+        [Fact]
         public void TaskNoteTakerOnAFolderOfHandFilesNotesItsPlayers()
         {
             string folder = CoreTests.NewFolder();

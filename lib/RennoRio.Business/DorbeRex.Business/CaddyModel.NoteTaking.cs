@@ -96,11 +96,11 @@ namespace DorbeRex.Business
                     }
                     if (Settings.IsUseSessionNotes)
                     {
-                        SessionNotes.SeenTable(e.Hand.Table.Name ?? "", e.Hand.Date);
+                        SessionNotes.SeenTable(e.Hand.Table.Name ?? "", DateTime.Now);
                     }
                     foreach (NoteDetails note in e.Notes)
                     {
-                        CyborgNotes.Add(e.Hand.Table.Name ?? "", note, e.Hand.Date);
+                        CyborgNotes.Add(e.Hand.Table.Name ?? "", note, DateTime.Now);
                         caddyReportItemReady?.Invoke(this, new CaddyReportEventArgs(e.Hand, note, note.PlayerName));
                     }
                 };
@@ -173,12 +173,14 @@ namespace DorbeRex.Business
 
         /// <summary>
         /// Deletes every note DorbeRex made from the databases (the user's own note text stays)
-        /// and starts note taking over from the first hand; the pending tasks are dropped and
+        /// and starts note taking over from the first hand; the main note taking is stopped first
+        /// and starts again from there when the user starts it; the pending tasks are dropped and
         /// notesReset is raised when done. Runs on a pool thread: a failure is logged as an error
         /// and notesReset is not raised.
         /// </summary>
         public void ResetNotes(object state)
         {
+            PauseMainNoteTaking2();
             try
             {
                 foreach (RennoRio.Business.Database.AbstractPostgre database in Databases.ToArray())
