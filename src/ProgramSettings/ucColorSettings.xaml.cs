@@ -56,8 +56,9 @@ namespace DorbeRex.Contents.ProgramSettings
 
 
 
-            // Switches the whole UI thread to en-US culture, not only this save; later formatting
-            // and parsing on this thread use it too.
+            // Switches the UI thread to en-US culture for this save only; the user's culture is
+            // given back at its end.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
 
 
@@ -83,7 +84,7 @@ namespace DorbeRex.Contents.ProgramSettings
             {
             }
 
-
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 
 
         }

@@ -261,11 +261,12 @@ namespace DorbeRex.Contents.ProgramSettings
                             AbstractPostgre.ConfigureDatabase(name, this.txtServerName.Text, int.Parse(this.txtPortNumber.Text), this.txtLoginName.Text, this.txtPassword.Password);
                         }
                         // A name is added only after the configure check passes. A database whose
-                        // check or setup throws is left out of DBName without any message.
+                        // check or setup throws stops the save with its message, before DBName changes.
                         dbNames += name + ";";
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        throw new NonFatalException("The database " + name + " could not be configured: " + ex.Message);
                     }
                 }
             }

@@ -81,9 +81,8 @@ namespace DorbeRex.Contents.SetupWizard
                     }
                 }
 
-                // This local archiver is not stored in the archiver field, so the cancel handler
-                // finds that field null and does nothing.
-                NoteArchiver noteArchiver = new NoteArchiver(databases);
+                // Kept in the archiver field, so that the cancel handler can stop it.
+                NoteArchiver noteArchiver = archiver = new NoteArchiver(databases);
                 noteArchiver.ProgressChanged += new ProgressChangedEventHandler(archiver_ProgressChanged);
                 noteArchiver.RunWorkerAsync();
             }
