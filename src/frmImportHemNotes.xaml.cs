@@ -60,8 +60,8 @@ namespace DorbeRex.Contents
         }
         
         /// <summary>
-        /// Existing notes are truncated before the file is read, so the import replaces the notes
-        /// rather than merging with them.
+        /// Existing notes are truncated once the file has been read, so the import replaces the
+        /// notes rather than merging with them, and an unreadable file leaves them as they are.
         /// </summary>
         private void RunProcess(Object args)
         {
@@ -69,7 +69,6 @@ namespace DorbeRex.Contents
             {
                 isRunning = true;
                 HemPostgre hemPostgre = (HemPostgre)model.Databases[0];
-                hemPostgre.TruncateNotes();
 
                 String contents = (String)args;
                 contents = System.IO.File.ReadAllText(contents);
@@ -77,6 +76,7 @@ namespace DorbeRex.Contents
                 // The file is read twice. The full text is used to find each header's note body,
                 // and the lines drive the walk.
                 String[] strLines = System.IO.File.ReadAllLines((String)args);
+                hemPostgre.TruncateNotes();
                 
                 String playerName = "", noteName = "";
                 int notePriority = -1;
@@ -93,6 +93,9 @@ namespace DorbeRex.Contents
                         // After a header, lines up to the delimiter are skipped because their text
                         // was already taken from the full contents.
                         if (waitingForPlayerNoteDelimiter && strLine.Trim() != "----PLAYER NOTE----") continue;
+                        // A blank line between notes is no header: searching for it would find the
+                        // start of the file.
+                        if (strLine.Trim() == "") continue;
 
                         // The delimiter commits the pending note. It is dropped if no header was
                         // seen or the player lookup returns -1.
@@ -141,8 +144,13 @@ namespace DorbeRex.Contents
             }
             catch (Exception ex)
             {
-                ErrorHandler eh = new ErrorHandler(false, ex, "running frm import hem notes");
-                eh.ShowDialog();
+                // The error window is shown on the UI thread, and the window may then be closed.
+                isRunning = false;
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    ErrorHandler eh = new ErrorHandler(false, ex, "running frm import hem notes");
+                    eh.ShowDialog();
+                }));
             }
         }
 
