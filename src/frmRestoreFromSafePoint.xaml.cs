@@ -99,14 +99,15 @@ namespace DorbeRex.Contents
             lvSafePoints.IsEnabled = false;
             lbDatabases.IsEnabled = false;
 
-            ThreadPool.QueueUserWorkItem(new WaitCallback(RunProcess), null);
+            // The list is read here on the UI thread and handed to the worker as its state.
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RunProcess), lbDatabases.ItemsSource);
         }
 
         private void RunProcess(Object param)
         {
             try
             {
-                List<ExportedDatabase> selectedDatabases = (List<ExportedDatabase>)lbDatabases.ItemsSource;
+                List<ExportedDatabase> selectedDatabases = (List<ExportedDatabase>)param;
                 selectedDatabases = new List<ExportedDatabase>(selectedDatabases.Where(d => d.IsSelected));
                 int numDatabases;
                 // Every database on the server is listed. Only types "PT3" and "HEM" get a
@@ -167,8 +168,13 @@ namespace DorbeRex.Contents
             }
             catch (Exception ex)
             {
-                ErrorHandler eh = new ErrorHandler(false, ex, "running frm restore");
-                eh.ShowDialog();
+                // The error window is shown on the UI thread, and the window may then be closed.
+                isRunning = false;
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    ErrorHandler eh = new ErrorHandler(false, ex, "running frm restore");
+                    eh.ShowDialog();
+                }));
             }
         }
 
