@@ -298,8 +298,8 @@ namespace DorbeRex.Contents {
                 //no changes, fall thorough
                 pnl.IsChanged = false;
               }
-              if (result == MessageBoxResult.Cancel) {
-                //cancel, cancel
+              if (result == MessageBoxResult.Cancel || pnl.IsChanged) {
+                //cancel, cancel (or the save failed and the changes stay)
                 e.Cancel = true;
               } else {
                 //either save or no, close the item
@@ -741,7 +741,7 @@ namespace DorbeRex.Contents {
             lastPass = "19";
             if (exists) {
               if (model.AllNoteDefinitions.Where<ReadDescription>(n => n.Name == fi.Name.Replace(fi.Extension, "")).Count() > 0) {
-                ReadDescription replace = model.AllNoteDefinitions.First<ReadDescription>(n => n.Name == fi.Name.Replace(fi.Extension, ""));
+                ReadDescription replace = model.AllNoteDefinitions.First<ReadDescription>(n => n.Name == rdNew.Name);
                 model.AllNoteDefinitions.Remove(replace);
                 model.ActiveNoteDefinitions.Remove(replace);
                 model.InactiveNoteDefinitions.Remove(replace);
@@ -1272,7 +1272,7 @@ namespace DorbeRex.Contents {
         }
         foreach (ReadDescription rd in ((ListView)lbInactiveNoteDefinitions).SelectedItems) {
           if (this.documentGroup1.Items.Where<BaseLayoutItem>(d => d.Caption.Replace("*", "") == rd.Name.ToString()).Count() > 0) {
-            if (lbActiveNoteDefinitions.View.SelectedRows.Count == 1) {
+            if (((ListView)lbInactiveNoteDefinitions).SelectedItems.Count == 1) {
               for (x = 1; x < this.documentGroup1.Items.Count; x++) {
                 if (this.documentGroup1.Items[x].Caption.Replace("*", "") == rd.Name.ToString()) {
                   this.documentGroup1.SelectedTabIndex = x;
@@ -1336,15 +1336,23 @@ namespace DorbeRex.Contents {
     }
 
     void RemoveRedBackground(object param) {
-      foreach (AbstractPostgre db in model.Databases) {
-        if (db.IsHem) {
-          ((HemPostgre)db).RemoveRedBackground();
+      try {
+        foreach (AbstractPostgre db in model.Databases) {
+          if (db.IsHem) {
+            ((HemPostgre)db).RemoveRedBackground();
+          }
         }
+        this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
+          this.Cursor = Cursors.Arrow;
+          MessageBox.Show("The red background that DorbeRex has added have been removed.", "Background removed");
+        }));
+      } catch (Exception ex) {
+        this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
+          this.Cursor = Cursors.Arrow;
+          ErrorHandler handler = new ErrorHandler(false, ex, "removing red background");
+          handler.ShowDialog();
+        }));
       }
-      this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
-        this.Cursor = Cursors.Arrow;
-        MessageBox.Show("The red background that DorbeRex has added have been removed.", "Background removed");
-      }));
     }
 
     void LoadLayout() {
@@ -1674,7 +1682,7 @@ namespace DorbeRex.Contents {
       if (exists) {
         File.Delete(model.DefinitionPath + "\\" + newFileName); //since user chose to overwrite, just delete it
         rdNew.State = ReadDescriptionStates.Modified;
-        ReadDescription replace = model.AllNoteDefinitions.First<ReadDescription>(n => n.Name == fi.Name.Replace(fi.Extension, ""));
+        ReadDescription replace = model.AllNoteDefinitions.First<ReadDescription>(n => n.Name == rdNew.Name);
         model.AllNoteDefinitions.Remove(replace);
         model.ActiveNoteDefinitions.Remove(replace);
         model.InactiveNoteDefinitions.Remove(replace);
