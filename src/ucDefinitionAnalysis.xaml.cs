@@ -576,7 +576,7 @@ namespace DorbeRex.Contents
                 // The clicked row is taken from grid focus rather than from the link itself.
                 var row = (HistoryStructure)this.gcHistory.GetFocusedRow();
                 int handid = row.HandID;
-                RennoRio.Business.Hand h = GlobalVariables.Model.Databases[0].GetHandByID(handid);
+                RennoRio.Business.Hand h = row.Player.Database.GetHandByID(handid);
                 PopupReplayer replayer = new PopupReplayer(h);
                 replayer.Show();
             }
