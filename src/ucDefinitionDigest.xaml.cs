@@ -258,7 +258,7 @@ namespace DorbeRex.Contents
 
                 // ASCII encoding turns every non-ASCII character in the XML into '?' before
                 // deserialization.
-                byte[] byteArray = Encoding.ASCII.GetBytes(xml.XML);
+                byte[] byteArray = Encoding.UTF8.GetBytes(xml.XML);
                 MemoryStream stream = new MemoryStream(byteArray);
 
                 XmlSerializer mSerializer = new XmlSerializer(typeof(RennoRio.Business.ReadDescription));
@@ -295,7 +295,7 @@ namespace DorbeRex.Contents
 
                 RennoRio.Business.ServiceReference1.NoteDefinitionXML xml = nd[0];
 
-                byte[] byteArray = Encoding.ASCII.GetBytes(xml.XML);
+                byte[] byteArray = Encoding.UTF8.GetBytes(xml.XML);
                 MemoryStream stream = new MemoryStream(byteArray);
 
                 XmlSerializer mSerializer = new XmlSerializer(typeof(RennoRio.Business.ReadDescription));
