@@ -225,6 +225,10 @@ namespace DorbeRex.Contents
                 // used to show "Unselect All" when every stake box starts out checked
                 bool all_checked = true;
 
+                // Subscribed once, whatever the number of stakes, so one site change raises
+                // AnyChange once.
+                siteFilters.anyChange += new EventHandler<RoutedEventArgs>(this.AnyChange);
+
                 foreach (decimal stake in cash_stakes_list)
                 {
                     count++;
@@ -239,9 +243,6 @@ namespace DorbeRex.Contents
                     cb.Name = "cb" + stake_int;
                     cb.Checked += new RoutedEventHandler(this.AnyChange);
                     cb.Unchecked += new RoutedEventHandler(this.AnyChange);
-                    // This subscribes again on every pass through the loop, so one site change
-                    // raises AnyChange once per stake.
-                    siteFilters.anyChange += new EventHandler<RoutedEventArgs>(this.AnyChange);
 
                     Canvas.SetLeft(cb, 10);
                     // Boxes are placed 20 units apart, starting at 20, and the canvas height grows
@@ -304,7 +305,9 @@ namespace DorbeRex.Contents
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             Save();
-            // SetClosed(true) runs even if Save reported an error and returned early.
+            // Save clears IsChanged only when it succeeds; after an error the panel stays open
+            // with the user's edits.
+            if (IsChanged) return;
             SetClosed(true);
 
             // Removes the first document in documentGroup1 whose caption is exactly "Filters".
