@@ -154,6 +154,8 @@ namespace DorbeRex.Contents
 
         public CaddyReport()
         {
+            // CommonLoad reads the settings from the model, so the application's model is used.
+            this.model = GlobalVariables.Model;
             CommonLoad();
         }
 
@@ -453,7 +455,7 @@ namespace DorbeRex.Contents
 
             }
 
-            // Kept in a separate try so a failure while saving settings still stops the timer and
+            // Kept in a separate try so a failure while saving settings still stops the timers and
             // detaches the window from the model.
             try
             {
@@ -461,6 +463,8 @@ namespace DorbeRex.Contents
                 {
                     model.IsCaddyReportManuallyClosed = true;
                     refreshTimer.Stop();
+                    if (tableRefreshTimer != null)
+                        tableRefreshTimer.Stop();
 
                     model.CaddyReport = null;
                     model.CyborgNotes.ClearAllCyborgNotes();
