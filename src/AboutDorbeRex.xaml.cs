@@ -14,9 +14,9 @@ namespace DorbeRex.Contents
         {
             InitializeComponent();
 
-            // Reads the version from the dll by relative path, which resolves against the current
-            // working directory.
-            AssemblyName an = AssemblyName.GetAssemblyName("DorbeRex.Contents.dll");
+            // Reads the version of the loaded DorbeRex.Contents assembly, wherever the working
+            // directory is.
+            AssemblyName an = Assembly.GetExecutingAssembly().GetName();
             txtVersion.Text = "DorbeRex version " + an.Version.ToString();
         }
 

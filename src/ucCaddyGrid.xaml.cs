@@ -266,6 +266,18 @@ namespace DorbeRex.Contents
 
                 if (nd != null)
                 {
+                    nd.PlayerID = playerID;
+                    nd.PlayerName = playerName;
+                    nd.ShowPercentage = true;
+
+                    string context;
+                    string text = nd.ToString(true, model.Settings.MaximumEnumerationsToShow, out context);
+
+                    // Notes that render to identical text are shown only once. The first
+                    // occurrence wins.
+                    if (dupeChecker.Contains(text)) { continue; }
+                    dupeChecker.Add(text);
+
                     // Every note after the first is preceded by its own thin dark-grey separator
                     // row. Rows therefore alternate between separator and note.
                     if (mainGrid.RowDefinitions.Count > 0)
@@ -288,18 +300,6 @@ namespace DorbeRex.Contents
                     tb.TextWrapping = TextWrapping.WrapWithOverflow;
                     bool isSpark = false;
                     var fontBrush = (Brush)new BrushConverter().ConvertFrom("#000000");
-
-                    nd.PlayerID = playerID;
-                    nd.PlayerName = playerName;
-                    nd.ShowPercentage = true;
-
-                    string context;
-                    string text = nd.ToString(true, model.Settings.MaximumEnumerationsToShow, out context);
-
-                    // Notes that render to identical text are shown only once. The first
-                    // occurrence wins.
-                    if (dupeChecker.Contains(text)) { continue; }
-                    dupeChecker.Add(text);
 
 
                     tb.VerticalAlignment = System.Windows.VerticalAlignment.Center;
