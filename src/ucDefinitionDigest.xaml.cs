@@ -256,7 +256,7 @@ namespace DorbeRex.Contents
 
                 RennoRio.Business.ServiceReference1.NoteDefinitionXML xml = nd[0];
 
-                // ASCII encoding turns every non-ASCII character in the XML into '?' before
+                // UTF-8 keeps every character of the XML, accented ones included, for
                 // deserialization.
                 byte[] byteArray = Encoding.UTF8.GetBytes(xml.XML);
                 MemoryStream stream = new MemoryStream(byteArray);
