@@ -726,8 +726,8 @@ namespace DorbeRex.Contents.NoteDefinitions
 
                 }
                 
-                // Once facing a bet, the choices are fold, call or raise.
-                if (previousAction.In (TableActions.Bet, TableActions.Raise, TableActions.Call))
+                // Once facing a bet, the choices are fold, call or raise; a fold leaves the bet standing.
+                if (previousAction.In (TableActions.Bet, TableActions.Raise, TableActions.Call, TableActions.Fold))
                 {
                     rbAction1.Visibility = Visibility.Collapsed;
                     rbAction2.Visibility = Visibility.Collapsed;
@@ -913,8 +913,8 @@ namespace DorbeRex.Contents.NoteDefinitions
             {
                 int selectedActionIndex = lvActions.SelectedIndex;
 
-                filters[lvSequences.SelectedIndex].ActionSequence.RemoveAt(lvActions.SelectedIndex);
                 PlayerActionFilter currentFilter = GetCurrentFilter();
+                filters[lvSequences.SelectedIndex].ActionSequence.RemoveAt(lvActions.SelectedIndex);
                 filters[lvSequences.SelectedIndex].ActionSequence.Insert(lvActions.SelectedIndex - 1, currentFilter);
                 SetActionCollection(filters[lvSequences.SelectedIndex].ActionSequence);
 
@@ -939,8 +939,8 @@ namespace DorbeRex.Contents.NoteDefinitions
             {
                 int selectedActionIndex = lvActions.SelectedIndex;
 
-                filters[lvSequences.SelectedIndex].ActionSequence.RemoveAt(lvActions.SelectedIndex);
                 PlayerActionFilter currentFilter = GetCurrentFilter();
+                filters[lvSequences.SelectedIndex].ActionSequence.RemoveAt(lvActions.SelectedIndex);
                 filters[lvSequences.SelectedIndex].ActionSequence.Insert(lvActions.SelectedIndex + 1, currentFilter);
                 SetActionCollection(filters[lvSequences.SelectedIndex].ActionSequence);
 
