@@ -298,29 +298,44 @@ namespace DorbeRex.Contents.NoteDefinitions {
         /// moving also saves unsaved edits. The button is only visible when an earlier item exists.
         /// </summary>
         private void btnUp_Click (object sender, RoutedEventArgs e) {
-            int oldIndex = lvPreviousActions.SelectedIndex;
-            actions.RemoveAt (lvPreviousActions.SelectedIndex);
-            PreviousPostflopAction p = GatherCurrent();
-            // SelectedIndex is still the old index here, since the list view has not been rebuilt
-            // yet; for index 2 the item goes to index 1.
-            actions.Insert (lvPreviousActions.SelectedIndex - 1, p);            
-            SetPreviousActions (actions);
-            // SetPreviousActions selected index 0, so the moved item is selected again at its new
-            // place.
-            lvPreviousActions.SelectedIndex = oldIndex - 1;
-            AnyChange (this, new RoutedEventArgs());
+            try {
+                int oldIndex = lvPreviousActions.SelectedIndex;
+                // The fields are gathered before anything moves, so an empty description shows its
+                // message and loses nothing; the backing list is then refilled from the list view,
+                // so saved edits and deletes are kept.
+                PreviousPostflopAction p = GatherCurrent();
+                actions = GetPreviousActions();
+                actions.RemoveAt (lvPreviousActions.SelectedIndex);
+                // SelectedIndex is still the old index here, since the list view has not been rebuilt
+                // yet; for index 2 the item goes to index 1.
+                actions.Insert (lvPreviousActions.SelectedIndex - 1, p);            
+                SetPreviousActions (actions);
+                // SetPreviousActions selected index 0, so the moved item is selected again at its new
+                // place.
+                lvPreviousActions.SelectedIndex = oldIndex - 1;
+                AnyChange (this, new RoutedEventArgs());
+            }
+            catch (Exception ex) {
+                MessageBox.Show (ex.Message);
+            }
         }
 
         private void btnDown_Click (object sender, RoutedEventArgs e) {
-            int oldIndex = lvPreviousActions.SelectedIndex;
-            actions.RemoveAt (lvPreviousActions.SelectedIndex);
-            PreviousPostflopAction p = GatherCurrent();
-            // After RemoveAt the list is one shorter, so oldIndex + 1 is at most its count and
-            // Insert stays in range.
-            actions.Insert (lvPreviousActions.SelectedIndex + 1, p);
-            SetPreviousActions (actions);
-            lvPreviousActions.SelectedIndex = oldIndex + 1;
-            AnyChange (this, new RoutedEventArgs());
+            try {
+                int oldIndex = lvPreviousActions.SelectedIndex;
+                PreviousPostflopAction p = GatherCurrent();
+                actions = GetPreviousActions();
+                actions.RemoveAt (lvPreviousActions.SelectedIndex);
+                // After RemoveAt the list is one shorter, so oldIndex + 1 is at most its count and
+                // Insert stays in range.
+                actions.Insert (lvPreviousActions.SelectedIndex + 1, p);
+                SetPreviousActions (actions);
+                lvPreviousActions.SelectedIndex = oldIndex + 1;
+                AnyChange (this, new RoutedEventArgs());
+            }
+            catch (Exception ex) {
+                MessageBox.Show (ex.Message);
+            }
         }
     }
 }

@@ -81,9 +81,13 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
             Positions.SelectedPositions = ppfa.Positions;
             PlayerTypes.SelectedPlayerTypes = ppfa.PlayerClasses;
 
-            // The open-raise bounds are loaded only when the open-raise mode is already on in the
-            // child control. The checkbox is set further down from the stored values, so the mode
-            // used here is the one left by the previous selection.
+            // Manual open raise counts as enabled when either stored bound is above zero, and zero
+            // in both means it is off. GatherCurrent writes 0 and 0 when the box is unchecked, so
+            // the two stay consistent. The box is set first, so the bounds and the actions below
+            // are loaded in this entry's mode, not the one left by the previous selection.
+            PreflopActions.cbManualOpenRaise.IsChecked = ppfa.MaximumOpenRaise > 0 || ppfa.MinimumOpenRaise > 0;
+
+            // The open-raise bounds are loaded only when the open-raise mode is on.
             if (PreflopActions.IsManualOpenRaise)
             {
                 PreflopActions.MaximumManualOpenRaise = ppfa.MaximumOpenRaise;
@@ -101,10 +105,6 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
             PreflopActions.MinimumManualReraise = ppfa.MinimumPreflopRaiseRatio;
             PreflopActions.MaximumManualReraise = ppfa.MaximumPreflopRaiseRatio;
             PreflopActions.SelectedActions = ppfa.Preflopactions;
-            // Manual open raise counts as enabled when either stored bound is above zero, and zero
-            // in both means it is off. GatherCurrent writes 0 and 0 when the box is unchecked, so
-            // the two stay consistent.
-            PreflopActions.cbManualOpenRaise.IsChecked = ppfa.MaximumOpenRaise > 0 || ppfa.MinimumOpenRaise > 0;
             PreflopActions.cbExclusive.IsChecked = ppfa.IsActionsExclusive;
 
             cbFoldedToPlayer.IsChecked = ppfa.IsFoldedToPlayer;
@@ -400,37 +400,54 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
 
         private void btnUp_Click(object sender, RoutedEventArgs e)
         {
-            int index = lvPreviousActions.SelectedIndex;
-            // The list is changed before the fields are gathered. If GatherCurrent throws here,
-            // for example on an empty description or a non-numeric distance, the selected entry is
-            // already removed from actions and is not put back.
-            actions.RemoveAt(lvPreviousActions.SelectedIndex);
-            PreviousPreflopAction action = GatherCurrent();
-            // SelectedIndex is still the old position, so inserting at index - 1 moves the edited
-            // entry one place up. For example, moving the entry at 2 removes it and reinserts it
-            // at 1. The Up button is visible only when the index is above 0.
-            actions.Insert(lvPreviousActions.SelectedIndex - 1, action);
-            // SetPreviousActions rebuilds every item and selects the first one. The line after it
-            // moves the selection back onto the moved entry.
-            SetPreviousActions(actions);
+            try
+            {
+                int index = lvPreviousActions.SelectedIndex;
+                // The fields are gathered before the list is changed. If GatherCurrent throws, for
+                // example on an empty description or a non-numeric distance, nothing is moved and
+                // the message is shown.
+                PreviousPreflopAction action = GatherCurrent();
+                // The list is first refilled from the list view, so saved edits and deletes are kept.
+                actions = GetPreviousActions();
+                actions.RemoveAt(lvPreviousActions.SelectedIndex);
+                // SelectedIndex is still the old position, so inserting at index - 1 moves the edited
+                // entry one place up. For example, moving the entry at 2 removes it and reinserts it
+                // at 1. The Up button is visible only when the index is above 0.
+                actions.Insert(lvPreviousActions.SelectedIndex - 1, action);
+                // SetPreviousActions rebuilds every item and selects the first one. The line after it
+                // moves the selection back onto the moved entry.
+                SetPreviousActions(actions);
 
-            lvPreviousActions.SelectedIndex = index - 1;
-            AnyChange(this, new RoutedEventArgs());
+                lvPreviousActions.SelectedIndex = index - 1;
+                AnyChange(this, new RoutedEventArgs());
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void btnDown_Click(object sender, RoutedEventArgs e)
         {
-            int index = lvPreviousActions.SelectedIndex;
-            actions.RemoveAt(lvPreviousActions.SelectedIndex);
-            PreviousPreflopAction action = GatherCurrent();
-            // Inserting at index + 1 after the removal moves the entry one place down. For
-            // example, with 3 entries, moving index 1 removes it and reinserts it at 2. The Down
-            // button is hidden on the last row, so the insert position never exceeds Count.
-            actions.Insert(lvPreviousActions.SelectedIndex + 1, action);
-            SetPreviousActions(actions);
+            try
+            {
+                int index = lvPreviousActions.SelectedIndex;
+                PreviousPreflopAction action = GatherCurrent();
+                actions = GetPreviousActions();
+                actions.RemoveAt(lvPreviousActions.SelectedIndex);
+                // Inserting at index + 1 after the removal moves the entry one place down. For
+                // example, with 3 entries, moving index 1 removes it and reinserts it at 2. The Down
+                // button is hidden on the last row, so the insert position never exceeds Count.
+                actions.Insert(lvPreviousActions.SelectedIndex + 1, action);
+                SetPreviousActions(actions);
 
-            lvPreviousActions.SelectedIndex = index + 1;
-            AnyChange(this, new RoutedEventArgs());
+                lvPreviousActions.SelectedIndex = index + 1;
+                AnyChange(this, new RoutedEventArgs());
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
     }
 }
