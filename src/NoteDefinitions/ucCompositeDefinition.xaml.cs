@@ -9,6 +9,7 @@ namespace DorbeRex.Contents.NoteDefinitions
     using System.Collections;
     using System.Diagnostics;
     using System.Globalization;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Windows.Input;
     using RennoRio.Business;
@@ -135,8 +136,9 @@ namespace DorbeRex.Contents.NoteDefinitions
 
                     // References are replaced by 1 in a separate copy so the parser only checks
                     // syntax, while scanning continues on the unmodified expression. Given NC.Foo
-                    // + 2, the parser sees 1 + 2.
-                    test = test.Replace("NC." + currentItem, "1");
+                    // + 2, the parser sees 1 + 2. Only whole references are replaced, so NC.Foo
+                    // leaves NC.FooBar alone.
+                    test = Regex.Replace(test, Regex.Escape("NC." + currentItem) + @"(?!\w)", "1");
                     // Searching from startAt + 1 means the next NC. must begin after the current
                     // one, so the loop always moves forward and ends when IndexOf returns -1.
                     startAt = expression.IndexOf("NC.", startAt + 1);
@@ -172,7 +174,7 @@ namespace DorbeRex.Contents.NoteDefinitions
                         throw new Exception("HEM stat: " + currentItem.Replace("_", " ") + " is not valid.  Stat names are case sensitive and spaces must be replaced with _!");
                     }
 
-                    test = test.Replace("HEM." + currentItem, "1");
+                    test = Regex.Replace(test, Regex.Escape("HEM." + currentItem) + @"(?!\w)", "1");
                     startAt = expression.IndexOf("HEM.", startAt + 1);
                 }
 
