@@ -1255,10 +1255,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             readDescription.IsMustNotActTurn = TurnGeneral.cbMustNotActTurn.IsChecked == true;
             readDescription.IsMustAITurn = TurnGeneral.cbAITurn.IsChecked == true;
             readDescription.IsPassiveTurn = TurnGeneral.cbPassiveTurn.IsChecked == true;
-            // The alpha flag is only ever set here, never cleared, so unchecking the box does not
-            // reset a stored true.
-            if (TurnGeneral.cbIsTurnAlpha.IsChecked == true)
-                readDescription.IsTurnAlpha = true;
+            readDescription.IsTurnAlpha = TurnGeneral.cbIsTurnAlpha.IsChecked == true;
 
             readDescription.MinimumEffectiveTurnStack = decimal.Parse(TurnGeneral.txtMinimumEffectiveStack.Text);
             readDescription.MaximumEffectiveTurnStack = decimal.Parse(TurnGeneral.txtMaximumEffectiveStack.Text);
@@ -1327,9 +1324,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             readDescription.IsMustNotActRiver = RiverGeneral.cbMustNotActRiver.IsChecked == true;
             readDescription.IsMustAIRiver = RiverGeneral.cbAIRiver.IsChecked == true;
             readDescription.IsPassiveRiver = RiverGeneral.cbPassiveRiver.IsChecked == true;
-            // As on the turn, the alpha flag is only ever set here and never cleared.
-            if (RiverGeneral.cbIsRiverAlpha.IsChecked == true)
-                readDescription.IsRiverAlpha = true;
+            readDescription.IsRiverAlpha = RiverGeneral.cbIsRiverAlpha.IsChecked == true;
 
             readDescription.MinimumEffectiveRiverStack = decimal.Parse(RiverGeneral.txtMinimumEffectiveStack.Text);
             readDescription.MaximumEffectiveRiverStack = decimal.Parse(RiverGeneral.txtMaximumEffectiveStack.Text);
@@ -1559,10 +1554,13 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             // The placeholder is cleared only when the text is exactly the prompt, so real
             // documentation is kept.
+            // Swapping the prompt is no edit, so it does not mark the editor as changed.
             if (txtDocumentation.Text.Trim() == "Enter documentation information here.")
             {
+                isLoading = true;
                 txtDocumentation.Text = "";
                 txtDocumentation.FontStyle = FontStyles.Normal;
+                isLoading = false;
             }
         }
 
@@ -1576,8 +1574,10 @@ namespace DorbeRex.Contents.NoteDefinitions
             // turned back into an empty string on save.
             if (txtDocumentation.Text.Trim() == "")
             {
+                isLoading = true;
                 txtDocumentation.Text = "Enter documentation information here.";
                 txtDocumentation.FontStyle = FontStyles.Italic;
+                isLoading = false;
             }
         }
 
