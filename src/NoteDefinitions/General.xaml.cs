@@ -165,6 +165,10 @@ namespace DorbeRex.Contents.NoteDefinitions
                             // the list stay unchanged.
                             throw new Exception("Badge images can be no larger than 16x16");
                         }
+                        // A custom badge already in the list is replaced, so there is never more
+                        // than one.
+                        if (!string.IsNullOrEmpty(this.BadgeFile))
+                            this.allBadges.RemoveAt(1);
                         BadgeFile = fd.FileName;
                         allBadges.Insert(1, new Badge() { ImageSource = BadgeFile, ShowImage = true, ShowText = false, Text = "" });
                         this.WasBadgeFileSet = true;

@@ -38,11 +38,16 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             try
             {
-                Range.Minimum = int.Parse(txtMinimum.Text);
-                Range.Maximum = int.Parse(txtMaximum.Text);
+                // Range is changed only once both values are accepted, so a refused edit leaves the
+                // caller's range as it was.
+                int minimum = int.Parse(txtMinimum.Text);
+                int maximum = int.Parse(txtMaximum.Text);
 
-                if (Range.Minimum == 0 || Range.Maximum == 0)
+                if (minimum == 0 || maximum == 0)
                     throw new Exception("Values must be 1 at a minimum");
+
+                Range.Minimum = minimum;
+                Range.Maximum = maximum;
 
                 DialogResult = true;
             }

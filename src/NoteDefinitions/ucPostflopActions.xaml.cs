@@ -254,6 +254,9 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             if (values.Count == 0)
             {
+                // Every action canvas is ticked, as Select all does, so the selection reads back
+                // as all actions.
+                this.btnSelectAll_Click(null, null);
                 foreach (UIElement u in this.MainGrid.Children)
                 {
                     if (u.GetType() == typeof(CheckBox))
