@@ -44,8 +44,10 @@ namespace DorbeRex.Contents.NoteDefinitions
             set
             {
                 SetClassifications(value);
-                // Each set adds the text box handlers again, so after two sets one edit raises
-                // anyChange twice.
+                // The text box handlers are removed before they are added, so however often the
+                // selection is set, one edit raises anyChange once.
+                txtMaximumStraightOuts.TextChanged -= new TextChangedEventHandler(AnyChange);
+                txtMinimumStraightOuts.TextChanged -= new TextChangedEventHandler(AnyChange);
                 txtMaximumStraightOuts.TextChanged += new TextChangedEventHandler(AnyChange);
                 txtMinimumStraightOuts.TextChanged += new TextChangedEventHandler(AnyChange);
             }

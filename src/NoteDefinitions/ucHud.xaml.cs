@@ -55,6 +55,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 			for (int index = 0; index < CurrentFont.Families.Length; index++) {
 				cbFontFamilies.Items.Add(new ComboBoxItem {Content = CurrentFont.Families[index].Name, Style = null});
 			}
+			CurrentFont.Dispose();
 		}
 
 		/// <summary>

@@ -38,9 +38,11 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop {
         private void imgHelp_MouseDown (object sender, MouseButtonEventArgs e) {
             // Opens the tutorial page through the shell; any failure to start it is ignored.
             try {
-                new Process() {
+                using (Process process = new Process() {
                     StartInfo = { FileName = "http://www.vendor.example/videos/preflop-general/preflop-general.html" }
-                }.Start();
+                }) {
+                    process.Start();
+                }
             }
             catch { }
         }
