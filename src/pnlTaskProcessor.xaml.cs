@@ -54,8 +54,8 @@ namespace DorbeRex.Contents
             try
             {
                 // Other task types are queued first and CreateNotes tasks last.
-                // LaunchDatabaseProcessor relies on this order, because it drains the whole queue
-                // into one note-taking run.
+                // LaunchDatabaseProcessor takes every queued CreateNotes task into one
+                // note-taking run.
                 foreach (ProcessTask task in tasks.Where(t => t.TaskType != ProcessTaskTypes.CreateNotes))
                     Tasks.Enqueue(task);
 
@@ -227,10 +227,12 @@ namespace DorbeRex.Contents
 
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (worker.GetType() == typeof(NoteRemover))
+            // The finished remover is the sender: by now the worker field may hold the next task's
+            // worker, launched from nr_ProgressChanged at 100 percent.
+            if (sender.GetType() == typeof(NoteRemover))
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                 {
-                    var definition = (worker as NoteRemover).Definition;
+                    var definition = (sender as NoteRemover).Definition;
                     // The definition's accumulated statistics go back to zero because its notes
                     // have been removed.
                     definition.TotalInstances = 0;
@@ -322,10 +324,10 @@ namespace DorbeRex.Contents
         {
             try
             {
-                // The whole queue is taken and cleared, so every queued task is handled in this
-                // single note-taker run.
-                var tasks = Tasks.ToList();   //move all tasks into temporary list so we can process them all at once
-                Tasks.Clear();
+                // Every queued CreateNotes task is taken out of the queue and handled in this
+                // single note-taker run; tasks of other types stay queued for after it.
+                var tasks = Tasks.Where(t => t.TaskType == ProcessTaskTypes.CreateNotes).ToList();   //move all note tasks into temporary list so we can process them all at once
+                Tasks = new Queue<ProcessTask>(Tasks.Where(t => t.TaskType != ProcessTaskTypes.CreateNotes));
 
                 // The main note processor is stopped through its own button handler so that both
                 // note takers do not run at once. Its button text is the running flag.
@@ -574,10 +576,15 @@ namespace DorbeRex.Contents
                             }
                         }
 
-                    // Stopping the timer and clearing currentTask ends this task. After this,
-                    // AddTasks will start a new batch.
+                    // Stopping the timer and clearing currentTask ends this task; the next queued
+                    // task, if any, is launched. With none left, AddTasks will start a new batch.
                     tmrAlerts.Stop();
                     currentTask = null;
+                    if (Tasks.Count > 0)
+                    {
+                        currentTask = Tasks.Dequeue();
+                        LaunchTask(currentTask);
+                    }
                 }
             }
             catch (NonFatalException ex)
