@@ -149,9 +149,10 @@ namespace DorbeRex.Contents
 
                 status = 1;
                 // Adds at most one Deactivate and one Activate per definition. If an Activate is
-                // already queued, the new Deactivate is appended after it.
+                // already queued, the new Deactivate is put before it.
+                int activateIndex = pendingTasks.FindIndex(p => p.Definition != null && p.Definition.Equals(e.Definition) && p.TaskType == ProcessTaskTypes.Activate);
                 if (pendingTasks.Where(p => p.Definition != null && p.Definition.Equals(e.Definition) && p.TaskType == ProcessTaskTypes.Deactivate).Count() == 0)
-                    pendingTasks.Add(new ProcessTask(e.Definition, ProcessTaskTypes.Deactivate));
+                    pendingTasks.Insert(activateIndex < 0 ? pendingTasks.Count : activateIndex, new ProcessTask(e.Definition, ProcessTaskTypes.Deactivate));
 
                 status = 2;
                 if (pendingTasks.Where(p => p.Definition != null && p.Definition.Equals(e.Definition) && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
