@@ -15,7 +15,7 @@ namespace DorbeRex.Contents
     {
         /// <summary>
         /// Filled by Initialize and used to rebuild the list on Select All and Unselect All;
-        /// Process and Clear do not remove handled tasks from it.
+        /// Process and Clear leave in it only the tasks they did not handle.
         /// </summary>
         public List<DorbeRex.Business.ProcessTask> PendingTasks;
         private bool isCanProceed;
@@ -117,13 +117,13 @@ namespace DorbeRex.Contents
 
                 // Unticked tasks go back to the shared manager before processing starts, so they
                 // survive this panel closing.
-                GlobalVariables.PendingTaskManager.PendingTasks = remainingTasks;
+                GlobalVariables.PendingTaskManager.PendingTasks = PendingTasks = remainingTasks;
                 ShowData();
 
                 // see if there are any task processors with the same tag.  If so, have it process these, otherwise create new one
                 if (GlobalVariables.MainPage.documentGroup1.Items.Where(d => d.Caption.StartsWith("Task Processor")).Count() > 0)
                 {
-                    for (Int32 i = 1; i < GlobalVariables.MainPage.documentGroup1.Items.Count; i++)
+                    for (Int32 i = 0; i < GlobalVariables.MainPage.documentGroup1.Items.Count; i++)
                     {
                         if (GlobalVariables.MainPage.documentGroup1.Items[i].Caption.StartsWith("Task Processor"))
                         {
@@ -258,7 +258,7 @@ namespace DorbeRex.Contents
 
                 // The manager keeps only the unticked tasks, in the same order they appeared on
                 // screen.
-                GlobalVariables.PendingTaskManager.PendingTasks = notSelected;
+                GlobalVariables.PendingTaskManager.PendingTasks = PendingTasks = notSelected;
                 // Called with nulls just to recompute the button state; the handler does not use
                 // its arguments.
                 CheckBox_Checked(null, null);
