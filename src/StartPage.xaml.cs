@@ -139,9 +139,9 @@ namespace DorbeRex.Contents
             // processor is never opened while one is present.
             if (GlobalVariables.MainPage.documentGroup1.Items.Where(d => d.Caption.StartsWith("Creating Notes")).Count() > 0)
             {
-                // The scan starts at index 1, so a matching tab at index 0 is skipped and a new
-                // "Creating Notes" tab is added instead.
-                for (int i = 1; i < GlobalVariables.MainPage.documentGroup1.Items.Count; i++)
+                // The scan starts at index 0, so a matching tab is found wherever it stands, also
+                // after the start page tab was closed.
+                for (int i = 0; i < GlobalVariables.MainPage.documentGroup1.Items.Count; i++)
                 {
                     if (GlobalVariables.MainPage.documentGroup1.Items[i].Caption.StartsWith("Creating Notes"))
                     {
@@ -310,10 +310,10 @@ namespace DorbeRex.Contents
                 }
 
                 // An existing "Settings" tab is reused by exact caption match; as in ProcessNotes,
-                // index 0 is not searched.
+                // index 0 is searched too.
                 if (GlobalVariables.MainPage.documentGroup1.Items.Where(d => d.Caption == "Settings").Count() > 0)
                 {
-                    for (int i = 1; i < GlobalVariables.MainPage.documentGroup1.Items.Count;
+                    for (int i = 0; i < GlobalVariables.MainPage.documentGroup1.Items.Count;
                      i++)
                     {
                         if (GlobalVariables.MainPage.documentGroup1.Items[i].Caption == "Settings")
