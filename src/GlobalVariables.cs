@@ -125,7 +125,7 @@ namespace DorbeRex.Contents
             // another processor tab.
             if (((LayoutGroup)MainPage.documentGroup1).Items.Where(d => d.Caption.StartsWith("Task Processor")).ToList().Count() > 0)
             {
-                for (int x = 1; ((LayoutGroup)MainPage.documentGroup1).Items.Count > x; x++)
+                for (int x = 0; ((LayoutGroup)MainPage.documentGroup1).Items.Count > x; x++)
                 {
                     if (((LayoutGroup)MainPage.documentGroup1).Items[x].Caption.StartsWith("Task Processor"))
                     {
