@@ -52,10 +52,11 @@ namespace DorbeRex.Contents
                     cbThreadCount.Items.Add(new ComboBoxItem {Content = i, Style = null});
                 cbThreadCount.SelectedIndex = model.Settings.ThreadCount - 1;
 
+                // Without an immediate start the button shows whether a note taker already runs.
                 if (startImmediate)
                     model.StartMainNoteTaking(false);
                 else
-                    btnStartStop.Content = "Stop";
+                    btnStartStop.Content = model.NoteTaker != null && !model.NoteTaker.IsFinished ? "Stop" : "Start";
 
                 // The warnings, progress and status are polled every 500 ms rather than pushed by
                 // the model.
