@@ -117,8 +117,8 @@ namespace DorbeRex.Contents
         }
 
         /// <summary>
-        /// Raised for each hand the processor reads. Only the label change is sent to the
-        /// dispatcher; the result lists are filled on the raising thread.
+        /// Raised for each hand the processor reads. The label change and the filling of the
+        /// result lists are sent to the dispatcher, so the lists are only touched on the UI thread.
         /// </summary>
         private void np_handReady(object sender, HandReadyEventArgs e)
         {
@@ -140,9 +140,12 @@ namespace DorbeRex.Contents
                     {
                         if (pf.MyAction == (PreflopActions)this.actionType)
                         {
-                            this.resultHands.Add(e.Hand);
-                            this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name 
-                                + " " + roundDescriptor + " as his action #" + i2);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                this.resultHands.Add(e.Hand);
+                                this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name 
+                                    + " " + roundDescriptor + " as his action #" + i2);
+                            }));
                             // Records at most one match per hand, for the first player and action
                             // that match.
                             return;
@@ -166,9 +169,12 @@ namespace DorbeRex.Contents
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
                         {
-                            this.resultHands.Add(e.Hand);
-                            this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                + " " + roundDescriptor + " as his action #" + i2);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                this.resultHands.Add(e.Hand);
+                                this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
+                                    + " " + roundDescriptor + " as his action #" + i2);
+                            }));
                             return;
                         }
                         else
@@ -185,9 +191,12 @@ namespace DorbeRex.Contents
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
                         {
-                            this.resultHands.Add(e.Hand);
-                            this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                + " " + roundDescriptor + " as his action #" + i2);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                this.resultHands.Add(e.Hand);
+                                this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
+                                    + " " + roundDescriptor + " as his action #" + i2);
+                            }));
                             return;
                         }
                         else
@@ -205,9 +214,12 @@ namespace DorbeRex.Contents
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
                         {
-                            this.resultHands.Add(e.Hand);
-                            this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                + " " + roundDescriptor + " as his action #" + i2);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                this.resultHands.Add(e.Hand);
+                                this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
+                                    + " " + roundDescriptor + " as his action #" + i2);
+                            }));
                             return;
                         }
                         else
