@@ -137,18 +137,25 @@ namespace DorbeRex.Contents
                     {
                         foundCount++;
                         // lblNextSuccess_RequestNavigate finds successes by this "*SUCCESS*"
-                        // marker, so keep the two texts in step.
-                        resultDescriptions.Add("READ: " + formattedOutput + " *SUCCESS*" + "  PLAYER: " + p.Name );
-                        // resultHands and resultDescriptions must always be added to together,
-                        // because both are read with the same index.
-                        resultHands.Add(e.Hand);
+                        // marker, so keep the two texts in step. Both lists are filled on the UI
+                        // thread, where the timer and the buttons read them.
+                        Dispatcher.BeginInvoke(new Action(delegate
+                        {
+                            resultDescriptions.Add("READ: " + formattedOutput + " *SUCCESS*" + "  PLAYER: " + p.Name );
+                            // resultHands and resultDescriptions must always be added to together,
+                            // because both are read with the same index.
+                            resultHands.Add(e.Hand);
+                        }));
                     }
 
                     else if (isOpportunities)
                     {
                         opportunitiesCount++;
-                        resultDescriptions.Add("READ: " + formattedOutput + " *OPPORTUNITY*" + "  PLAYER: " + p.Name + " PROBLEM: " + nd.ErrorDescription);
-                        resultHands.Add(e.Hand);
+                        Dispatcher.BeginInvoke(new Action(delegate
+                        {
+                            resultDescriptions.Add("READ: " + formattedOutput + " *OPPORTUNITY*" + "  PLAYER: " + p.Name + " PROBLEM: " + nd.ErrorDescription);
+                            resultHands.Add(e.Hand);
+                        }));
                     }
                 }
                 // The search stops at 25 successes, at 250 opportunities once any success exists,
