@@ -539,7 +539,8 @@ namespace DorbeRex.Contents
                         foreach (ReadDescription desc in definitions)
                         {
                             // Each definition is evaluated in its own try. A definition that
-                            // throws adds no node, and the remaining definitions still run.
+                            // throws adds a node with its error, and the remaining definitions
+                            // still run.
                             try
                             {
                                 TreeViewItem childvalue = new TreeViewItem() { Header = desc.Name + ": SUCCESS", Style = null };
@@ -590,8 +591,9 @@ namespace DorbeRex.Contents
 
                                 p1notes.Items.Add(childvalue);
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                p1notes.Items.Add(new TreeViewItem() { Header = desc.Name + ": ERROR " + ex.Message, Style = null });
                             }
                         }
 
