@@ -42,7 +42,7 @@ namespace DorbeRex.Contents
         public static pnlTaskProcessor TaskProcessor;
 
         //Contains the Notes
-        public static HeroTableNotes HeroTableNotes { get { return Model != null ? Model.HeroTableNotes : new HeroTableNotes(null); } }
+        public static HeroTableNotes HeroTableNotes { get { return Model?.HeroTableNotes; } }
 
         public static bool IsNoteCreationRunning;
 

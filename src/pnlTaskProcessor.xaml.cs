@@ -576,11 +576,12 @@ namespace DorbeRex.Contents
                             }
                         }
 
-                    // Stopping the timer and clearing currentTask ends this task; the next queued
-                    // task, if any, is launched. With none left, AddTasks will start a new batch.
+                    // Stopping the timer and clearing currentTask ends this task; unless the user
+                    // stopped it, the next queued task is launched. With none left, AddTasks will
+                    // start a new batch.
                     tmrAlerts.Stop();
                     currentTask = null;
-                    if (Tasks.Count > 0)
+                    if (Tasks.Count > 0 && btnStartStop.Content.ToString() == "Stop")
                     {
                         currentTask = Tasks.Dequeue();
                         LaunchTask(currentTask);
