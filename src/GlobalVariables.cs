@@ -42,7 +42,7 @@ namespace DorbeRex.Contents
         public static pnlTaskProcessor TaskProcessor;
 
         //Contains the Notes
-        public static HeroTableNotes HeroTableNotes = new HeroTableNotes(Model);
+        public static HeroTableNotes HeroTableNotes { get { return Model?.HeroTableNotes; } }
 
         public static bool IsNoteCreationRunning;
 
@@ -125,7 +125,7 @@ namespace DorbeRex.Contents
             // another processor tab.
             if (((LayoutGroup)MainPage.documentGroup1).Items.Where(d => d.Caption.StartsWith("Task Processor")).ToList().Count() > 0)
             {
-                for (int x = 1; ((LayoutGroup)MainPage.documentGroup1).Items.Count > x; x++)
+                for (int x = 0; ((LayoutGroup)MainPage.documentGroup1).Items.Count > x; x++)
                 {
                     if (((LayoutGroup)MainPage.documentGroup1).Items[x].Caption.StartsWith("Task Processor"))
                     {
