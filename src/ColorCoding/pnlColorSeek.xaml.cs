@@ -250,10 +250,12 @@ namespace DorbeRex.Contents.ColorCoding
         private void PlayerLoader()
         {
             ReportItem rItem;
+            try
+            {
             foreach (AbstractPostgre dimon in model.Databases)
             {
-                // currentPlayers is overwritten per database; the progress lambda reads it later,
-                // so it divides by whichever list is current when it runs.
+                // currentPlayers is overwritten per database, so the progress below is worked
+                // out before the hop to the UI thread, from this database's list and index.
                 currentPlayers = dimon.GetAllPlayers(0);
                 int index = 0;
                 foreach (Player player in currentPlayers)
@@ -295,16 +297,27 @@ namespace DorbeRex.Contents.ColorCoding
                         results.Add(rItem);
                     }
                     
+                    // Percentage through the current database only, e.g. index 50 of 200
+                    // players gives 25; it restarts at 0 for each database.
+                    int completion = index * 100 / currentPlayers.Count;
                     this.pbStatus.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        // Percentage through the current database only, e.g. index 50 of 200
-                        // players gives 25; it restarts at 0 for each database.
-                        this.pbStatus.Value = index * 100 / currentPlayers.Count;
+                        this.pbStatus.Value = completion;
                     }));
                     
                     index++;
                     
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                // This runs on its own thread, so the error is shown on the UI thread.
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    ErrorHandler Err = new ErrorHandler(false, ex, "pnlColorSeek PlayerLoader ");
+                    Err.ShowDialog();
+                }));
             }
         }
 
