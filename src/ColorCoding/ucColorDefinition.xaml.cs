@@ -192,7 +192,27 @@ namespace DorbeRex.Contents.ColorCoding
             }
             var starsNotes = GlobalVariables.Model.Settings.StarsNotes;
 
-            var psn = PokerStarsNotes.LoadFile(starsNotes);
+            PokerStarsNotes psn;
+            try
+            {
+                psn = PokerStarsNotes.LoadFile(starsNotes);
+            }
+            catch (Exception ex)
+            {
+                // A notes file that cannot be read is reported on the UI thread, and the
+                // PokerStars list is hidden as when no notes file is set.
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
+                     new Action(() =>
+                     {
+                         lblStars.Visibility = Visibility.Hidden;
+                         lblStarsLoading.Visibility = Visibility.Hidden;
+                         if (ex is NonFatalException)
+                             MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                         else
+                             new RennoRio.Controls.ErrorHandler(false, ex, "loading PokerStars colors").ShowDialog();
+                     }));
+                return;
+            }
 
             BrushConverter bc = new BrushConverter();
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
