@@ -130,13 +130,23 @@ namespace DorbeRex.Contents.ColorCoding
                     {
 
                         // On cancel or shutdown the user decides whether the colours gathered so
-                        // far are written to disk; the stored resume point is not cleared here, so
-                        // a later run can continue from it.
+                        // far are written to disk, under the lock as the coder threads may still
+                        // add to them. The stored resume point is kept only when they are, so a
+                        // later run can continue from it; otherwise it is cleared.
                         if (onGameNotes != null)
                         {
                             if (System.Windows.Forms.MessageBox.Show("Would you like to save the colors that were already created?", "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                             {
-                                onGameNotes.SaveFile(model.Settings.OnGameNotes);
+                                lock (lockObj)
+                                {
+                                    onGameNotes.SaveFile(model.Settings.OnGameNotes);
+                                }
+                            }
+                            else
+                            {
+                                model.Settings.CurrentDatabaseColorCoding = "";
+                                model.Settings.LastPlayerColorCoded = 0;
+                                model.Settings.Save();
                             }
                         }
 
@@ -285,11 +295,8 @@ namespace DorbeRex.Contents.ColorCoding
 
         void cc_processComplete(object sender, EventArgs e)
         {
-            // isFinished is set first so the waiting loop ends even if saving the file below
-            // throws.
-            isFinished = true;
-
-
+            // isFinished is set last, in finally, so the waiting loop ends only once the file is
+            // saved or its error is set, even if saving the file below throws.
             try
             {
                 model.Settings.CurrentDatabaseColorCoding = "";
@@ -314,6 +321,10 @@ namespace DorbeRex.Contents.ColorCoding
                 model.Settings.Save();
 
                 exception = ex;
+            }
+            finally
+            {
+                isFinished = true;
             }
         }
 

@@ -173,12 +173,23 @@ namespace DorbeRex.Contents.ColorCoding
                     {
 
                         // On cancel or shutdown the user decides whether the labels gathered so
-                        // far are saved; the resume point is left in place for a later run.
+                        // far are saved, under the lock as the coder threads may still add to
+                        // them; the resume point is left in place for a later run only when they
+                        // are, and cleared otherwise.
                         if (starsNotes != null)
                         {
                             if (System.Windows.Forms.MessageBox.Show("Would you like to save the colors that were already created?", "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                             {
-                                starsNotes.SaveFile(model.Settings.StarsNotes , false);
+                                lock (lockObj)
+                                {
+                                    starsNotes.SaveFile(model.Settings.StarsNotes , false);
+                                }
+                            }
+                            else
+                            {
+                                model.Settings.CurrentDatabaseColorCoding = "";
+                                model.Settings.LastPlayerColorCoded = 0;
+                                model.Settings.Save();
                             }
                         }
 
@@ -323,10 +334,8 @@ namespace DorbeRex.Contents.ColorCoding
 
         void cc_processComplete(object sender, EventArgs e)
         {
-            // isFinished is set first so the waiting loop ends even if the save below throws.
-            isFinished = true;
-
-
+            // isFinished is set last, in finally, so the waiting loop ends only once the file is
+            // saved or its error is set, even if the save below throws.
             try
             {
                 model.Settings.CurrentDatabaseColorCoding = "";
@@ -351,6 +360,10 @@ namespace DorbeRex.Contents.ColorCoding
                 model.Settings.Save();
 
                 exception = ex;
+            }
+            finally
+            {
+                isFinished = true;
             }
         }
 

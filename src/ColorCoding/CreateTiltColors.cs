@@ -154,11 +154,22 @@ namespace DorbeRex.Contents.ColorCoding
                     if (this.CancellationPending || GlobalVariables.IsApplicationShuttingDown)
                     {
                         // On cancel or shutdown the user chooses whether to keep the colours
-                        // written so far; otherwise the file on disk is left untouched.
+                        // written so far (saved under the lock, as the coder threads may still
+                        // add notes); otherwise the file on disk is left untouched and the
+                        // resume point is cleared, as its players were never written.
                         if (tiltNotes != null && System.Windows.Forms.MessageBox.Show("Would you like to save the colors that were already created?",
                             "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                         {
-                            tiltNotes.SaveFile(model.Settings.FtpNotes);
+                            lock (lockObj)
+                            {
+                                tiltNotes.SaveFile(model.Settings.FtpNotes);
+                            }
+                        }
+                        else
+                        {
+                            model.Settings.CurrentDatabaseColorCoding = "";
+                            model.Settings.LastPlayerColorCoded = 0;
+                            model.Settings.Save();
                         }
                         coder.StopProcessing();
 
@@ -186,11 +197,10 @@ namespace DorbeRex.Contents.ColorCoding
 
         /// <summary>
         /// Called once all databases are done; clears the resume point before saving the notes
-        /// file.
+        /// file, and only then, in finally, sets isFinished so the worker ends after the save.
         /// </summary>
         void coder_processComplete(object sender, EventArgs e)
         {
-            isFinished = true;
             try
             {
                 model.Settings.CurrentDatabaseColorCoding = "";
@@ -208,6 +218,10 @@ namespace DorbeRex.Contents.ColorCoding
                 model.Settings.LastPlayerColorCoded = 0;
                 model.Settings.Save();
                 exception = ex;
+            }
+            finally
+            {
+                isFinished = true;
             }
         }
 
