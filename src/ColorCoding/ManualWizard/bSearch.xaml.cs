@@ -56,11 +56,11 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                 {
                     // Only the first parameter in Parameters is used, and npTop limits the number
                     // of results per database.
-                    foreach (SearchClass sc in ap.RunSearch(new List<ArbitraryParameter>() { Parameters[0] }, this.cblSites.SelectedItems.Cast<Sites>().ToList(), Convert.ToInt32(this.npTop.Value)))
+                    foreach (SearchClass sc in ap.RunSearch(new List<ArbitraryParameter>() { Parameters[0] }, this.cblSites.SelectedItems.Cast<string>().Select(site => (Sites)Enum.Parse(typeof(Sites), site)).ToList(), Convert.ToInt32(this.npTop.Value)))
                     {                        
-                        // Duplicate database IDs across databases are skipped, so the first
-                        // database found wins.
-                        if (SelectedPlayers.Where(p => p.Id == sc.ID).Count() == 0)
+                        // A player already selected from this database is skipped; the same ID
+                        // in another database is another player.
+                        if (SelectedPlayers.Where(p => p.Id == sc.ID && p.Database == ap).Count() == 0)
                         {
                             SelectedPlayers.Add(new Player(ap) { Id = sc.ID, Name = sc.Name, Site = sc.Site });
                         }
