@@ -90,9 +90,9 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                         
                         if (playerID != -1)
                         {
-                            // Players are deduplicated by database ID only, so the same name found
+                            // Players are deduplicated by database and ID, so the same name found
                             // on both sites is added twice.
-                            if (SelectedPlayers.Where(p => p.Id == playerID).Count() == 0)
+                            if (SelectedPlayers.Where(p => p.Id == playerID && p.Database == ap).Count() == 0)
                             {
                                 SelectedPlayers.Add(new Player(ap) { Id = playerID, Name = dr[0].ToString(), Site = currentSite });
                             }
@@ -112,7 +112,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                         currentSite = Sites.FullTilt;
                         if (playerID != -1)
                         {
-                            if (SelectedPlayers.Where(p => p.Id == playerID).Count() == 0)
+                            if (SelectedPlayers.Where(p => p.Id == playerID && p.Database == ap).Count() == 0)
                             {
                                 SelectedPlayers.Add(new Player(ap) { Id = playerID, Name = dr[0].ToString(), Site = currentSite });
                             }
@@ -120,6 +120,10 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                     }
                 }
 
+                // The move buttons fill the list item by item, so it is emptied before it is
+                // bound again.
+                lvSelectedPlayers.ItemsSource = null;
+                lvSelectedPlayers.Items.Clear();
                 lvSelectedPlayers.ItemsSource = SelectedPlayers;
 
                 MessageBox.Show(SelectedPlayers.Count + " players have been selected.\r\n\r\nYou can remove some or click the bottom right arrow to continue");

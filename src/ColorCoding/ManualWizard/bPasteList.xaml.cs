@@ -53,7 +53,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                     }
                     if (playerID != -1)
                     {
-                        if (SelectedPlayers.Where(p => p.Id == playerID).Count() == 0)
+                        if (SelectedPlayers.Where(p => p.Id == playerID && p.Database == ap).Count() == 0)
                         {
                             SelectedPlayers.Add(new Player(ap) { Id = playerID, Name = player.Trim(), Site = currentSite });
                         }
@@ -73,7 +73,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                     currentSite = Sites.FullTilt;
                     if (playerID != -1)
                     {
-                        if (SelectedPlayers.Where(p => p.Id == playerID).Count() == 0)
+                        if (SelectedPlayers.Where(p => p.Id == playerID && p.Database == ap).Count() == 0)
                         {
                             SelectedPlayers.Add(new Player(ap) { Id = playerID, Name = player.Trim(), Site = currentSite });
                         }
