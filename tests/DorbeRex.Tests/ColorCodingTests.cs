@@ -6,6 +6,7 @@ using System.Threading;
 using DorbeRex.Business;
 using DorbeRex.Business.ColorCoding;
 using DorbeRex.Business.Synchronization;
+using DorbeRex.Contents.ColorCoding.ManualWizard;
 using RennoRio.Business;
 using RennoRio.Business.Database;
 using Xunit;
@@ -159,6 +160,18 @@ namespace DorbeRex.Tests
             Assert.Equal("Bob|4", PokerStarsNotes.LoadFile(ManualColorCoder.StarsNotesFile).znotes.Select(n => n.player + "|" + n.label).Single());
             bob.Site = Sites.FullTilt;
             Assert.Null(ManualColorCoder.GiveColor(bob, out hero, false));
+        }
+
+        /// <summary>
+        /// The manual wizard's comparison of a player without a database (a manual colour) has
+        /// its one entry, dated the window's end, at every read.
+        /// </summary>
+        [Fact]
+        public void ComparisonWithoutDatabaseKeepsItsEntryAtEveryRead()
+        {
+            ClientManualComparison user = new ClientManualComparison(Sites.Stars) { SearchedPlayerName = "Bob", MaximumDate = new DateTime(2012, 3, 1) };
+            Assert.Single(user.PlayerPostals);
+            Assert.Equal(new DateTime(2012, 3, 1), user.lastHandPlayed);
         }
 
         #endregion

@@ -46,7 +46,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                                 database = null
                             });
                     }
-                    else if (playerContent[1] == "<BigBlind>")
+                    else if (playerContent.Length > 2 && playerContent[1] == "<BigBlind>")
                     {
                         // At each big blind line the seated players collected so far are compared
                         // with the selected players, then the seats are cleared.
@@ -111,10 +111,10 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
 
                 foreach (ClientManualComparison cmp in comparisons)
                 {
-                    // Ordered ascending, FirstOrDefault takes the lowest matching threshold, not
-                    // the closest one below.
-                    ClientManualComparison atEquityEntry = manualEntries.OrderBy(n => n.AtEquityPostal).ThenBy(n => n.HandWidePostal).Where(n => n.AtEquityPostal <= cmp.AtEquityPostal && n.SearchedPlayerSite == cmp.SearchedPlayerSite).FirstOrDefault();
-                    ClientManualComparison handWideEntry = manualEntries.OrderBy(n => n.AtEquityPostal).ThenBy(n => n.HandWidePostal).Where(n => n.HandWidePostal <= cmp.HandWidePostal && n.SearchedPlayerSite == cmp.SearchedPlayerSite).FirstOrDefault();
+                    // Ordered descending on the value compared, FirstOrDefault takes the
+                    // closest threshold at or below the player's value.
+                    ClientManualComparison atEquityEntry = manualEntries.OrderByDescending(n => n.AtEquityPostal).ThenBy(n => n.HandWidePostal).Where(n => n.AtEquityPostal <= cmp.AtEquityPostal && n.SearchedPlayerSite == cmp.SearchedPlayerSite).FirstOrDefault();
+                    ClientManualComparison handWideEntry = manualEntries.OrderByDescending(n => n.HandWidePostal).ThenBy(n => n.AtEquityPostal).Where(n => n.HandWidePostal <= cmp.HandWidePostal && n.SearchedPlayerSite == cmp.SearchedPlayerSite).FirstOrDefault();
 
                     // The at-equity match wins over the hand-wide one, and a player with no match
                     // gets ColorType 2 and no colour.
@@ -276,8 +276,10 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                         List<PlayerPostal> temp = new List<PlayerPostal>();
 
                         // Reads HandWidePostal, which reads Latest, which reads this property
-                        // again.
+                        // again and finds the empty list; that list is not kept, so every call
+                        // gets the fresh entry.
                         temp.Add(new PlayerPostal() { DateTime = this.MaximumDate, HandWidePostal = this.HandWidePostal, HandsPlayed = 0, Color = null });
+                        _PlayerPostals = null;
 
                         return temp;
                     }
