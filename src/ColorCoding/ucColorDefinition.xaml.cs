@@ -506,7 +506,7 @@ namespace DorbeRex.Contents.ColorCoding
                 Logger.WriteLog("step g", false);
                 // Assumes every child of pnlDefinitions is a CheckBox, which holds because
                 // LoadDefinitions adds only CheckBoxes. A box is ticked when its note output
-                // contains any saved entry as a substring, and unticked otherwise.
+                // equals a saved entry, and unticked otherwise.
                 foreach (CheckBox c in pnlDefinitions.Children)
                 {
                     if (c.Uid.StartsWith("cb"))
@@ -515,7 +515,7 @@ namespace DorbeRex.Contents.ColorCoding
                         Logger.WriteLog("step h", false);
                         foreach (var output in definition.NotesTaken)
                         {
-                            if (c.Tag.ToString().Contains(output))
+                            if (c.Tag.ToString() == output)
                             {
                                 ((CheckBox)c).IsChecked = true;
                                 found = true;
@@ -577,11 +577,12 @@ namespace DorbeRex.Contents.ColorCoding
         /// <summary>
         /// A custom file badge is inserted at position 1, so built-in badges shift by one while
         /// BadgeFile is set. GetSelectedDefinition checks BadgeFile before using SelectedIndex - 1
-        /// for that reason. The handler is attached after the initial selection, so loading does
-        /// not raise a change or open the file dialog.
+        /// for that reason. The handler is detached first and attached once after the selection,
+        /// so loading does not raise a change or open the file dialog.
         /// </summary>
         public void SetBadgeValue(int index, string fileName)
         {
+            cbBadge.SelectionChanged -= cbBadge_SelectionChanged;
             if (index >= 0)
             {
                 cbBadge.SelectedIndex = index + 1;
@@ -613,9 +614,9 @@ namespace DorbeRex.Contents.ColorCoding
                 AsWrMain.Badge badge = (AsWrMain.Badge)e.AddedItems[0];
 
                 // Picking "File..." opens a dialog. On OK, a 16x16-or-smaller image is inserted at
-                // position 1 and selected. On cancel, the previous item is selected again. The
-                // handler is detached around both selections so they do not re-enter this method
-                // and reopen the dialog.
+                // position 1 and selected. On cancel or a larger image, the previous item is
+                // selected again. The handler is detached around these selections so they do not
+                // re-enter this method and reopen the dialog.
                 if (badge.Text == "File...")
                 {
                     Forms.OpenFileDialog ofd = new Forms.OpenFileDialog();
@@ -624,8 +625,17 @@ namespace DorbeRex.Contents.ColorCoding
                     {
                         Drawing.Bitmap b = new Drawing.Bitmap(ofd.FileName);
                         if (b.Height > 16 || b.Width > 16)
+                        {
+                            // The previous item is selected again, as on cancel.
+                            cbBadge.SelectionChanged -= cbBadge_SelectionChanged;
+                            cbBadge.SelectedIndex = allBadges.IndexOf((AsWrMain.Badge)e.RemovedItems[0]);
+                            cbBadge.SelectionChanged += new SelectionChangedEventHandler(cbBadge_SelectionChanged);
                             throw new Exception("Badge images can be no larger than 16x16");
+                        }
 
+                        // A custom badge picked before is replaced, so only one is ever inserted.
+                        if (!string.IsNullOrEmpty(this.BadgeFile))
+                            allBadges.RemoveAt(1);
                         this.BadgeFile = ofd.FileName;
                         allBadges.Insert(1, new AsWrMain.Badge()
                         {
