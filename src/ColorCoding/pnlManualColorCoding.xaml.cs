@@ -181,6 +181,7 @@ namespace DorbeRex.Contents.ColorCoding
                         setPlayerData.PersistSelectedData();
                         setPlayerData.Visibility = System.Windows.Visibility.Hidden;
                         writeFile.Visibility = System.Windows.Visibility.Visible;
+                        selectedScreen = Screens.WriteFile;
                         imgBack.Visibility = System.Windows.Visibility.Hidden;
                         imgNext.Visibility = System.Windows.Visibility.Hidden;
                         lblBack.Visibility = System.Windows.Visibility.Hidden;

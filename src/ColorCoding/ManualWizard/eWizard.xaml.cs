@@ -37,7 +37,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
         }
 
         public eWizard(){
-            
+            InitializeComponent();
         }
 
         
