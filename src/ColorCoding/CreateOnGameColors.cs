@@ -128,6 +128,9 @@ namespace DorbeRex.Contents.ColorCoding
 
                     if (CancellationPending || GlobalVariables.IsApplicationShuttingDown)
                     {
+                        // The coder's completion after the stop is not heard, so the user's
+                        // answer below decides alone what is saved.
+                        coder.processComplete -= cc_processComplete;
 
                         // On cancel or shutdown the user decides whether the colours gathered so
                         // far are written to disk, under the lock as the coder threads may still

@@ -153,6 +153,9 @@ namespace DorbeRex.Contents.ColorCoding
                     System.Threading.Thread.Sleep(100);
                     if (this.CancellationPending || GlobalVariables.IsApplicationShuttingDown)
                     {
+                        // The coder's completion after the stop is not heard, so the user's
+                        // answer below decides alone what is saved.
+                        coder.processComplete -= new EventHandler<EventArgs>(coder_processComplete);
                         // On cancel or shutdown the user chooses whether to keep the colours
                         // written so far (saved under the lock, as the coder threads may still
                         // add notes); otherwise the file on disk is left untouched and the
