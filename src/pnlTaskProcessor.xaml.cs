@@ -135,7 +135,7 @@ namespace DorbeRex.Contents
                             task.Definition.SaveToFile(GlobalVariables.NoteDefinitionPath + "\\" + task.Definition.Name);
 
                         // This task type advances from nr_ProgressChanged when progress reaches
-                        // 100. Its RunWorkerCompleted handler only resets the definition's totals.
+                        // 100. Its RunWorkerCompleted handler resets the definition's totals, or reports a failure.
                         worker = new NoteRemover(model, model.Databases, task.Definition, model.Settings.HighlightNotes, model.Settings.IsShowPercentage, model.Settings.AddSpaceBetweenGroups); 
                         (worker as NoteRemover).ProgressChanged += new ProgressChangedEventHandler(nr_ProgressChanged);
                         (worker as NoteRemover).RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
@@ -228,8 +228,11 @@ namespace DorbeRex.Contents
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // The finished remover is the sender: by now the worker field may hold the next task's
-            // worker, launched from nr_ProgressChanged at 100 percent.
-            if (sender.GetType() == typeof(NoteRemover))
+            // worker, launched from nr_ProgressChanged at 100 percent. A failed removal never
+            // reaches 100, so it takes the error path of the other workers and keeps its totals.
+            if (e.Result is Exception)
+                colorRemover_RunWorkerCompleted(sender, e);
+            else if (sender.GetType() == typeof(NoteRemover))
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                 {
                     var definition = (sender as NoteRemover).Definition;
