@@ -225,7 +225,27 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                 return;
             }
 
-            PokerStarsNotes psn = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
+            PokerStarsNotes psn;
+            try
+            {
+                psn = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
+            }
+            catch (Exception ex)
+            {
+                // A notes file that cannot be read is reported on the UI thread, and the
+                // PokerStars list is hidden as when no notes file is set.
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                    {
+                        lblStars.Visibility = Visibility.Collapsed;
+                        cbStars.Visibility = Visibility.Collapsed;
+                        lblStarsLoading.Visibility = Visibility.Collapsed;
+                        if (ex is RennoRio.Business.NonFatalException)
+                            MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        else
+                            new RennoRio.Controls.ErrorHandler(false, ex, "loading PokerStars colors").ShowDialog();
+                    }));
+                return;
+            }
             System.Windows.Media.BrushConverter bc = new BrushConverter();
             // Control changes must happen on the UI thread, so they are marshalled through the
             // Dispatcher.
