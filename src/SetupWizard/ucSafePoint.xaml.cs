@@ -38,7 +38,7 @@ namespace DorbeRex.Contents.SetupWizard
                 // the container lives.
                 container.btnCancel.Click += new RoutedEventHandler(btnCancel_Click);
 
-                int databaseSize;
+                int errorCode;
 
                 // Returns each database name mapped to its tracker type; only "PT3" and "HEM"
                 // entries are backed up, others are skipped.
@@ -47,7 +47,7 @@ namespace DorbeRex.Contents.SetupWizard
                     GlobalVariables.Model.Settings.PortNumber,
                     GlobalVariables.Model.Settings.Username,
                     Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"),
-                    out databaseSize);
+                    out errorCode);
 
                 List<AbstractPostgre> databases = new List<AbstractPostgre>();
 
