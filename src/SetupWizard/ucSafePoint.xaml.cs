@@ -82,9 +82,9 @@ namespace DorbeRex.Contents.SetupWizard
                 }
 
                 // Kept in the archiver field, so that the cancel handler can stop it.
-                NoteArchiver noteArchiver = archiver = new NoteArchiver(databases);
-                noteArchiver.ProgressChanged += new ProgressChangedEventHandler(archiver_ProgressChanged);
-                noteArchiver.RunWorkerAsync();
+                archiver = new NoteArchiver(databases);
+                archiver.ProgressChanged += new ProgressChangedEventHandler(archiver_ProgressChanged);
+                archiver.RunWorkerAsync();
             }
             catch (Exception ex)
             {
