@@ -65,7 +65,7 @@ namespace DorbeRex.Contents.SetupWizard
             {
                 try
                 {
-                    PokerStarsNotes tilt = PokerStarsNotes.LoadFile(this.txtStarsNoteFile.Text.Trim());
+                    PokerStarsNotes stars = PokerStarsNotes.LoadFile(this.txtStarsNoteFile.Text.Trim());
                     GlobalVariables.Model.Settings.StarsNotes = this.txtStarsNoteFile.Text.Trim();
                 }
                 catch
