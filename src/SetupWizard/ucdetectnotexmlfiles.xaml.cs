@@ -171,8 +171,8 @@ namespace DorbeRex.Contents.SetupWizard
                 else
                 {
                     username = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-                    string[] splitter = username.Split('\\');
-                    username = splitter[username.Split('\\').Length - 1];
+                    string[] parts = username.Split('\\');
+                    username = parts[parts.Length - 1];
                     homedir = @"c:\users\" + username + @"\AppData\Local\PokerStars\";
                 }
                 if (Directory.Exists(homedir))
