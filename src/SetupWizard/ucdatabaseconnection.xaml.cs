@@ -13,7 +13,7 @@ namespace DorbeRex.Contents.SetupWizard
     public partial class ucDatabaseConnection : BaseWizardPanel
     {
         /// <summary>
-        /// Never read or written by the shown code.
+        /// Never read or written.
         /// </summary>
         private bool nextClicked = false;
         private ConnectionStringFinder finder;
