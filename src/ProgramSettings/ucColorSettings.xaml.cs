@@ -126,7 +126,7 @@ namespace DorbeRex.Contents.ProgramSettings
         /// <summary>
         /// Browses for the Party Poker notes file and limits the dialog to .txt files.
         /// </summary>
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void btnPartyBrowse_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
             open.FileName = "";
