@@ -174,12 +174,12 @@ namespace DorbeRex.Contents.ProgramSettings
         /// </summary>
         private void btnOnGame_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-            openFileDialog1.FileName = "";
+            System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
+            open.FileName = "";
 
-            if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                this.txtOnGameFile.Text = openFileDialog1.FileName;
+                this.txtOnGameFile.Text = open.FileName;
             }
         }
     }
