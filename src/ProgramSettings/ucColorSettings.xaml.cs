@@ -78,7 +78,7 @@ namespace DorbeRex.Contents.ProgramSettings
             // ColorCodingDateTime and lets Save finish.
             try
             {
-                GlobalVariables.Model.Settings.ColorCodingDateTime = (DateTime)this.scheduleTime.DateTimeValue.Value;
+                GlobalVariables.Model.Settings.ColorCodingDateTime = this.scheduleTime.DateTimeValue.Value;
             }
             catch
             {
