@@ -95,7 +95,7 @@ namespace DorbeRex.Contents.ProgramSettings
                 // not necessary in pt3windows, since general tab is disappeared.
                 if (GlobalController.ApplicationMode == ApplicationMode.PT3Windows)
                 {
-                    this.label1.Visibility = this.label2.Visibility = this.label3.Visibility = this.label4.Visibility = Visibility.Collapsed;
+                    this.lblServer.Visibility = this.lblLogin.Visibility = this.lblPort.Visibility = this.lblPassword.Visibility = Visibility.Collapsed;
                     this.txtServerName.Visibility = this.txtPortNumber.Visibility = this.txtLoginName.Visibility = this.txtPassword.Visibility = this.lbDatabases.Visibility = Visibility.Collapsed;
                     this.btnConnect.Visibility = Visibility.Collapsed;
                 }
