@@ -178,7 +178,7 @@ namespace DorbeRex.Contents.ProgramSettings
                                                                            this.txtPassword.Password,
                                                                            out errorCode);
 
-                List<Pt3Postgre> tables = new List<Pt3Postgre>();
+                List<Pt3Postgre> databases = new List<Pt3Postgre>();
                 foreach (var database2AppType in database2AppTypeList)
                 {
                     // hide the HM2 database when DorbeRex standalone mode is used!
@@ -195,7 +195,7 @@ namespace DorbeRex.Contents.ProgramSettings
                         }
                         // The connection values come from the saved settings, not from the text
                         // boxes. The list only uses DbName and IsActive from each entry.
-                        tables.Add(new Pt3Postgre(GlobalVariables.Model.Settings.ServerName,
+                        databases.Add(new Pt3Postgre(GlobalVariables.Model.Settings.ServerName,
                                                   GlobalVariables.Model.Settings.PortNumber,
                                                   GlobalVariables.Model.Settings.Username,
                                                   GlobalVariables.Model.Settings.Password,
@@ -211,7 +211,7 @@ namespace DorbeRex.Contents.ProgramSettings
                     }
                 }
 
-                this.lbDatabases.ItemsSource = tables;
+                this.lbDatabases.ItemsSource = databases;
 
                 // These values are stored only after listing the databases succeeds. A failed
                 // connection or a non-numeric port, buffer or cache size throws first, so nothing
