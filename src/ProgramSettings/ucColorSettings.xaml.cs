@@ -78,7 +78,7 @@ namespace DorbeRex.Contents.ProgramSettings
             // ColorCodingDateTime and lets Save finish.
             try
             {
-                GlobalVariables.Model.Settings.ColorCodingDateTime = (DateTime)this.scheduleTime.DateTimeValue.Value;
+                GlobalVariables.Model.Settings.ColorCodingDateTime = this.scheduleTime.DateTimeValue.Value;
             }
             catch
             {
@@ -126,7 +126,7 @@ namespace DorbeRex.Contents.ProgramSettings
         /// <summary>
         /// Browses for the Party Poker notes file and limits the dialog to .txt files.
         /// </summary>
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void btnPartyBrowse_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
             open.FileName = "";
@@ -174,12 +174,12 @@ namespace DorbeRex.Contents.ProgramSettings
         /// </summary>
         private void btnOnGame_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-            openFileDialog1.FileName = "";
+            System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
+            open.FileName = "";
 
-            if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                this.txtOnGameFile.Text = openFileDialog1.FileName;
+                this.txtOnGameFile.Text = open.FileName;
             }
         }
     }

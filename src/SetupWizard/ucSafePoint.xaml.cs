@@ -38,7 +38,7 @@ namespace DorbeRex.Contents.SetupWizard
                 // the container lives.
                 container.btnCancel.Click += new RoutedEventHandler(btnCancel_Click);
 
-                int databaseSize;
+                int errorCode;
 
                 // Returns each database name mapped to its tracker type; only "PT3" and "HEM"
                 // entries are backed up, others are skipped.
@@ -47,7 +47,7 @@ namespace DorbeRex.Contents.SetupWizard
                     GlobalVariables.Model.Settings.PortNumber,
                     GlobalVariables.Model.Settings.Username,
                     Security.DecryptString(GlobalVariables.Model.Settings.Password, "SALT_PLACEHOLDER"),
-                    out databaseSize);
+                    out errorCode);
 
                 List<AbstractPostgre> databases = new List<AbstractPostgre>();
 
@@ -82,9 +82,9 @@ namespace DorbeRex.Contents.SetupWizard
                 }
 
                 // Kept in the archiver field, so that the cancel handler can stop it.
-                NoteArchiver noteArchiver = archiver = new NoteArchiver(databases);
-                noteArchiver.ProgressChanged += new ProgressChangedEventHandler(archiver_ProgressChanged);
-                noteArchiver.RunWorkerAsync();
+                archiver = new NoteArchiver(databases);
+                archiver.ProgressChanged += new ProgressChangedEventHandler(archiver_ProgressChanged);
+                archiver.RunWorkerAsync();
             }
             catch (Exception ex)
             {

@@ -65,7 +65,7 @@ namespace DorbeRex.Contents.SetupWizard
             {
                 try
                 {
-                    PokerStarsNotes tilt = PokerStarsNotes.LoadFile(this.txtStarsNoteFile.Text.Trim());
+                    PokerStarsNotes stars = PokerStarsNotes.LoadFile(this.txtStarsNoteFile.Text.Trim());
                     GlobalVariables.Model.Settings.StarsNotes = this.txtStarsNoteFile.Text.Trim();
                 }
                 catch
@@ -171,8 +171,8 @@ namespace DorbeRex.Contents.SetupWizard
                 else
                 {
                     username = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-                    string[] splitter = username.Split('\\');
-                    username = splitter[username.Split('\\').Length - 1];
+                    string[] parts = username.Split('\\');
+                    username = parts[parts.Length - 1];
                     homedir = @"c:\users\" + username + @"\AppData\Local\PokerStars\";
                 }
                 if (Directory.Exists(homedir))
