@@ -252,11 +252,11 @@ namespace DorbeRex.Contents.ColorCoding
             ReportItem rItem;
             try
             {
-            foreach (AbstractPostgre dimon in model.Databases)
+            foreach (AbstractPostgre database in model.Databases)
             {
                 // currentPlayers is overwritten per database, so the progress below is worked
                 // out before the hop to the UI thread, from this database's list and index.
-                currentPlayers = dimon.GetAllPlayers(0);
+                currentPlayers = database.GetAllPlayers(0);
                 int index = 0;
                 foreach (Player player in currentPlayers)
                 {
@@ -279,7 +279,7 @@ namespace DorbeRex.Contents.ColorCoding
                             rItem.Player = player;
                             rItem.Category = cd.Description;
                             rItem.SiteName = player.SiteAsString;
-                            rItem.DatabaseName = dimon.Name;
+                            rItem.DatabaseName = database.Name;
 
                             results.Add(rItem);
                         }
@@ -293,7 +293,7 @@ namespace DorbeRex.Contents.ColorCoding
                         rItem.Player = player;
                         rItem.Category = "Uncolored";
                         rItem.SiteName = player.SiteAsString;
-                        rItem.DatabaseName = dimon.Name;
+                        rItem.DatabaseName = database.Name;
                         results.Add(rItem);
                     }
                     
