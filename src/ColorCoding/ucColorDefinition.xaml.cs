@@ -219,7 +219,7 @@ namespace DorbeRex.Contents.ColorCoding
                 new Action(() =>
                 {
                     foreach (var l in psn.labels)
-                        holder.Add(new ColorHolder { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index.ToString())), Index = l.index });
+                        holder.Add(new ColorHolder { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index)), Index = l.index });
 
                     // SetSelectedDefinition may already have run and stored the raw index string
                     // as SelectedValue, because the list was still empty then. That value is kept
@@ -517,14 +517,14 @@ namespace DorbeRex.Contents.ColorCoding
                         {
                             if (c.Tag.ToString() == output)
                             {
-                                ((CheckBox)c).IsChecked = true;
+                                c.IsChecked = true;
                                 found = true;
                             }
                         }
 
                         Logger.WriteLog("step i", false);
                         if (!found)
-                            ((CheckBox)c).IsChecked = false;
+                            c.IsChecked = false;
                     }
                 }
 
@@ -533,8 +533,8 @@ namespace DorbeRex.Contents.ColorCoding
                 foreach (var label in definition.NotesTaken)
                 {
                     Logger.WriteLog("step j", false);
-                    if (RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.ToString().Replace(" ", ""), typeof(CheckBox)) != null)
-                        ((CheckBox)RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.ToString().Replace(" ", ""), typeof(CheckBox))).IsChecked = true;
+                    if (RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.Replace(" ", ""), typeof(CheckBox)) != null)
+                        ((CheckBox)RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.Replace(" ", ""), typeof(CheckBox))).IsChecked = true;
                 }
                 Logger.WriteLog("step k", false);
 

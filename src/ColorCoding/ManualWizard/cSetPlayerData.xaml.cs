@@ -253,7 +253,7 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
             {
                 foreach (PokerStarsNotes.label l in psn.labels)
                 {
-                    holder.Add(new ColorHolder() { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index.ToString())) });
+                    holder.Add(new ColorHolder() { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index)) });
                 }
 
                 cbStars.Items.Clear();
