@@ -164,12 +164,12 @@ namespace DorbeRex.Contents.ColorCoding
         /// </summary>
         private string ConvertStarsColor(PokerStarsNotes psn, string index)
         {
-            string first = psn.labels.First(l => l.index == index).color.PadLeft(6, '0');
+            string hex = psn.labels.First(l => l.index == index).color.PadLeft(6, '0');
 
             // Stored label colors are read as BGR hex, so the byte pairs are swapped into RGB for
             // a "#RRGGBB" brush; e.g. "FF8000" (padded to six digits) becomes "0080FF". Throws if
             // no label has the given index.
-            return first.Substring(4) + first.Substring(2, 2) + first.Substring(0, 2);
+            return hex.Substring(4) + hex.Substring(2, 2) + hex.Substring(0, 2);
         }
 
         /// <summary>
