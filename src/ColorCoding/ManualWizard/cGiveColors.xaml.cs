@@ -64,15 +64,15 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
             {
                 if (!p.AssignedColor.IsBlank)
                 {
-                    Player hereosPlayer = null;
-                    ColorDefinition colorDef= DorbeRex.Business.ColorCoding.ManualColorCoder.GiveColor(p, out hereosPlayer, false);
+                    Player heroesPlayer = null;
+                    ColorDefinition colorDef= DorbeRex.Business.ColorCoding.ManualColorCoder.GiveColor(p, out heroesPlayer, false);
                     // A null colour means the note could not be written; the player is skipped
                     // without an error.
                     if (colorDef == null)
                     {
                         //failed to write note
                     }
-                    else if (hereosPlayer == null)
+                    else if (heroesPlayer == null)
                     {
                         throw new Exception("this shouldn't have returned null XQ313d2");
                     }
