@@ -24,11 +24,11 @@ namespace DorbeRex.Contents.ColorCoding
         {
             try
             {
-                FullTiltNotes files = FullTiltNotes.LoadFile(GlobalVariables.Model.Settings.FtpNotes);
+                FullTiltNotes notefile = FullTiltNotes.LoadFile(GlobalVariables.Model.Settings.FtpNotes);
                 FullTiltNotes newNotefile = new FullTiltNotes();
                 int cnt = 0;
-                int totalCnt = files.NOTES.Count;
-                foreach (FullTiltNotes.NOTE note in files.NOTES)
+                int totalCnt = notefile.NOTES.Count;
+                foreach (FullTiltNotes.NOTE note in notefile.NOTES)
                 {
                     cnt++;
                     if (note.Text != null)

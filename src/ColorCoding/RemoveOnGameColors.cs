@@ -24,12 +24,12 @@ namespace DorbeRex.Contents.ColorCoding
         {
             try
             {
-                OnGameNotes files = OnGameNotes.LoadFile(GlobalVariables.Model.Settings.OnGameNotes);
+                OnGameNotes notefile = OnGameNotes.LoadFile(GlobalVariables.Model.Settings.OnGameNotes);
                 OnGameNotes newNotefile = new OnGameNotes();
 
-                int totalCnt = files.Players.Count;
+                int totalCnt = notefile.Players.Count;
                 int cnt = 0;
-                foreach (OnGamePlayer note in files.Players)
+                foreach (OnGamePlayer note in notefile.Players)
                 {
                     cnt++;
                     if (note.Notes != null)

@@ -24,13 +24,13 @@ namespace DorbeRex.Contents.ColorCoding
         {
             try
             {
-                PokerStarsNotes files = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
+                PokerStarsNotes notefile = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
                 PokerStarsNotes newNotefile = new PokerStarsNotes();
-                newNotefile.labels = files.labels;
-                int totalCnt = files.znotes.Count;
+                newNotefile.labels = notefile.labels;
+                int totalCnt = notefile.znotes.Count;
                 int cnt = 0;
 
-                foreach (PokerStarsNotes.note note in files.znotes)
+                foreach (PokerStarsNotes.note note in notefile.znotes)
                 {
                     cnt++;
                     if (note.Note != null)
