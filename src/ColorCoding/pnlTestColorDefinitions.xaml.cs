@@ -73,8 +73,8 @@ namespace DorbeRex.Contents.ColorCoding
                 {
                     // Runs a database search on every keystroke on the UI thread, so the
                     // "Loading..." text may not appear until the search has finished.
-                    List<Player> temp = postgre.GetPlayerByPartialName(txtPlayerName.Text.Trim(), sites);
-                    foreach (Player p in temp)
+                    List<Player> found = postgre.GetPlayerByPartialName(txtPlayerName.Text.Trim(), sites);
+                    foreach (Player p in found)
                     {
                         if (players.Where(l => l.Name == p.Name && l.Site == p.Site).Count() == 0)
                         {
