@@ -102,9 +102,9 @@ namespace DorbeRex.Contents.ColorCoding.ManualWizard
                 {
                     if (p.Site == Sites.Stars &&  (from c in comparisons where c.SearchedPlayerName.ToLower() == p.Name.ToLower() select c).Count() == 0)
                     {
-                        ClientManualComparison temp = new ClientManualComparison(Sites.Stars);
-                        AbstractPostgre.GetPlayerInformationBasedOnID(p.Name, temp);
-                        comparisons.Add(temp);
+                        ClientManualComparison comparison = new ClientManualComparison(Sites.Stars);
+                        AbstractPostgre.GetPlayerInformationBasedOnID(p.Name, comparison);
+                        comparisons.Add(comparison);
                     }
                 }
 
