@@ -190,12 +190,11 @@ namespace DorbeRex.Contents.ColorCoding
                      }));
                 return;
             }
-            var starsNotes = GlobalVariables.Model.Settings.StarsNotes;
 
             PokerStarsNotes psn;
             try
             {
-                psn = PokerStarsNotes.LoadFile(starsNotes);
+                psn = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
             }
             catch (Exception ex)
             {
