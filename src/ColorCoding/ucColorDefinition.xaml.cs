@@ -164,12 +164,12 @@ namespace DorbeRex.Contents.ColorCoding
         /// </summary>
         private string ConvertStarsColor(PokerStarsNotes psn, string index)
         {
-            string first = psn.labels.First(l => l.index == index).color.PadLeft(6, '0');
+            string hex = psn.labels.First(l => l.index == index).color.PadLeft(6, '0');
 
             // Stored label colors are read as BGR hex, so the byte pairs are swapped into RGB for
             // a "#RRGGBB" brush; e.g. "FF8000" (padded to six digits) becomes "0080FF". Throws if
             // no label has the given index.
-            return first.Substring(4) + first.Substring(2, 2) + first.Substring(0, 2);
+            return hex.Substring(4) + hex.Substring(2, 2) + hex.Substring(0, 2);
         }
 
         /// <summary>
@@ -190,12 +190,11 @@ namespace DorbeRex.Contents.ColorCoding
                      }));
                 return;
             }
-            var starsNotes = GlobalVariables.Model.Settings.StarsNotes;
 
             PokerStarsNotes psn;
             try
             {
-                psn = PokerStarsNotes.LoadFile(starsNotes);
+                psn = PokerStarsNotes.LoadFile(GlobalVariables.Model.Settings.StarsNotes);
             }
             catch (Exception ex)
             {
@@ -219,7 +218,7 @@ namespace DorbeRex.Contents.ColorCoding
                 new Action(() =>
                 {
                     foreach (var l in psn.labels)
-                        holder.Add(new ColorHolder { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index.ToString())), Index = l.index });
+                        holder.Add(new ColorHolder { Color = (Brush)bc.ConvertFrom("#" + ConvertStarsColor(psn, l.index)), Index = l.index });
 
                     // SetSelectedDefinition may already have run and stored the raw index string
                     // as SelectedValue, because the list was still empty then. That value is kept
@@ -517,14 +516,14 @@ namespace DorbeRex.Contents.ColorCoding
                         {
                             if (c.Tag.ToString() == output)
                             {
-                                ((CheckBox)c).IsChecked = true;
+                                c.IsChecked = true;
                                 found = true;
                             }
                         }
 
                         Logger.WriteLog("step i", false);
                         if (!found)
-                            ((CheckBox)c).IsChecked = false;
+                            c.IsChecked = false;
                     }
                 }
 
@@ -533,8 +532,8 @@ namespace DorbeRex.Contents.ColorCoding
                 foreach (var label in definition.NotesTaken)
                 {
                     Logger.WriteLog("step j", false);
-                    if (RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.ToString().Replace(" ", ""), typeof(CheckBox)) != null)
-                        ((CheckBox)RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.ToString().Replace(" ", ""), typeof(CheckBox))).IsChecked = true;
+                    if (RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.Replace(" ", ""), typeof(CheckBox)) != null)
+                        ((CheckBox)RennoRio.Controls.UIHelper.FindChild(pnlDefinitions, "cb" + label.Replace(" ", ""), typeof(CheckBox))).IsChecked = true;
                 }
                 Logger.WriteLog("step k", false);
 
