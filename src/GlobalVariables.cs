@@ -123,16 +123,16 @@ namespace DorbeRex.Contents
         {
             // The match is by caption prefix, so renaming the tab would make every call open
             // another processor tab.
-            if (((LayoutGroup)MainPage.documentGroup1).Items.Where(d => d.Caption.StartsWith("Task Processor")).ToList().Count() > 0)
+            if (MainPage.documentGroup1.Items.Where(d => d.Caption.StartsWith("Task Processor")).ToList().Count() > 0)
             {
-                for (int x = 0; ((LayoutGroup)MainPage.documentGroup1).Items.Count > x; x++)
+                for (int x = 0; MainPage.documentGroup1.Items.Count > x; x++)
                 {
-                    if (((LayoutGroup)MainPage.documentGroup1).Items[x].Caption.StartsWith("Task Processor"))
+                    if (MainPage.documentGroup1.Items[x].Caption.StartsWith("Task Processor"))
                     {
                         //There's already a task processor tab open, so we can just add our tasks to the processing queue of that one.
-                        pnlTaskProcessor tabControl = (pnlTaskProcessor)((LayoutGroup)MainPage.documentGroup1).Items[x];
+                        pnlTaskProcessor tabControl = (pnlTaskProcessor)MainPage.documentGroup1.Items[x];
                         tabControl.AddTasks(tasks);
-                        ((LayoutGroup)MainPage.documentGroup1).SelectedTabIndex = x;
+                        MainPage.documentGroup1.SelectedTabIndex = x;
                         // Stop at the first matching tab so the tasks are queued only once.
                         return;
                     }
@@ -141,10 +141,10 @@ namespace DorbeRex.Contents
 
             //If we get here, then it's the first time we've tried to show this tab, so it needs to be shown.
             pnlTaskProcessor control = new pnlTaskProcessor(model, tasks) { Caption = "Task Processor" };
-            ((LayoutGroup)MainPage.documentGroup1).Items.Add(control);
+            MainPage.documentGroup1.Items.Add(control);
 
             //Switch to the last tab.
-            ((LayoutGroup)MainPage.documentGroup1).SelectedTabIndex = ((LayoutGroup)MainPage.documentGroup1).Items.Count - 1;
+            MainPage.documentGroup1.SelectedTabIndex = MainPage.documentGroup1.Items.Count - 1;
         }
 
         #endregion Process task methods

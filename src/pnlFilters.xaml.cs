@@ -312,8 +312,8 @@ namespace DorbeRex.Contents
 
             // Removes the first document in documentGroup1 whose caption is exactly "Filters".
             // Once the caption carries the unsaved "*", it no longer matches.
-            if (((LayoutGroup)GlobalVariables.MainPage.documentGroup1).Items.Where(i => i.Caption == "Filters").Count() > 0)
-                ((LayoutGroup)GlobalVariables.MainPage.documentGroup1).Items.Remove(((LayoutGroup)GlobalVariables.MainPage.documentGroup1).Items.Where(i => i.Caption == "Filters").First());            
+            if (GlobalVariables.MainPage.documentGroup1.Items.Where(i => i.Caption == "Filters").Count() > 0)
+                GlobalVariables.MainPage.documentGroup1.Items.Remove(GlobalVariables.MainPage.documentGroup1.Items.Where(i => i.Caption == "Filters").First());            
         }
 
         private void cbCashHands_Checked(object sender, RoutedEventArgs e)
