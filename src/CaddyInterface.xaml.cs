@@ -1231,10 +1231,10 @@ namespace DorbeRex.Contents {
           return;
         }
         foreach (ReadDescription rd in lbActiveNoteDefinitions.View.SelectedRows.ToArray()) {
-          if (this.documentGroup1.Items.Where<BaseLayoutItem>(d => d.Caption.Replace("*", "") == rd.Name.ToString()).Count() > 0) {
+          if (this.documentGroup1.Items.Where<BaseLayoutItem>(d => d.Caption.Replace("*", "") == rd.Name).Count() > 0) {
             if (lbActiveNoteDefinitions.View.SelectedRows.Count == 1) {
               for (x = 1; x < this.documentGroup1.Items.Count; x++) {
-                if (this.documentGroup1.Items[x].Caption.Replace("*", "") == rd.Name.ToString()) {
+                if (this.documentGroup1.Items[x].Caption.Replace("*", "") == rd.Name) {
                   this.documentGroup1.SelectedTabIndex = x;
                   return;
                 }
@@ -1267,14 +1267,14 @@ namespace DorbeRex.Contents {
     void ModifyInactiveDefinitions() {
       int x = 1;
       try {
-        if (((ListView)lbInactiveNoteDefinitions).SelectedItems.Count == 0) {
+        if (lbInactiveNoteDefinitions.SelectedItems.Count == 0) {
           return;
         }
-        foreach (ReadDescription rd in ((ListView)lbInactiveNoteDefinitions).SelectedItems) {
-          if (this.documentGroup1.Items.Where<BaseLayoutItem>(d => d.Caption.Replace("*", "") == rd.Name.ToString()).Count() > 0) {
-            if (((ListView)lbInactiveNoteDefinitions).SelectedItems.Count == 1) {
+        foreach (ReadDescription rd in lbInactiveNoteDefinitions.SelectedItems) {
+          if (this.documentGroup1.Items.Where<BaseLayoutItem>(d => d.Caption.Replace("*", "") == rd.Name).Count() > 0) {
+            if (lbInactiveNoteDefinitions.SelectedItems.Count == 1) {
               for (x = 1; x < this.documentGroup1.Items.Count; x++) {
-                if (this.documentGroup1.Items[x].Caption.Replace("*", "") == rd.Name.ToString()) {
+                if (this.documentGroup1.Items[x].Caption.Replace("*", "") == rd.Name) {
                   this.documentGroup1.SelectedTabIndex = x;
                   return;
                 }
@@ -1596,8 +1596,8 @@ namespace DorbeRex.Contents {
               model.Settings.Groupings = load.Groupings;
               GlobalController.OrderedPrefixes.Clear();
               int i = 0;
-              foreach (string str1 in load.Groupings.Split(';')) {
-                GlobalController.OrderedPrefixes.Add(str1.ToString(), i++);
+              foreach (string prefix in load.Groupings.Split(';')) {
+                GlobalController.OrderedPrefixes.Add(prefix, i++);
               }
               model.Settings.PriorityList = load.PriorityList;
               model.Settings.Save();
