@@ -80,18 +80,18 @@ namespace DorbeRex.Contents {
       }
 
       if (model.BrokenColorDefinitions != null && model.BrokenColorDefinitions.Count > 0) {
-        string str = "";
-        foreach (string s in model.BrokenColorDefinitions) {
-          str += s + "\r\n";
+        string names = "";
+        foreach (string name in model.BrokenColorDefinitions) {
+          names += name + "\r\n";
         }
-        MessageBox.Show("Some of your color definitions refer to HM2 stats that have been deleted.  They have been made inactive.  Unfortunately, HEM deletes some of their stats occasionally which means definitions need to be adjusted\r\nThe names of the color definitions are:\r\n" + str);
+        MessageBox.Show("Some of your color definitions refer to HM2 stats that have been deleted.  They have been made inactive.  Unfortunately, HEM deletes some of their stats occasionally which means definitions need to be adjusted\r\nThe names of the color definitions are:\r\n" + names);
       }
       if (model.BrokenNoteDefinitions != null && model.BrokenNoteDefinitions.Count > 0) {
-        string str = "";
-        foreach (string s in model.BrokenNoteDefinitions) {
-          str += s + "\r\n";
+        string names = "";
+        foreach (string name in model.BrokenNoteDefinitions) {
+          names += name + "\r\n";
         }
-        MessageBox.Show("Some of your composite definitions refer to HM2 stats that have been deleted.  They have been made inactive.  Unfortunately, HEM deletes some of their stats occasionally which means definitions need to be adjusted\r\nThe names of the composite definitions are:\r\n" + str);
+        MessageBox.Show("Some of your composite definitions refer to HM2 stats that have been deleted.  They have been made inactive.  Unfortunately, HEM deletes some of their stats occasionally which means definitions need to be adjusted\r\nThe names of the composite definitions are:\r\n" + names);
       }
       tmrSave = new DispatcherTimer();
       tmrSave.Interval = new TimeSpan(0, 1, 0);
@@ -1570,12 +1570,12 @@ namespace DorbeRex.Contents {
           string location = "temp_files";
           Directory.CreateDirectory(location);
           string locationRoot = System.IO.Path.GetFullPath(location) + System.IO.Path.DirectorySeparatorChar;
-          foreach (ZipEntry e1 in file) {
-            string target = System.IO.Path.GetFullPath(System.IO.Path.Combine(location, e1.FileName));
+          foreach (ZipEntry entry in file) {
+            string target = System.IO.Path.GetFullPath(System.IO.Path.Combine(location, entry.FileName));
             if (!target.StartsWith(locationRoot, StringComparison.OrdinalIgnoreCase)) {
               continue;
             }
-            e1.Extract(location, ExtractExistingFileAction.OverwriteSilently);
+            entry.Extract(location, ExtractExistingFileAction.OverwriteSilently);
           }
           //import the new ones and reload
           string[] files = Directory.GetFiles(location);
@@ -1699,8 +1699,8 @@ namespace DorbeRex.Contents {
       rdNew.TotalRuntime = 0;
       if (!string.IsNullOrEmpty(rdNew.BadgeFile)) {
         string badgePath = model.AppDataPath + "\\DorbeRexBadges\\";
-        FileInfo fi1 = new FileInfo(rdNew.BadgeFile);
-        rdNew.BadgeFile = badgePath + fi1.Name;
+        FileInfo badgeFi = new FileInfo(rdNew.BadgeFile);
+        rdNew.BadgeFile = badgePath + badgeFi.Name;
       }
       if (!model.DefinitionPath.ToLower().In<string>(new string[] { "", "c:\\", "d:\\" })) {
         rdNew.SaveToFile(model.DefinitionPath + "\\" + rdNew.Name);
