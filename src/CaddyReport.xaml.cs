@@ -172,7 +172,7 @@ namespace DorbeRex.Contents
 
         private void NoteTaker_handProcessed(object sender, Business.NotesFoundEventArgs e)
         {
-            CaddyReportItem item, foo;
+            CaddyReportItem item, discarded;
 
             try
             {
@@ -210,8 +210,8 @@ namespace DorbeRex.Contents
                             GlobalVariables.NewHandItems = RennoRio.Business.Extensions.RealReverse<CaddyReportItem>(GlobalVariables.NewHandItems);
                             while (GlobalVariables.NewHandItems.Count > 100)
                             {
-                                foo = null;
-                                GlobalVariables.NewHandItems.TryPop(out foo);
+                                discarded = null;
+                                GlobalVariables.NewHandItems.TryPop(out discarded);
                             }
                             GlobalVariables.NewHandItems = RennoRio.Business.Extensions.RealReverse<CaddyReportItem>(GlobalVariables.NewHandItems);
                         }
@@ -227,7 +227,7 @@ namespace DorbeRex.Contents
 
         private void NoteTaker_caddyReportItemReady(object sender, Business.CaddyReportEventArgs e)
         {
-            CaddyReportItem foo;
+            CaddyReportItem discarded;
 
             //ensure size isn't too big!
             if (GlobalVariables.CaddyReportItems.Count > 100)
@@ -235,8 +235,8 @@ namespace DorbeRex.Contents
                 GlobalVariables.CaddyReportItems = GlobalVariables.CaddyReportItems.RealReverse();
                 while (GlobalVariables.CaddyReportItems.Count > 100)
                 {
-                    foo = null;
-                    GlobalVariables.CaddyReportItems.TryPop(out foo);
+                    discarded = null;
+                    GlobalVariables.CaddyReportItems.TryPop(out discarded);
                 }
                 GlobalVariables.CaddyReportItems = GlobalVariables.CaddyReportItems.RealReverse();
             }
@@ -322,7 +322,7 @@ namespace DorbeRex.Contents
 
             // This return skips UpdateTableListing, so the tables grid fills only at the first
             // table timer tick, up to a minute later.
-            if (model.NoteTaker != null && ((HandProcessor)model.NoteTaker).PercentComplete == 100)
+            if (model.NoteTaker != null && model.NoteTaker.PercentComplete == 100)
             {
                 this.lblNoHands.Visibility = Visibility.Collapsed;
                 return;
@@ -357,24 +357,24 @@ namespace DorbeRex.Contents
         {
             try
             {
-                int index1 = notesGrid.View.FocusedRowHandle;
-                int index2 = handsGrid.View.FocusedRowHandle;
+                int focusedNoteRow = notesGrid.View.FocusedRowHandle;
+                int focusedHandRow = handsGrid.View.FocusedRowHandle;
 
-                if (index1 >= 0)
+                if (focusedNoteRow >= 0)
                 {
-                    CaddyReportItem item = (CaddyReportItem)notesGrid.GetRow(index1);
+                    CaddyReportItem item = (CaddyReportItem)notesGrid.GetRow(focusedNoteRow);
                 }
 
-                if (index2 >= 0)
+                if (focusedHandRow >= 0)
                 {
-                    CaddyReportItem item = (CaddyReportItem)handsGrid.GetRow(index2);
+                    CaddyReportItem item = (CaddyReportItem)handsGrid.GetRow(focusedHandRow);
                 }
 
                 notesGrid.DataSource = GlobalVariables.CaddyReportItems.ToList();
-                List<CaddyReportItem> temp = GlobalVariables.NewHandItems.ToList();
-                handsGrid.DataSource = temp;
+                List<CaddyReportItem> handItems = GlobalVariables.NewHandItems.ToList();
+                handsGrid.DataSource = handItems;
 
-                foreach (CaddyReportItem item in temp)
+                foreach (CaddyReportItem item in handItems)
                 {
                     if (item.HeroCard1 == null)
                     {
@@ -501,7 +501,7 @@ namespace DorbeRex.Contents
                     markRequested(this, new HandMarkEventArgs() 
                     { 
                         GameNumber = h.HandNumber,
-                        SiteID = (Int32)RennoRio.Business.Database.AbstractPostgre.GetHemSite(h.Site)
+                        SiteID = RennoRio.Business.Database.AbstractPostgre.GetHemSite(h.Site)
                     });
                 }
                 else
