@@ -124,10 +124,8 @@ namespace DorbeRex.Contents
 
             foreach (var definition in validatedDefinitions)
             {
-                ReadDescription rd = definition;
-
                 // Compares by reference. The definitionModified handler uses Equals instead.
-                if (pendingTasks.Where(p => p.Definition == rd && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
+                if (pendingTasks.Where(p => p.Definition == definition && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
                     pendingTasks.Add(new ProcessTask(definition, ProcessTaskTypes.Activate));
             }
 
