@@ -36,10 +36,10 @@ namespace DorbeRex.Contents
         {
             pendingTasks = new List<ProcessTask>();
             this.model = model;
-            model.definitionActivated += GlobalVariables_definitionActivated;
-            model.definitionInactivated += GlobalVariables_definitionInactivated;
-            model.definitionModified += GlobalVariables_definitionModified;
-            model.definitionCreated += GlobalVariables_definitionCreated;
+            model.definitionActivated += model_definitionActivated;
+            model.definitionInactivated += model_definitionInactivated;
+            model.definitionModified += model_definitionModified;
+            model.definitionCreated += model_definitionCreated;
             model.requestClearTasks += model_requestClearTasks;
             // This subscribes to a static event, so it keeps this instance alive for as long as
             // the process runs.
@@ -106,7 +106,7 @@ namespace DorbeRex.Contents
         /// every NewInValidated definition are dropped and queued again, so each of them ends up
         /// with exactly one.
         /// </summary>
-        void GlobalVariables_definitionCreated(object sender, DefinitionCreatedArgs e )
+        void model_definitionCreated(object sender, DefinitionCreatedArgs e )
         {
             if (e.Definition.IsComposite)
                 return;
@@ -135,7 +135,7 @@ namespace DorbeRex.Contents
             ShowTaskAdvisory();            
         }
 
-        void GlobalVariables_definitionModified(object sender, DefinitionModifiedArgs e)
+        void model_definitionModified(object sender, DefinitionModifiedArgs e)
         {
             // Records the last step reached, so the error log shows where the failure happened: 1
             // is the deactivate check, 2 the activate check, 3 raising the event, 4 the advisory.
@@ -173,7 +173,7 @@ namespace DorbeRex.Contents
             }
         }
 
-        void GlobalVariables_definitionInactivated(object sender, DefinitionInactivatedArgs e)
+        void model_definitionInactivated(object sender, DefinitionInactivatedArgs e)
         {
             if (e.Definition.IsComposite)
                 return; 
@@ -187,7 +187,7 @@ namespace DorbeRex.Contents
             ShowTaskAdvisory();
         }
 
-        void GlobalVariables_definitionActivated(object sender, DefinitionActivatedArgs e)
+        void model_definitionActivated(object sender, DefinitionActivatedArgs e)
         {
             if (e.Definition.IsComposite)
                 return;
