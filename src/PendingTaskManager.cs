@@ -111,18 +111,18 @@ namespace DorbeRex.Contents
             if (e.Definition.IsComposite)
                 return;
 
-            var validatedDefinitions = model.AllNoteDefinitions.Where(d => d.State == ReadDescriptionStates.NewInValidated).ToList();
+            var newDefinitions = model.AllNoteDefinitions.Where(d => d.State == ReadDescriptionStates.NewInValidated).ToList();
             
             List<string> createNames = new List<string>();
-            foreach (var validatedDefinition in validatedDefinitions)
-                createNames.Add(validatedDefinition.Name);
+            foreach (var newDefinition in newDefinitions)
+                createNames.Add(newDefinition.Name);
 
             var activateTasks = pendingTasks.Where(d => (d.TaskType == ProcessTaskTypes.Activate && Extensions.In(d.Definition.Name, createNames.ToArray()))).ToList();
             foreach (var activateTask in activateTasks)
                 pendingTasks.Remove(activateTask);
 
 
-            foreach (var definition in validatedDefinitions)
+            foreach (var definition in newDefinitions)
             {
                 // Compares by reference. The definitionModified handler uses Equals instead.
                 if (pendingTasks.Where(p => p.Definition == definition && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
