@@ -14,25 +14,25 @@ namespace DorbeRex.Contents
         /// Holds the control built in the constructor so Destroy can release it; null after
         /// Destroy, which makes a second Destroy do nothing.
         /// </summary>
-        ucSeek seek2 = null;
+        ucSeek seekControl = null;
 
         public pnlSeek(CaddyModel model, RennoRio.Business.ReadDescription description, bool isOpportunities)
         {
             InitializeComponent();
             Caption = "Seek Output";
-            seek2 = new ucSeek(model, description, isOpportunities);
+            seekControl = new ucSeek(model, description, isOpportunities);
             // Clearing drops the ucSeek declared in the XAML, so only the one built with this
             // model and description is shown.
             MainGrid.Children.Clear();
-            MainGrid.Children.Add(seek2);
+            MainGrid.Children.Add(seekControl);
         }
 
         public void Destroy()
         {
-            if (seek2 != null)
-                seek2.DestroyContents();
+            if (seekControl != null)
+                seekControl.DestroyContents();
 
-            seek2 = null;
+            seekControl = null;
             MainGrid.Children.Clear();
         }
     }
