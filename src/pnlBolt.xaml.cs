@@ -135,7 +135,7 @@ namespace DorbeRex.Contents
                 {
                     // Counts the player's actions from 1, so the description reads "action #1" for
                     // the first action of the round.
-                    int i2 = 1;
+                    int actionNumber = 1;
                     foreach (PreflopAction pf in tp.CurrentHand.PreFlopActions)
                     {
                         if (pf.MyAction == (PreflopActions)this.actionType)
@@ -144,7 +144,7 @@ namespace DorbeRex.Contents
                             {
                                 this.resultHands.Add(e.Hand);
                                 this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name 
-                                    + " " + roundDescriptor + " as his action #" + i2);
+                                    + " " + roundDescriptor + " as his action #" + actionNumber);
                             }));
                             // Records at most one match per hand, for the first player and action
                             // that match.
@@ -152,7 +152,7 @@ namespace DorbeRex.Contents
                         }
                         else
                         {
-                            i2++;
+                            actionNumber++;
                         }
                     }
                 }
@@ -164,7 +164,7 @@ namespace DorbeRex.Contents
                 roundDescriptor = "on the flop";
                 foreach (TablePlayer tp in e.Hand.PlayersByName.Values)
                 {
-                    int i2 = 1;
+                    int actionNumber = 1;
                     foreach (PostflopAction pf in tp.CurrentHand.FlopActions)
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
@@ -173,20 +173,20 @@ namespace DorbeRex.Contents
                             {
                                 this.resultHands.Add(e.Hand);
                                 this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                    + " " + roundDescriptor + " as his action #" + i2);
+                                    + " " + roundDescriptor + " as his action #" + actionNumber);
                             }));
                             return;
                         }
                         else
                         {
-                            i2++;
+                            actionNumber++;
                         }
                     }
                 }
                 roundDescriptor = "on the turn";
                 foreach (TablePlayer tp in e.Hand.PlayersByName.Values)
                 {
-                    int i2 = 1;
+                    int actionNumber = 1;
                     foreach (PostflopAction pf in tp.CurrentHand.TurnActions)
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
@@ -195,13 +195,13 @@ namespace DorbeRex.Contents
                             {
                                 this.resultHands.Add(e.Hand);
                                 this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                    + " " + roundDescriptor + " as his action #" + i2);
+                                    + " " + roundDescriptor + " as his action #" + actionNumber);
                             }));
                             return;
                         }
                         else
                         {
-                            i2++;
+                            actionNumber++;
                         }
                     }
                 }
@@ -209,7 +209,7 @@ namespace DorbeRex.Contents
                 roundDescriptor = "on the river";
                 foreach (TablePlayer tp in e.Hand.PlayersByName.Values)
                 {
-                    int i2 = 1;
+                    int actionNumber = 1;
                     foreach (PostflopAction pf in tp.CurrentHand.RiverActions)
                     {
                         if (pf.MyAction == (PostflopActions)this.actionType)
@@ -218,13 +218,13 @@ namespace DorbeRex.Contents
                             {
                                 this.resultHands.Add(e.Hand);
                                 this.resultDescriptions.Add("Action " + this.actionDescription + " was performed by player " + tp.Name
-                                    + " " + roundDescriptor + " as his action #" + i2);
+                                    + " " + roundDescriptor + " as his action #" + actionNumber);
                             }));
                             return;
                         }
                         else
                         {
-                            i2++;
+                            actionNumber++;
                         }
                     }
                 }
