@@ -35,12 +35,12 @@ namespace DorbeRex.Contents
             int rowNumber = 1;
             foreach (var word in model.WordMappings.Words.OrderBy(k => k.Key))
             {
-                string type = word.Key;
-                if (type == "")
+                string key = word.Key;
+                if (key == "")
                     continue;
 
                 Label lbl = new Label();
-                lbl.Content = type;
+                lbl.Content = key;
 
                 TextBox txt = new TextBox();
                 txt.Text = word.Value;
@@ -79,11 +79,11 @@ namespace DorbeRex.Contents
             try
             {
                 var words = new SerializableDictionary<string, string>();
-                foreach (UIElement obj in innerGrid.Children)
+                foreach (UIElement child in innerGrid.Children)
                 {
-                    if (obj.GetType() == typeof(TextBox))
+                    if (child.GetType() == typeof(TextBox))
                     {
-                        TextBox txt = (TextBox)obj;
+                        TextBox txt = (TextBox)child;
                         words.Add((string)txt.Tag, txt.Text.Trim());
                     }
                 }
@@ -105,9 +105,9 @@ namespace DorbeRex.Contents
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = "http://www.rennorio.com/videos/note-output-editor/note-output-editor.html";
-                Process runme = new Process();
-                runme.StartInfo = startInfo;
-                runme.Start();
+                Process process = new Process();
+                process.StartInfo = startInfo;
+                process.Start();
             }
             catch { }
         }
