@@ -13,18 +13,18 @@ namespace DorbeRex.Contents
     {
 
 
-        public pnlDefinitionAnalysis(ReadDescription read)
+        public pnlDefinitionAnalysis(ReadDescription definition)
         {
             InitializeComponent();
-            this.anal.LoadDefinition(read);
+            this.definitionAnalysis.LoadDefinition(definition);
         }
 
         //make gc quicker
         public void CancelAll()
         {
-            anal.IsClosing = true;
-            anal.Terminate();
-            anal = null;
+            definitionAnalysis.IsClosing = true;
+            definitionAnalysis.Terminate();
+            definitionAnalysis = null;
         }
 
     }
