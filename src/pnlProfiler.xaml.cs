@@ -37,10 +37,10 @@ namespace DorbeRex.Contents
             // Points are cleared first so each refresh shows the four current totals, not an
             // ever-growing set.
             bar.Points.Clear();
-            bar.Points.Add(new SeriesPoint("Pulling hands", (double)GlobalController.TimePullingHands));
-            bar.Points.Add(new SeriesPoint("Computing stats", (double)GlobalController.TimeComputingStats));
-            bar.Points.Add(new SeriesPoint("Applying definitions", (double)GlobalController.TimeApplyingDefinitions));
-            bar.Points.Add(new SeriesPoint("Writing notes", (double)GlobalController.TimeWritingNotes));
+            bar.Points.Add(new SeriesPoint("Pulling hands", GlobalController.TimePullingHands));
+            bar.Points.Add(new SeriesPoint("Computing stats", GlobalController.TimeComputingStats));
+            bar.Points.Add(new SeriesPoint("Applying definitions", GlobalController.TimeApplyingDefinitions));
+            bar.Points.Add(new SeriesPoint("Writing notes", GlobalController.TimeWritingNotes));
         }
     }
 }
