@@ -137,8 +137,8 @@ namespace DorbeRex.Contents
                         // This task type advances from nr_ProgressChanged when progress reaches
                         // 100. Its RunWorkerCompleted handler resets the definition's totals, or reports a failure.
                         worker = new NoteRemover(model, model.Databases, task.Definition, model.Settings.HighlightNotes, model.Settings.IsShowPercentage, model.Settings.AddSpaceBetweenGroups); 
-                        (worker as NoteRemover).ProgressChanged += new ProgressChangedEventHandler(nr_ProgressChanged);
-                        (worker as NoteRemover).RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+                        worker.ProgressChanged += new ProgressChangedEventHandler(nr_ProgressChanged);
+                        worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
                         worker.RunWorkerAsync();
                         break;
                     case ProcessTaskTypes.RemoveNoteColors:
@@ -566,7 +566,7 @@ namespace DorbeRex.Contents
 
                     // Processed definitions are returned to the ToRead state so that a later run
                     // picks them up again.
-                    foreach (ReadDescription rd in (noteTaker as NoteProcessor).Definitions)
+                    foreach (ReadDescription rd in noteTaker.Definitions)
                         if (model.AllNoteDefinitions.Where(d => d.ID == rd.ID).Count() > 0)
                         {
                             ReadDescription def = model.AllNoteDefinitions.Where(d => d.ID == rd.ID).First();
