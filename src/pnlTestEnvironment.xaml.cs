@@ -308,7 +308,7 @@ namespace DorbeRex.Contents
                     residenthand.Items.Add(residentriver);
                 }
 
-                TreeViewItem player1 = new TreeViewItem() { Header = "Players", Style = null };
+                TreeViewItem players = new TreeViewItem() { Header = "Players", Style = null };
                 // Only players with a hand in this hand are listed. Players who are merely seated
                 // are skipped.
                 foreach (TablePlayer player in table.PlayersByName.Values)
@@ -325,8 +325,8 @@ namespace DorbeRex.Contents
 
                         // Net result is converted to big blinds, e.g. a net of 5 with a big blind
                         // of 0.5 shows "10.00 big blinds".
-                        TreeViewItem p1header0 = new TreeViewItem() { Header = "Net: " + (player.CurrentHand.Stats.NetAmount / player.CurrentHand.Hand.BigBlind).ToString("0.00") + " big blinds", Style = null };
-                        p1.Items.Add(p1header0);
+                        TreeViewItem p1net = new TreeViewItem() { Header = "Net: " + (player.CurrentHand.Stats.NetAmount / player.CurrentHand.Hand.BigBlind).ToString("0.00") + " big blinds", Style = null };
+                        p1.Items.Add(p1net);
 
                         TreeViewItem p1preflop = new TreeViewItem() { Header = "Pre flop", Style = null };
 
@@ -549,7 +549,7 @@ namespace DorbeRex.Contents
                                 bool isStrengthRead = false;
                                 // Snapshot of this player's implicit strength and weakness flags
                                 // per street, attached to the note so the formatter can use them.
-                                ImplicitStrengthStatutes str = new ImplicitStrengthStatutes()
+                                ImplicitStrengthStatutes implicitStatus = new ImplicitStrengthStatutes()
                                 {
                                     IsFlopImplicitStrength = player.CurrentHand.IsFlopImplicitStrength,
                                     IsFlopImplicitWeakness = player.CurrentHand.IsFlopImplicitWeakness,
@@ -582,7 +582,7 @@ namespace DorbeRex.Contents
                                         Instances = 1,
                                         Definition = desc
                                     };
-                                    note.ImplicitStatus = str;
+                                    note.ImplicitStatus = implicitStatus;
                                     note.Player = player.Player;
                                     // The note is formatted as it would be for a real hand, with
                                     // one instance, and shown in quotes after "SUCCESS".
@@ -599,14 +599,14 @@ namespace DorbeRex.Contents
 
                         p1.Items.Add(p1notes);
 
-                        player1.Items.Add(p1);
+                        players.Items.Add(p1);
                     }
 
                 // The old results are cleared only after the whole tree is built, so a run that
                 // throws leaves the previous results on screen.
                 tvResults.Items.Clear();
                 tvResults.Items.Add(residenthand);
-                tvResults.Items.Add(player1);
+                tvResults.Items.Add(players);
                 
                 // Shown after the results are in place. Ticking the box saves the setting, so the
                 // message stops appearing on later runs.
