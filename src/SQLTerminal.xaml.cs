@@ -23,18 +23,18 @@ namespace DorbeRex.Contents
                 // is shown as a message box.
                 DataTable result = model.Databases[0].RunManualQuery(txtInput.Text.Trim());
 
-                string x = "";
+                string output = "";
                 // Prints one "column: value" entry per cell, each followed by a blank line; a
                 // query returning no rows leaves the output empty.
                 foreach (DataRow row in result.Rows)
                 {
                     foreach (DataColumn col in result.Columns)
                     {
-                        x += col.Caption + ": ";
-                        x += row[col.Caption].ToString() + "\r\n\r\n";
+                        output += col.Caption + ": ";
+                        output += row[col.Caption].ToString() + "\r\n\r\n";
                     }
                 }
-                txtOutput.Text = x;
+                txtOutput.Text = output;
 
             }
             catch (Exception ex)

@@ -50,16 +50,16 @@ namespace DorbeRex.Contents
         /// </summary>
         private void Refresh(Object o)
         {
-            String tempString;
+            String message;
             try
             {
                 StringBuilder sb = new StringBuilder();
 
                 while(pendingMessages.Count > 0)
                 {
-                    tempString = "";
-                    pendingMessages.TryDequeue(out tempString);
-                    sb.Append(tempString);
+                    message = "";
+                    pendingMessages.TryDequeue(out message);
+                    sb.Append(message);
                 }
 
                 this.Dispatcher.BeginInvoke(
