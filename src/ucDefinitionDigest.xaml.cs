@@ -239,7 +239,7 @@ namespace DorbeRex.Contents
         /// Fetches the full definition XML for the clicked row and opens it in a preview popup
         /// without saving. Tag is unboxed as long, matching DisplayDefinition.ID.
         /// </summary>
-        private void lblPlayHand_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        private void lblPreview_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             try
             {

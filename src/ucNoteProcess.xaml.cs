@@ -198,7 +198,7 @@ namespace DorbeRex.Contents
         /// Shows a snapshot of the current errors. Errors raised later do not appear in an open
         /// viewer.
         /// </summary>
-        private void lblPlayHand_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        private void hlErrors_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             try
             {

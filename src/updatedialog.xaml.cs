@@ -11,7 +11,7 @@ namespace DorbeRex.Contents
         {
             InitializeComponent();
         }
-        private void lblPlayHand_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        private void hlReleaseNotes_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
             try
             {
