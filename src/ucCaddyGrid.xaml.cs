@@ -231,9 +231,9 @@ namespace DorbeRex.Contents
                 // leaves the control marked as not worth showing.
                 CommonLoad(playerID, playerName, caddyNotes.Where(nd => nd.Definition.ID.ToString().In(definitionIDs.ToArray())).ToList(), model);
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
-                Logger.WriteError("error getting popup grid for player: " + playerID + " " + eee.Message);
+                Logger.WriteError("error getting popup grid for player: " + playerID + " " + ex.Message);
                 IsWorthy = false;
             }
         }
@@ -395,15 +395,15 @@ namespace DorbeRex.Contents
                     // then stays in column 0 only.
                     if (nd.Instances > 0)
                     {
-                        var bi3 = new BitmapImage();
-                        bi3.BeginInit();
-                        bi3.BaseUri = new Uri("pack://application:,,,/DorbeRex.Contents", UriKind.Absolute);
-                        bi3.UriSource = new Uri("/DorbeRex.Contents;component/Images/play_small.png", UriKind.Relative);
-                        bi3.EndInit();
+                        var playIcon = new BitmapImage();
+                        playIcon.BeginInit();
+                        playIcon.BaseUri = new Uri("pack://application:,,,/DorbeRex.Contents", UriKind.Absolute);
+                        playIcon.UriSource = new Uri("/DorbeRex.Contents;component/Images/play_small.png", UriKind.Relative);
+                        playIcon.EndInit();
                         Image img = new Image();
 
                         img.Width = 15;
-                        img.Source = bi3;
+                        img.Source = playIcon;
                         img.Tag = nd;
                         img.Cursor = System.Windows.Input.Cursors.Hand;
                         img.MouseDown +=new MouseButtonEventHandler(imgBolt_MouseDown);
