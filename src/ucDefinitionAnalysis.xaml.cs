@@ -235,21 +235,21 @@ namespace DorbeRex.Contents
                 int prev = 0;
                 for (int i = 0; i < matchingNotes.Count; i++)
                 {
-                    int num = matchingNotes[i].Success;
+                    int value = matchingNotes[i].Success;
                     
                     // A value past the current upper bound closes the bar. The label uses the real
                     // first and last values seen, for example "20% - 28%", not the bucket bounds.
-                    if (num > rangeEnd && rangeStart != -1)
+                    if (value > rangeEnd && rangeStart != -1)
                     {
                         if (rangeStart == prev)
                             serie.Points.Add(new SeriesPoint(rangeStart + "%", total));
                         else
                             serie.Points.Add(new SeriesPoint(rangeStart + "% - " + prev + "%", total));
-                        rangeStart = num;
+                        rangeStart = value;
                         // The bound moves up by whole widths until it covers the value, so empty
                         // bands make no bars. For example, from bound 30, value 55 with width 10
                         // moves the bound to 60.
-                        while (num > rangeEnd)
+                        while (value > rangeEnd)
                             rangeEnd += range;
                         // The current player starts the new bar, so its count begins at 1, not 0.
                         total = 1;
@@ -257,12 +257,12 @@ namespace DorbeRex.Contents
                     else
                     {
                         if (rangeStart == -1)
-                            rangeStart = num;
+                            rangeStart = value;
                         total++;
-                        if (num > rangeEnd)
+                        if (value > rangeEnd)
                             rangeEnd += range;
                     }
-                    prev = num;
+                    prev = value;
                 }
                 // The last open bar is emitted after the loop. It always has at least one player,
                 // because the list is not empty.
@@ -320,28 +320,28 @@ namespace DorbeRex.Contents
                 decimal prev = new decimal(0);
                 for (int i = 0; i < matchingNotes.Count; i++)
                 {
-                    decimal num = matchingNotes[i].BigBlindsPerHand;
+                    decimal value = matchingNotes[i].BigBlindsPerHand;
 
-                    if (num > rangeEnd && rangeStart != -1)
+                    if (value > rangeEnd && rangeStart != -1)
                     {
                         if (rangeStart == prev)
                             serie.Points.Add(new SeriesPoint(rangeStart.ToString("0") + "bb/hand", total));
                         else
                             serie.Points.Add(new SeriesPoint(rangeStart.ToString("0") + " - " + prev.ToString("0") + "bb/hand", total));
-                        rangeStart = num;
-                        while (num > rangeEnd)
+                        rangeStart = value;
+                        while (value > rangeEnd)
                             rangeEnd += range;
                         total = 1;
                     }
                     else
                     {
                         if (rangeStart == -1)
-                            rangeStart = num;
+                            rangeStart = value;
                         total++;
-                        if (num > rangeEnd)
+                        if (value > rangeEnd)
                             rangeEnd += range;
                     }
-                    prev = num;
+                    prev = value;
                 }
                 if (total > 0)
                 {
@@ -396,16 +396,16 @@ namespace DorbeRex.Contents
                 int prev = 0;
                 for (int i = 0; i < matchingNotes.Count; i++)
                 {
-                    int num = matchingNotes[i].Success;
+                    int value = matchingNotes[i].Success;
 
-                    if (num > rangeEnd && rangeStart != -1)
+                    if (value > rangeEnd && rangeStart != -1)
                     {
                         if (rangeStart == prev)
                             serie.Points.Add(new SeriesPoint(rangeStart + "%", (double)profit / total));
                         else
                             serie.Points.Add(new SeriesPoint(rangeStart + "% - " + prev + "%", (double)profit / total));
-                        rangeStart = num;
-                        while (num > rangeEnd)
+                        rangeStart = value;
+                        while (value > rangeEnd)
                             rangeEnd += range;
                         // The player that opens a bar seeds both the profit sum and the count. For
                         // example, NetBigBlinds 4 and then 2 in the same bar plot as 6/2 = 3.
@@ -415,13 +415,13 @@ namespace DorbeRex.Contents
                     else
                     {
                         if (rangeStart == -1)
-                            rangeStart = num;
+                            rangeStart = value;
                         profit += matchingNotes[i].NetBigBlinds;
                         total++;
-                        if (num > rangeEnd)
+                        if (value > rangeEnd)
                             rangeEnd += range;
                     }
-                    prev = num;
+                    prev = value;
                 }
                 if (total > 0)
                 {
