@@ -226,7 +226,7 @@ namespace DorbeRex.Contents
                     // overwriting any earlier report. Starting a .txt opens it with the shell's
                     // default handler.
                     StreamWriter sw = new StreamWriter("DIAGNOSTIC_ERRORS.txt", false);
-                    sw.Write(strErrors.ToString());
+                    sw.Write(strErrors);
                     sw.Close();
                     Process p = new Process();
                     p.StartInfo.FileName = "DIAGNOSTIC_ERRORS.txt";

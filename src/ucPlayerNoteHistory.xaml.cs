@@ -324,8 +324,8 @@ namespace DorbeRex.Contents
                 status = "3";
                 // A note matches when its definition name equals the focused row's Definition
                 // text.
-                if (hh != null && player.DbNotes.Where(d => d.Definition.Name.ToString() == hh.Definition).Count() > 0)
-                    nd = player.DbNotes.First(d => d.Definition.Name.ToString() == hh.Definition);
+                if (hh != null && player.DbNotes.Where(d => d.Definition.Name == hh.Definition).Count() > 0)
+                    nd = player.DbNotes.First(d => d.Definition.Name == hh.Definition);
             }
             catch (NonFatalException ex)
             {

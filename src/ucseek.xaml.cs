@@ -203,7 +203,7 @@ namespace DorbeRex.Contents
                     lblDetailsBottom.Content = "Total Found: " + (foundCount + opportunitiesCount) + ".  Success: " + foundCount + "/Opportunities: " + opportunitiesCount;
                     // An empty label means nothing is shown yet, so the first result is loaded
                     // into the replayer once, on the first tick that has results.
-                    if (lblCurrent.Text == null || lblCurrent.Text.ToString() == "")
+                    if (lblCurrent.Text == null || lblCurrent.Text == "")
                     {
                         replayer1.LoadHand(resultHands[0]);
                         replayer1.Visibility = System.Windows.Visibility.Visible;
