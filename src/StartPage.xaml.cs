@@ -73,24 +73,24 @@ namespace DorbeRex.Contents
 
             if (String.IsNullOrEmpty(model.Settings.OnGameNotes))
             {
-                this.imgColorTilt.Visibility = Visibility.Hidden;
+                this.imgColorOnGame.Visibility = Visibility.Hidden;
                 this.lblColorOnGame.Visibility = Visibility.Hidden;
             }
             else
             {
-                this.imgColorTilt.Visibility = Visibility.Visible;
+                this.imgColorOnGame.Visibility = Visibility.Visible;
                 this.lblColorOnGame.Visibility = Visibility.Visible;
 
             }
 
             if (String.IsNullOrEmpty(model.Settings.FtpNotes))
             {
-                this.imgColorTilt1.Visibility = Visibility.Hidden;
+                this.imgColorTilt.Visibility = Visibility.Hidden;
                 this.lblColorTilt.Visibility = Visibility.Hidden;
             }
             else
             {
-                this.imgColorTilt1.Visibility = Visibility.Visible;
+                this.imgColorTilt.Visibility = Visibility.Visible;
                 this.lblColorTilt.Visibility = Visibility.Visible;
 
 
