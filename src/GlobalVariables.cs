@@ -130,8 +130,8 @@ namespace DorbeRex.Contents
                     if (MainPage.documentGroup1.Items[x].Caption.StartsWith("Task Processor"))
                     {
                         //There's already a task processor tab open, so we can just add our tasks to the processing queue of that one.
-                        pnlTaskProcessor tabControl = (pnlTaskProcessor)MainPage.documentGroup1.Items[x];
-                        tabControl.AddTasks(tasks);
+                        pnlTaskProcessor processorTab = (pnlTaskProcessor)MainPage.documentGroup1.Items[x];
+                        processorTab.AddTasks(tasks);
                         MainPage.documentGroup1.SelectedTabIndex = x;
                         // Stop at the first matching tab so the tasks are queued only once.
                         return;
