@@ -36,10 +36,10 @@ namespace DorbeRex.Contents
         {
             pendingTasks = new List<ProcessTask>();
             this.model = model;
-            model.definitionActivated += GlobalVariables_definitionActivated;
-            model.definitionInactivated += GlobalVariables_definitionInactivated;
-            model.definitionModified += GlobalVariables_definitionModified;
-            model.definitionCreated += GlobalVariables_definitionCreated;
+            model.definitionActivated += model_definitionActivated;
+            model.definitionInactivated += model_definitionInactivated;
+            model.definitionModified += model_definitionModified;
+            model.definitionCreated += model_definitionCreated;
             model.requestClearTasks += model_requestClearTasks;
             // This subscribes to a static event, so it keeps this instance alive for as long as
             // the process runs.
@@ -106,28 +106,26 @@ namespace DorbeRex.Contents
         /// every NewInValidated definition are dropped and queued again, so each of them ends up
         /// with exactly one.
         /// </summary>
-        void GlobalVariables_definitionCreated(object sender, DefinitionCreatedArgs e )
+        void model_definitionCreated(object sender, DefinitionCreatedArgs e )
         {
             if (e.Definition.IsComposite)
                 return;
 
-            var validatedDefinitions = model.AllNoteDefinitions.Where(d => d.State == ReadDescriptionStates.NewInValidated).ToList();
+            var newDefinitions = model.AllNoteDefinitions.Where(d => d.State == ReadDescriptionStates.NewInValidated).ToList();
             
             List<string> createNames = new List<string>();
-            foreach (var validatedDefinition in validatedDefinitions)
-                createNames.Add(validatedDefinition.Name);
+            foreach (var newDefinition in newDefinitions)
+                createNames.Add(newDefinition.Name);
 
             var activateTasks = pendingTasks.Where(d => (d.TaskType == ProcessTaskTypes.Activate && Extensions.In(d.Definition.Name, createNames.ToArray()))).ToList();
             foreach (var activateTask in activateTasks)
                 pendingTasks.Remove(activateTask);
 
 
-            foreach (var definition in validatedDefinitions)
+            foreach (var definition in newDefinitions)
             {
-                ReadDescription rd = definition;
-
                 // Compares by reference. The definitionModified handler uses Equals instead.
-                if (pendingTasks.Where(p => p.Definition == rd && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
+                if (pendingTasks.Where(p => p.Definition == definition && p.TaskType == ProcessTaskTypes.Activate).Count() == 0)
                     pendingTasks.Add(new ProcessTask(definition, ProcessTaskTypes.Activate));
             }
 
@@ -137,7 +135,7 @@ namespace DorbeRex.Contents
             ShowTaskAdvisory();            
         }
 
-        void GlobalVariables_definitionModified(object sender, DefinitionModifiedArgs e)
+        void model_definitionModified(object sender, DefinitionModifiedArgs e)
         {
             // Records the last step reached, so the error log shows where the failure happened: 1
             // is the deactivate check, 2 the activate check, 3 raising the event, 4 the advisory.
@@ -175,7 +173,7 @@ namespace DorbeRex.Contents
             }
         }
 
-        void GlobalVariables_definitionInactivated(object sender, DefinitionInactivatedArgs e)
+        void model_definitionInactivated(object sender, DefinitionInactivatedArgs e)
         {
             if (e.Definition.IsComposite)
                 return; 
@@ -189,7 +187,7 @@ namespace DorbeRex.Contents
             ShowTaskAdvisory();
         }
 
-        void GlobalVariables_definitionActivated(object sender, DefinitionActivatedArgs e)
+        void model_definitionActivated(object sender, DefinitionActivatedArgs e)
         {
             if (e.Definition.IsComposite)
                 return;
