@@ -12,9 +12,7 @@ using DorbeRex.Business;
 using RennoRio.Business;
 using System.Threading;
 using RennoRio.Controls;
-using DorbeRex.Business;
 
-using RennoRio.Controls;
 using DorbeRex.Contents.NoteDefinitions.Flop;
 using DorbeRex.Contents.NoteDefinitions.Turn;
 using DorbeRex.Contents.NoteDefinitions.River;
