@@ -497,7 +497,7 @@ namespace DorbeRex.Contents.NoteDefinitions
 
                     // Selection is matched by description text, so a type that has been renamed or
                     // deactivated drops out of a saved filter.
-                    if (selected.Count == 0 || selected.Contains(d.Description.ToString()))
+                    if (selected.Count == 0 || selected.Contains(d.Description))
                     {
                         item.IsSelected = true;
                         cbPlayerTypes.SelectedItems.Add(item);

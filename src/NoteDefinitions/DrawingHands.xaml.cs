@@ -141,7 +141,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             {
                 // Values with no matching check box are skipped. An empty list leaves every box
                 // cleared.
-                if ((CheckBox)UIHelper.FindChild(MainGrid, "cb" + item.ToString(), typeof(CheckBox)) != null)
+                if (UIHelper.FindChild(MainGrid, "cb" + item.ToString(), typeof(CheckBox)) != null)
                 {
                     ((CheckBox)UIHelper.FindChild(MainGrid, "cb" + item.ToString(), typeof(CheckBox))).IsChecked = true;
                 }

@@ -141,7 +141,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
             foreach (var value in values) {
                 // A value with no box of the matching name is skipped silently. Nothing has no box
                 // in MainGrid and is handled above.
-                if ((CheckBox)UIHelper.FindChild(this.MainGrid, "cb" + value, typeof(CheckBox)) != null) {
+                if (UIHelper.FindChild(this.MainGrid, "cb" + value, typeof(CheckBox)) != null) {
                     ((CheckBox)UIHelper.FindChild(this.MainGrid, "cb" + value, typeof(CheckBox))).IsChecked = true;
                 }
             }

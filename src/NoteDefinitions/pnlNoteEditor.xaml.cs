@@ -986,10 +986,8 @@ namespace DorbeRex.Contents.NoteDefinitions
             preflopGeneral.preflopPositions.SelectedPositions = read.Positions;
 
             preflopGeneral.StackSizes.SelectedStackSizes = read.StackSizes;
-            // The stored stack bounds are cast to int for the control, so any fractional part is
-            // dropped.
-            preflopGeneral.StackSizes.MinimumStackSize = (int)read.MinimumStackSize;
-            preflopGeneral.StackSizes.MaximumStackSize = (int)read.MaximumStackSize;
+            preflopGeneral.StackSizes.MinimumStackSize = read.MinimumStackSize;
+            preflopGeneral.StackSizes.MaximumStackSize = read.MaximumStackSize;
 
             // An empty game size list means every size, shown as all "cb" checkboxes checked.
             if (read.Gamesizes.Count == 0)

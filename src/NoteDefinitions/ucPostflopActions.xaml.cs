@@ -394,7 +394,7 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             try
             {
-                string titleName = ((Image)sender).Name.ToString().Substring(3);
+                string titleName = ((Image)sender).Name.Substring(3);
                 PostflopActions action = (PostflopActions)Enum.Parse(typeof(PostflopActions), titleName, true);
                 // The checkbox is searched for from MainGrid down, so it is found whatever group
                 // box holds it.

@@ -285,7 +285,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         CheckBox cb = (CheckBox)child;
 
                         if (cb.Name.StartsWith("cb") && cb.Name != "cbNone")
-                            ((CheckBox)child).IsChecked = true;
+                            cb.IsChecked = true;
                     }
 
                     cbNone.IsChecked = false;
@@ -303,7 +303,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         CheckBox cb = (CheckBox)child;
 
                         if(cb.Name.StartsWith("cb"))
-                            ((CheckBox)child).IsChecked = false;
+                            cb.IsChecked = false;
                     }
                 }
 
@@ -375,7 +375,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                 // Strips the "img" prefix, so each image must share its suffix with its checkbox
                 // and enum member. Any failure in the parse, lookup or tab creation is swallowed
                 // by the catch, so the click does nothing.
-                string action = ((Image)sender).Name.ToString().Substring(3);
+                string action = ((Image)sender).Name.Substring(3);
 
                 RennoRio.Business.PreflopActions selectedAction = (RennoRio.Business.PreflopActions)Enum.Parse(typeof(RennoRio.Business.PreflopActions), action, true);
 
@@ -384,7 +384,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                 // Opens the example hands for this action as a new tab in the main page's document
                 // group. The checkbox caption is passed as the title.
                 pnlBolt tt = new pnlBolt(Model, selectedAction, cb.Content.ToString());
-                ((DevExpress.Xpf.Docking.LayoutGroup)GlobalVariables.MainPage.documentGroup1).Items.Add(tt);
+                GlobalVariables.MainPage.documentGroup1.Items.Add(tt);
             }
 
             catch { }
