@@ -326,7 +326,7 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             List<PostflopActions> list = new List<PostflopActions>();
 
-            bool allUnchecked = true;
+            bool allChecked = true;
 
             List<Canvas> canvasList = new List<Canvas>() { this.cnvBets, this.cnvCalls, this.cnvChecks, this.cnvRaises, this.cnvReraises, this.MainGrid };
 
@@ -352,7 +352,7 @@ namespace DorbeRex.Contents.NoteDefinitions
                                 // against "everything selected". If all other boxes are ticked,
                                 // the list is emptied below and the selection reads as "all
                                 // actions".
-                                if (!c2.Content.ToString().ToLower().Contains("fold")) allUnchecked = false;
+                                if (!c2.Content.ToString().ToLower().Contains("fold")) allChecked = false;
                             }
                         }
                     }
@@ -361,7 +361,7 @@ namespace DorbeRex.Contents.NoteDefinitions
 
             // With every non-fold box ticked, the full list collapses to empty, the same form
             // SetSelected treats as "check everything".
-            if (allUnchecked) list.Clear();
+            if (allChecked) list.Clear();
 
             // PostflopActions.All is returned only when the "None" box is ticked and nothing else
             // survived above.

@@ -327,7 +327,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
 
             // Stays true only if every visible action checkbox is checked. Unchecked boxes whose
             // caption contains "fold" (cbNone) and collapsed boxes don't count.
-            bool foldOnly = true;
+            bool allSelected = true;
 
             foreach (UIElement child in MainGrid.Children)
             {
@@ -345,7 +345,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         }
 
                         else if(cb.Visibility==Visibility.Visible && cb.Content.ToString().ToLower().Contains("fold")==false)
-                            foldOnly=false;
+                            allSelected=false;
                     }
                 }
             }
@@ -353,7 +353,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
             // When every visible action is checked, the list is cleared, so "everything" is stored
             // as an empty list, or just None if cbNone is checked. SetSelectedActions reads an
             // empty list back as "check all".
-            if (foldOnly)
+            if (allSelected)
             {
                 actions.Clear();
 

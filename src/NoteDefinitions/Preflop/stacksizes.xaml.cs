@@ -89,7 +89,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
         {
             List<RennoRio.Business.StackSizes> stacks = new List<RennoRio.Business.StackSizes>();
 
-            bool allFalse = true;
+            bool allSelected = true;
             // Only direct CheckBox children of MainGrid count; the name after "cb" must parse as a
             // StackSizes value.
             foreach (UIElement uiE in MainGrid.Children)
@@ -105,14 +105,14 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                     {
                         // A single unticked box means the selection is a real filter, so the list
                         // is kept.
-                        allFalse = false;
+                        allSelected = false;
                     }
                 }
             }
 
             // With every box ticked the result is emptied, matching the setter's rule that empty
             // means all bands.
-            if (allFalse)
+            if (allSelected)
             {
                 stacks.Clear();
             }
