@@ -330,21 +330,21 @@ namespace DorbeRex.Contents.NoteDefinitions
 
             List<Canvas> canvasList = new List<Canvas>() { this.cnvBets, this.cnvCalls, this.cnvChecks, this.cnvRaises, this.cnvReraises, this.MainGrid };
 
-            foreach (Canvas c in canvasList)
+            foreach (Canvas canvas in canvasList)
             {
-                foreach (UIElement u in c.Children)
+                foreach (UIElement u in canvas.Children)
                 {
                     if (u.GetType() == typeof(CheckBox))
                     {
-                        CheckBox c2 = (CheckBox)u;
-                        if (c2.Name.StartsWith("cb"))
+                        CheckBox c = (CheckBox)u;
+                        if (c.Name.StartsWith("cb"))
                         {
-                            if (c2.IsChecked == true)
+                            if (c.IsChecked == true)
                             {
                                 // Parsing ignores case but still throws if a box name, minus "cb",
                                 // is not a PostflopActions member, so every "cb" box in these
                                 // canvases must be named after an enum value.
-                                list.Add((PostflopActions)Enum.Parse(typeof(PostflopActions), c2.Name.Substring(2), true));
+                                list.Add((PostflopActions)Enum.Parse(typeof(PostflopActions), c.Name.Substring(2), true));
                             }
                             else
                             {
@@ -352,7 +352,7 @@ namespace DorbeRex.Contents.NoteDefinitions
                                 // against "everything selected". If all other boxes are ticked,
                                 // the list is emptied below and the selection reads as "all
                                 // actions".
-                                if (!c2.Content.ToString().ToLower().Contains("fold")) allChecked = false;
+                                if (!c.Content.ToString().ToLower().Contains("fold")) allChecked = false;
                             }
                         }
                     }
