@@ -289,7 +289,7 @@ namespace DorbeRex.Contents.NoteDefinitions
                 // With the default colour selected, FontColor is saved as an empty string.
                 // SetReadDescription treats that as "use default".
                 if (hudOptions.rbCustomColor.IsChecked == true)
-                    readDescription.FontColor = hudOptions.colorPickerControlView1.CurrentColor.Color.ToString();
+                    readDescription.FontColor = hudOptions.colorPicker.CurrentColor.Color.ToString();
                 else
                     readDescription.FontColor = "";
                 readDescription.IsShowAbbreviationAsValue = hudOptions.cbShowAbbreviationAsValue.IsChecked == true;
@@ -488,7 +488,7 @@ namespace DorbeRex.Contents.NoteDefinitions
                 hudOptions.rbCustomColor.IsChecked = true;
                 // FontColor holds a colour string such as "#FF0000FF", as produced by
                 // Color.ToString on save, and ConvertFromString parses it back.
-                hudOptions.colorPickerControlView1.CurrentColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(read.FontColor));
+                hudOptions.colorPicker.CurrentColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(read.FontColor));
             }
             hudOptions.cbShowInNotes.IsChecked = read.IsShowInNotesPopup;
 

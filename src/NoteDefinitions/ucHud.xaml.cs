@@ -44,18 +44,18 @@ namespace DorbeRex.Contents.NoteDefinitions {
 
 		public ucHud() {
 			InitializeComponent();
-			image3.ToolTip =
+			imgCaddySpark.ToolTip =
 				"CaddySpark requires that you use EXACTLY ONE of the following variables: $cardrange, $flophandrange, $turnhandrange, $riverhandrange.\r\nCaddySpark will paint a sparkline in your hud popup so that you can quickly analyze a player's range.";
 
 
 			// Lists installed fonts through System.Drawing, because the preview and stored
 			// description refer to fonts by family name.
-			InstalledFontCollection CurrentFont = new InstalledFontCollection();
+			InstalledFontCollection installedFonts = new InstalledFontCollection();
 			cbFontFamilies.Items.Clear();
-			for (int index = 0; index < CurrentFont.Families.Length; index++) {
-				cbFontFamilies.Items.Add(new ComboBoxItem {Content = CurrentFont.Families[index].Name, Style = null});
+			for (int index = 0; index < installedFonts.Families.Length; index++) {
+				cbFontFamilies.Items.Add(new ComboBoxItem {Content = installedFonts.Families[index].Name, Style = null});
 			}
-			CurrentFont.Dispose();
+			installedFonts.Dispose();
 		}
 
 		/// <summary>
