@@ -130,10 +130,6 @@ namespace DorbeRex.Contents.NoteDefinitions
             vars.Show();
         }
 
-        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
-        {
-        }
-
         /// <summary>
         /// Any selection change raises anyChange first, even when the file dialog is then cancelled
         /// or the image is rejected.
@@ -147,9 +143,9 @@ namespace DorbeRex.Contents.NoteDefinitions
                     this.anyChange(this, new RoutedEventArgs());
                 }
                 // The item just selected; the "File..." entry is recognised by its text alone.
-                Badge cb = (Badge)e.AddedItems[0];
+                Badge badge = (Badge)e.AddedItems[0];
 
-                if (cb.Text == "File...")
+                if (badge.Text == "File...")
                 {
                     System.Windows.Forms.OpenFileDialog fd = new System.Windows.Forms.OpenFileDialog();
                     fd.Filter = "PNG Files (.png)|*.png|All Files (*.*)|*.*";
@@ -158,8 +154,8 @@ namespace DorbeRex.Contents.NoteDefinitions
                     {
                         // The bitmap is opened only to check its size; a file that cannot be read
                         // as an image throws here and is reported by the catch below.
-                        var b = new System.Drawing.Bitmap(fd.FileName);
-                        if (b.Height > 16 || b.Width > 16)
+                        var bitmap = new System.Drawing.Bitmap(fd.FileName);
+                        if (bitmap.Height > 16 || bitmap.Width > 16)
                         {
                             // The too-large message is shown by the catch below, and BadgeFile and
                             // the list stay unchanged.
@@ -207,7 +203,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
         }
 
-        private void imgHelp_MouseDown_1(object sender, MouseButtonEventArgs e)
+        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
