@@ -28,8 +28,8 @@ namespace DorbeRex.Contents.NoteDefinitions
             // hidden and allBadges stays null.
             if (GlobalController.ApplicationMode == ApplicationMode.DorbeRexpo)
             {
-                this.image13.Visibility = System.Windows.Visibility.Visible;
-                this.image16.Visibility = System.Windows.Visibility.Visible;
+                this.imgCyborgNote.Visibility = System.Windows.Visibility.Visible;
+                this.imgSngWizard.Visibility = System.Windows.Visibility.Visible;
                 this.rbSngWizard.Visibility = System.Windows.Visibility.Visible;
                 this.cbCyborgNote.Visibility = System.Windows.Visibility.Visible;
                 this.imgPriority.Visibility = System.Windows.Visibility.Visible;
@@ -43,12 +43,12 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
             else
             {
-                this.image13.Visibility = System.Windows.Visibility.Hidden;
+                this.imgCyborgNote.Visibility = System.Windows.Visibility.Hidden;
                 this.cbCyborgNote.Visibility = System.Windows.Visibility.Hidden;
                 this.imgPriority.Visibility = System.Windows.Visibility.Hidden;
                 this.txtPriority.Visibility = System.Windows.Visibility.Hidden;
                 this.lblPriority.Visibility = System.Windows.Visibility.Hidden;
-                this.image16.Visibility = System.Windows.Visibility.Hidden;
+                this.imgSngWizard.Visibility = System.Windows.Visibility.Hidden;
                 this.rbSngWizard.Visibility = System.Windows.Visibility.Hidden;
                 this.cbBadge.Visibility = System.Windows.Visibility.Hidden;
                 this.lblBadge.Visibility = System.Windows.Visibility.Hidden;
@@ -118,7 +118,7 @@ namespace DorbeRex.Contents.NoteDefinitions
 
         private void SetLongToolTips()
         {
-            this.image3.ToolTip = "Missed opportunities are when the final action or range is not correct.  So if you specify that a player must raise pre flop\r\n" +
+            this.imgMissedOpportunities.ToolTip = "Missed opportunities are when the final action or range is not correct.  So if you specify that a player must raise pre flop\r\n" +
                                   "and bet flop, it is not considered a missed opportunity if the player doesn't raise preflop but it is considered an opportunity\r\n" +
                                   "if he missed the flop bet.  This concept is the same for ranges.  If a player needs to have AA pre flop and top set on the flop\r\n" +
                                   "it is only a missed opportunity if the player does have AA but missed top set";
