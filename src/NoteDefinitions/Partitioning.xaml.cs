@@ -194,7 +194,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
         }
 
-        private void lblAverageStackPartitions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbAverageStackPartitions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (lbAverageStackPartitions.SelectedItem != null)
             {
