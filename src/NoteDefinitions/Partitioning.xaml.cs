@@ -37,15 +37,15 @@ namespace DorbeRex.Contents.NoteDefinitions
             frmAddEditPartition frm = new frmAddEditPartition();
             if (frm.ShowDialog() == true)
             {
-                foreach (PartitionRange pr1 in Definition.PlayerPartitionRanges)
+                foreach (PartitionRange existing in Definition.PlayerPartitionRanges)
                 {
                     // Bounds are inclusive, so ranges that only touch also count as overlapping.
                     // With an existing range of 2 to 4, a new range of 4 to 6 is rejected and 5 to
                     // 6 is accepted.
-                    if ((pr1.Minimum <= frm.Range.Minimum && pr1.Maximum >= frm.Range.Minimum)
-                        || (pr1.Maximum <= frm.Range.Maximum && pr1.Maximum >= frm.Range.Minimum) 
-                        || (pr1.Minimum >= frm.Range.Minimum && pr1.Minimum <= frm.Range.Maximum) 
-                        || (pr1.Maximum >= frm.Range.Maximum && pr1.Minimum <= frm.Range.Maximum))
+                    if ((existing.Minimum <= frm.Range.Minimum && existing.Maximum >= frm.Range.Minimum)
+                        || (existing.Maximum <= frm.Range.Maximum && existing.Maximum >= frm.Range.Minimum) 
+                        || (existing.Minimum >= frm.Range.Minimum && existing.Minimum <= frm.Range.Maximum) 
+                        || (existing.Maximum >= frm.Range.Maximum && existing.Minimum <= frm.Range.Maximum))
                     {
                         MessageBox.Show("Cannot add this partition as it overlaps with an existing partition", "Error",
                                         MessageBoxButton.OK, MessageBoxImage.Error);
@@ -73,15 +73,15 @@ namespace DorbeRex.Contents.NoteDefinitions
             frmAddEditPartition frm = new frmAddEditPartition(pr);
             if (frm.ShowDialog() == true)
             {
-                foreach (PartitionRange pr1 in Definition.PlayerPartitionRanges)
+                foreach (PartitionRange existing in Definition.PlayerPartitionRanges)
                 {
                     // Skips the range being edited so it is not compared with itself.
-                    if (pr1 != pr)
+                    if (existing != pr)
                     {
-                        if ((pr1.Minimum <= frm.Range.Minimum && pr1.Maximum >= frm.Range.Minimum)
-                            || (pr1.Maximum <= frm.Range.Maximum && pr1.Maximum >= frm.Range.Minimum)
-                            || (pr1.Minimum >= frm.Range.Minimum && pr1.Minimum <= frm.Range.Maximum)
-                            || (pr1.Maximum >= frm.Range.Maximum && pr1.Minimum <= frm.Range.Maximum))
+                        if ((existing.Minimum <= frm.Range.Minimum && existing.Maximum >= frm.Range.Minimum)
+                            || (existing.Maximum <= frm.Range.Maximum && existing.Maximum >= frm.Range.Minimum)
+                            || (existing.Minimum >= frm.Range.Minimum && existing.Minimum <= frm.Range.Maximum)
+                            || (existing.Maximum >= frm.Range.Maximum && existing.Minimum <= frm.Range.Maximum))
                         {
                             // Restores the old bounds before the message box appears, so the list
                             // never shows the rejected values.
@@ -118,12 +118,12 @@ namespace DorbeRex.Contents.NoteDefinitions
             frmAddEditPartition frm = new frmAddEditPartition();
             if (frm.ShowDialog() == true)
             {
-                foreach (PartitionRange pr1 in Definition.AverageStackPartitionRanges)
+                foreach (PartitionRange existing in Definition.AverageStackPartitionRanges)
                 {
-                    if ((pr1.Minimum <= frm.Range.Minimum && pr1.Maximum >= frm.Range.Minimum) 
-                        || (pr1.Maximum <= frm.Range.Maximum && pr1.Maximum >= frm.Range.Minimum) 
-                        || (pr1.Minimum >= frm.Range.Minimum && pr1.Minimum <= frm.Range.Maximum) 
-                        || (pr1.Maximum >= frm.Range.Maximum && pr1.Minimum <= frm.Range.Maximum))
+                    if ((existing.Minimum <= frm.Range.Minimum && existing.Maximum >= frm.Range.Minimum) 
+                        || (existing.Maximum <= frm.Range.Maximum && existing.Maximum >= frm.Range.Minimum) 
+                        || (existing.Minimum >= frm.Range.Minimum && existing.Minimum <= frm.Range.Maximum) 
+                        || (existing.Maximum >= frm.Range.Maximum && existing.Minimum <= frm.Range.Maximum))
                     {
                         MessageBox.Show("Cannot add this partition as it overlaps with an existing partition", "Error",
                                         MessageBoxButton.OK, MessageBoxImage.Error);
@@ -146,14 +146,14 @@ namespace DorbeRex.Contents.NoteDefinitions
             frmAddEditPartition frm = new frmAddEditPartition(pr);
             if (frm.ShowDialog() == true)
             {
-                foreach (PartitionRange pr1 in Definition.AverageStackPartitionRanges)
+                foreach (PartitionRange existing in Definition.AverageStackPartitionRanges)
                 {
-                    if (pr1 != pr)
+                    if (existing != pr)
                     {
-                        if ((pr1.Minimum <= frm.Range.Minimum && pr1.Maximum >= frm.Range.Minimum) 
-                            || (pr1.Maximum <= frm.Range.Maximum && pr1.Maximum >= frm.Range.Minimum) 
-                            || (pr1.Minimum >= frm.Range.Minimum && pr1.Minimum <= frm.Range.Maximum) 
-                            || (pr1.Maximum >= frm.Range.Maximum && pr1.Minimum <= frm.Range.Maximum))
+                        if ((existing.Minimum <= frm.Range.Minimum && existing.Maximum >= frm.Range.Minimum) 
+                            || (existing.Maximum <= frm.Range.Maximum && existing.Maximum >= frm.Range.Minimum) 
+                            || (existing.Minimum >= frm.Range.Minimum && existing.Minimum <= frm.Range.Maximum) 
+                            || (existing.Maximum >= frm.Range.Maximum && existing.Minimum <= frm.Range.Maximum))
                         {
                             pr.Maximum = prOrg.Maximum;
                             pr.Minimum = prOrg.Minimum;
