@@ -383,8 +383,8 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
 
                 // Opens the example hands for this action as a new tab in the main page's document
                 // group. The checkbox caption is passed as the title.
-                pnlBolt tt = new pnlBolt(Model, selectedAction, cb.Content.ToString());
-                GlobalVariables.MainPage.documentGroup1.Items.Add(tt);
+                pnlBolt bolt = new pnlBolt(Model, selectedAction, cb.Content.ToString());
+                GlobalVariables.MainPage.documentGroup1.Items.Add(bolt);
             }
 
             catch { }
