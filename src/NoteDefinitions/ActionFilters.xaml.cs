@@ -1316,13 +1316,13 @@ namespace DorbeRex.Contents.NoteDefinitions
 
         }
 
-        private void image1_MouseDown(object sender, MouseButtonEventArgs e)
+        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
-                System.Diagnostics.Process tmp = new System.Diagnostics.Process();
-                tmp.StartInfo.FileName = @"http://help.example/Filtering-player-actions.ashx";
-                tmp.Start();
+                System.Diagnostics.Process process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = @"http://help.example/Filtering-player-actions.ashx";
+                process.Start();
             }
             catch { }
         }
