@@ -1066,11 +1066,11 @@ namespace DorbeRex.Contents.NoteDefinitions
                     return;
                 }
 
-                foreach (PlayerActionFilterCollection cfg in filters)
+                foreach (PlayerActionFilterCollection sequence in filters)
                 {
-                    if (cfg.Description == txtSequenceDescription.Text.Trim())
+                    if (sequence.Description == txtSequenceDescription.Text.Trim())
                     {
-                        MessageBox.Show("You already have an action sequence named " + cfg.Description);
+                        MessageBox.Show("You already have an action sequence named " + sequence.Description);
                         return;
                     }
                 }
@@ -1166,11 +1166,11 @@ namespace DorbeRex.Contents.NoteDefinitions
                 }
 
 
-                foreach (PlayerActionFilter cfg in  filters[lvSequences.SelectedIndex].ActionSequence)
+                foreach (PlayerActionFilter action in  filters[lvSequences.SelectedIndex].ActionSequence)
                 {
-                    if (cfg.Description == txtActionDescription.Text.Trim())
+                    if (action.Description == txtActionDescription.Text.Trim())
                     {
-                        MessageBox.Show("You already have an action named " + cfg.Description);
+                        MessageBox.Show("You already have an action named " + action.Description);
                         return;
                     }
                 }
