@@ -197,7 +197,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
         }
 
-        private void image1_MouseDown(object sender, MouseButtonEventArgs e)
+        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
