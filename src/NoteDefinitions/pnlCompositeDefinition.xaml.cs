@@ -16,11 +16,11 @@ namespace DorbeRex.Contents.NoteDefinitions
         /// </summary>
         public ReadDescription Definition
         {
-            get { return this.ucCompositeDefinition1.Definition; }
+            get { return this.compositeDefinition.Definition; }
             set
             {
                 Caption = value.Name;
-                this.ucCompositeDefinition1.Definition = value;
+                this.compositeDefinition.Definition = value;
             }
         }
 
@@ -28,27 +28,27 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             get
             {
-                return ucCompositeDefinition1.OriginalName;
+                return compositeDefinition.OriginalName;
             }
             set
             {
-                ucCompositeDefinition1.OriginalName = value;
+                compositeDefinition.OriginalName = value;
             }
         }
 
         public pnlCompositeDefinition()
         {
             InitializeComponent();
-            ucCompositeDefinition1.anyChange += new EventHandler<RoutedEventArgs>(ucCompositeDefinition1_anyChange);
+            compositeDefinition.anyChange += new EventHandler<RoutedEventArgs>(compositeDefinition_anyChange);
         }
 
         /// <summary>
         /// Any edit in the inner control appends "*" to the current trimmed name to show unsaved
         /// changes. The marker is removed only when Definition is set again.
         /// </summary>
-        private void ucCompositeDefinition1_anyChange(object sender, RoutedEventArgs e)
+        private void compositeDefinition_anyChange(object sender, RoutedEventArgs e)
         {
-            Caption = ucCompositeDefinition1.txtName.Text.Trim() + "*";
+            Caption = compositeDefinition.txtName.Text.Trim() + "*";
         }
     }
 }
