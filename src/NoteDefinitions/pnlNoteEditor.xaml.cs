@@ -1369,22 +1369,22 @@ namespace DorbeRex.Contents.NoteDefinitions
         /// </summary>
         private void SetPostFlopRanges(ReadDescription read)
         {
-            FlopRange.madeHands1.IsImplicitStrength = read.FlopImplicitStrength;
-            TurnRange.madeHands1.IsImplicitStrength = read.TurnImplicitStrength;
-            RiverRange.madeHands1.IsImplicitStrength = read.RiverImplicitStrength;
+            FlopRange.madeHands.IsImplicitStrength = read.FlopImplicitStrength;
+            TurnRange.madeHands.IsImplicitStrength = read.TurnImplicitStrength;
+            RiverRange.madeHands.IsImplicitStrength = read.RiverImplicitStrength;
 
-            FlopRange.madeHands1.IsImplicitWeakness = read.FlopImplicitWeakness;
-            TurnRange.madeHands1.IsImplicitWeakness = read.TurnImplicitWeakness;
-            RiverRange.madeHands1.IsImplicitWeakness = read.RiverImplicitWeakness;
+            FlopRange.madeHands.IsImplicitWeakness = read.FlopImplicitWeakness;
+            TurnRange.madeHands.IsImplicitWeakness = read.TurnImplicitWeakness;
+            RiverRange.madeHands.IsImplicitWeakness = read.RiverImplicitWeakness;
 
-            FlopRange.generalStrength1.MinimumStrength = read.FlopMinimumStrength;
-            FlopRange.generalStrength1.MaximumStrength = read.FlopMaximumStrength;
+            FlopRange.generalStrength.MinimumStrength = read.FlopMinimumStrength;
+            FlopRange.generalStrength.MaximumStrength = read.FlopMaximumStrength;
 
-            TurnRange.generalStrength1.MinimumStrength = read.TurnMinimumStrength;
-            TurnRange.generalStrength1.MaximumStrength = read.TurnMaximumStrength;
+            TurnRange.generalStrength.MinimumStrength = read.TurnMinimumStrength;
+            TurnRange.generalStrength.MaximumStrength = read.TurnMaximumStrength;
 
-            RiverRange.generalStrength1.MinimumStrength = read.RiverMinimumStrength;
-            RiverRange.generalStrength1.MaximumStrength = read.RiverMaximumStrength;
+            RiverRange.generalStrength.MinimumStrength = read.RiverMinimumStrength;
+            RiverRange.generalStrength.MaximumStrength = read.RiverMaximumStrength;
             
             FlopRange.SelectedClassifications = read.FlopHands;
             TurnRange.SelectedClassifications = read.TurnHands;
@@ -1408,11 +1408,11 @@ namespace DorbeRex.Contents.NoteDefinitions
                 RiverRange.SelectAll();
 
             // Only the flop and turn have straight-out bounds.
-            FlopRange.drawingHands1.txtMinimumStraightOuts.Text = read.MinimumFlopStraightOuts.ToString();
-            FlopRange.drawingHands1.txtMaximumStraightOuts.Text = read.MaximumFlopStraightOuts.ToString();
+            FlopRange.drawingHands.txtMinimumStraightOuts.Text = read.MinimumFlopStraightOuts.ToString();
+            FlopRange.drawingHands.txtMaximumStraightOuts.Text = read.MaximumFlopStraightOuts.ToString();
 
-            TurnRange.drawingHands1.txtMinimumStraightOuts.Text = read.MinimumTurnStraightOuts.ToString();
-            TurnRange.drawingHands1.txtMaximumStraightOuts.Text = read.MaximumTurnStraightOuts.ToString();
+            TurnRange.drawingHands.txtMinimumStraightOuts.Text = read.MinimumTurnStraightOuts.ToString();
+            TurnRange.drawingHands.txtMaximumStraightOuts.Text = read.MaximumTurnStraightOuts.ToString();
         }
 
         /// <summary>
@@ -1426,27 +1426,27 @@ namespace DorbeRex.Contents.NoteDefinitions
             readDescription.TurnHands = TurnRange.SelectedClassifications;
             readDescription.RiverHands = RiverRange.SelectedClassifications;
 
-            readDescription.FlopImplicitWeakness = FlopRange.madeHands1.IsImplicitWeakness;
-            readDescription.FlopImplicitStrength = FlopRange.madeHands1.IsImplicitStrength;
-            readDescription.TurnImplicitWeakness = TurnRange.madeHands1.IsImplicitWeakness;
-            readDescription.TurnImplicitStrength = TurnRange.madeHands1.IsImplicitStrength;
-            readDescription.RiverImplicitWeakness = RiverRange.madeHands1.IsImplicitWeakness;
-            readDescription.RiverImplicitStrength = RiverRange.madeHands1.IsImplicitStrength;
+            readDescription.FlopImplicitWeakness = FlopRange.madeHands.IsImplicitWeakness;
+            readDescription.FlopImplicitStrength = FlopRange.madeHands.IsImplicitStrength;
+            readDescription.TurnImplicitWeakness = TurnRange.madeHands.IsImplicitWeakness;
+            readDescription.TurnImplicitStrength = TurnRange.madeHands.IsImplicitStrength;
+            readDescription.RiverImplicitWeakness = RiverRange.madeHands.IsImplicitWeakness;
+            readDescription.RiverImplicitStrength = RiverRange.madeHands.IsImplicitStrength;
 
-            readDescription.FlopMinimumStrength = FlopRange.generalStrength1.MinimumStrength;
-            readDescription.FlopMaximumStrength = FlopRange.generalStrength1.MaximumStrength;
+            readDescription.FlopMinimumStrength = FlopRange.generalStrength.MinimumStrength;
+            readDescription.FlopMaximumStrength = FlopRange.generalStrength.MaximumStrength;
 
-            readDescription.TurnMinimumStrength = TurnRange.generalStrength1.MinimumStrength;
-            readDescription.TurnMaximumStrength = TurnRange.generalStrength1.MaximumStrength;
+            readDescription.TurnMinimumStrength = TurnRange.generalStrength.MinimumStrength;
+            readDescription.TurnMaximumStrength = TurnRange.generalStrength.MaximumStrength;
 
-            readDescription.RiverMinimumStrength = RiverRange.generalStrength1.MinimumStrength;
-            readDescription.RiverMaximumStrength = RiverRange.generalStrength1.MaximumStrength;
+            readDescription.RiverMinimumStrength = RiverRange.generalStrength.MinimumStrength;
+            readDescription.RiverMaximumStrength = RiverRange.generalStrength.MaximumStrength;
 
-            readDescription.MinimumFlopStraightOuts = int.Parse(FlopRange.drawingHands1.txtMinimumStraightOuts.Text);
-            readDescription.MaximumFlopStraightOuts = int.Parse(FlopRange.drawingHands1.txtMaximumStraightOuts.Text);
+            readDescription.MinimumFlopStraightOuts = int.Parse(FlopRange.drawingHands.txtMinimumStraightOuts.Text);
+            readDescription.MaximumFlopStraightOuts = int.Parse(FlopRange.drawingHands.txtMaximumStraightOuts.Text);
 
-            readDescription.MinimumTurnStraightOuts = int.Parse(TurnRange.drawingHands1.txtMinimumStraightOuts.Text);
-            readDescription.MaximumTurnStraightOuts = int.Parse(TurnRange.drawingHands1.txtMaximumStraightOuts.Text);
+            readDescription.MinimumTurnStraightOuts = int.Parse(TurnRange.drawingHands.txtMinimumStraightOuts.Text);
+            readDescription.MaximumTurnStraightOuts = int.Parse(TurnRange.drawingHands.txtMaximumStraightOuts.Text);
         }
         #endregion
 

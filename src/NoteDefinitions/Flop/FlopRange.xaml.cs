@@ -24,14 +24,14 @@ namespace DorbeRex.Contents.NoteDefinitions.Flop
         {
             get
             {
-                List<RennoRio.Business.HandClassifications> classifications = madeHands1.SelectedClassifications;
-                classifications.AddRange(drawingHands1.SelectedClassifications.ToArray());
+                List<RennoRio.Business.HandClassifications> classifications = madeHands.SelectedClassifications;
+                classifications.AddRange(drawingHands.SelectedClassifications.ToArray());
                 return classifications;
             }
             set
             {
-                madeHands1.SelectedClassifications = value;
-                drawingHands1.SelectedClassifications = value;
+                madeHands.SelectedClassifications = value;
+                drawingHands.SelectedClassifications = value;
             }
         }
         
@@ -41,16 +41,16 @@ namespace DorbeRex.Contents.NoteDefinitions.Flop
         /// </summary>
         public void SelectAll()
         {
-            madeHands1.SelectAll();
-            drawingHands1.SelectAll();
+            madeHands.SelectAll();
+            drawingHands.SelectAll();
         }
 
         public FlopRange()
         {
             InitializeComponent();
-            madeHands1.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
-            drawingHands1.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
-            generalStrength1.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
+            madeHands.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
+            drawingHands.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
+            generalStrength.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace DorbeRex.Contents.NoteDefinitions.Flop
 
         public void ClearAll()
         {
-            madeHands1.ClearAll();
-            drawingHands1.ClearAll();
+            madeHands.ClearAll();
+            drawingHands.ClearAll();
         }
 
         /// <summary>

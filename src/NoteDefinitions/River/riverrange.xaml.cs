@@ -17,9 +17,9 @@ namespace DorbeRex.Contents.NoteDefinitions.River
         {
             get
             {
-                // The bluffs are appended to the list madeHands1 returns, so the result mixes
+                // The bluffs are appended to the list madeHands returns, so the result mixes
                 // made-hand and bluff classifications.
-                List<HandClassifications> classifications = madeHands1.SelectedClassifications;
+                List<HandClassifications> classifications = madeHands.SelectedClassifications;
                 classifications.AddRange(GetBluffs().ToArray());
                 return classifications;
             }
@@ -27,7 +27,7 @@ namespace DorbeRex.Contents.NoteDefinitions.River
             {
                 // The whole list goes to both parts; each part ticks only the values it has a
                 // checkbox for.
-                madeHands1.SelectedClassifications = value;
+                madeHands.SelectedClassifications = value;
                 SetBluffs(value);
             }
         }
@@ -35,9 +35,9 @@ namespace DorbeRex.Contents.NoteDefinitions.River
         public RiverRange()
         {
             InitializeComponent();
-            madeHands1.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
-            // strengthTest1 is not subscribed, so its changes do not reach the host.
-            generalStrength1.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
+            madeHands.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
+            // strengthTest is not subscribed, so its changes do not reach the host.
+            generalStrength.anyChange += new EventHandler<RoutedEventArgs>(AnyChange);
         }
 
         void AnyChange(Object sender, RoutedEventArgs e)
@@ -73,7 +73,7 @@ namespace DorbeRex.Contents.NoteDefinitions.River
 
         public void SelectAll()
         {
-            madeHands1.SelectAll();
+            madeHands.SelectAll();
 
             foreach (UIElement uiE in BluffGrid.Children)
             {
@@ -137,7 +137,7 @@ namespace DorbeRex.Contents.NoteDefinitions.River
 
         public void ClearAll()
         {
-            madeHands1.ClearAll();
+            madeHands.ClearAll();
 
             foreach (UIElement uiE in BluffGrid.Children)
             {

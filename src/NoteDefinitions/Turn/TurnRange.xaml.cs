@@ -15,31 +15,31 @@ namespace DorbeRex.Contents.NoteDefinitions.Turn {
 			get {
 				// The list returned by the made hands control is appended to directly, so the
 				// result is made hands followed by drawing hands.
-				var hands = madeHands1.SelectedClassifications;
-				hands.AddRange(drawingHands1.SelectedClassifications.ToArray());
+				var hands = madeHands.SelectedClassifications;
+				hands.AddRange(drawingHands.SelectedClassifications.ToArray());
 
 				return hands;
 			}
 			set {
 				// The same list goes to both controls; each is expected to pick out the classes it
 				// shows.
-				madeHands1.SelectedClassifications = value;
-				drawingHands1.SelectedClassifications = value;
+				madeHands.SelectedClassifications = value;
+				drawingHands.SelectedClassifications = value;
 			}
 		}
 
 		public TurnRange() {
 			InitializeComponent();
-			madeHands1.anyChange += AnyChange;
-			drawingHands1.anyChange += AnyChange;
+			madeHands.anyChange += AnyChange;
+			drawingHands.anyChange += AnyChange;
 			// General strength only raises change notices; it takes no part in the selected
 			// classifications.
-			generalStrength1.anyChange += AnyChange;
+			generalStrength.anyChange += AnyChange;
 		}
 
 		public void SelectAll() {
-			madeHands1.SelectAll();
-			drawingHands1.SelectAll();
+			madeHands.SelectAll();
+			drawingHands.SelectAll();
 		}
 
 		void AnyChange(object sender, RoutedEventArgs e) {
@@ -51,8 +51,8 @@ namespace DorbeRex.Contents.NoteDefinitions.Turn {
 		public event EventHandler<RoutedEventArgs> anyChange;
 
 		public void ClearAll() {
-			madeHands1.ClearAll();
-			drawingHands1.ClearAll();
+			madeHands.ClearAll();
+			drawingHands.ClearAll();
 		}
 	}
 }
