@@ -29,7 +29,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Flop
                 anyChange(this, new RoutedEventArgs());
         }
 
-        private void textureTest1_Loaded(object sender, RoutedEventArgs e)
+        private void textureTest_Loaded(object sender, RoutedEventArgs e)
         {
 
         }
