@@ -15,7 +15,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 		/// </summary>
 		void btnTextureTest_Click(object sender, RoutedEventArgs e) {
 			try {
-				var ms = "";
+				var message = "";
 				var board = txtTestBoard.Text.Trim();
 
 				var cards = board.Split(' ');
@@ -39,7 +39,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 				// The texture is built from the flop and then updated with the longer strings, so
 				// the turn update must come before the river update.
 				var bt = RennoRio.Business.BoardTexture.CreateBoardTexture(flop);
-				ms = "Flop high card: " + bt.flopHighCard + "\r\n"
+				message = "Flop high card: " + bt.flopHighCard + "\r\n"
 				     + "Flop second high card: " + bt.flopSecondHighCard + "\r\n"
 				     + "Flop third high card: " + bt.flopThirdHighCard + "\r\n"
 				     + "Flop flush draws: " + bt.flopflushDraw + "\r\n"
@@ -49,7 +49,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 
 				if (turn != "") {
 					bt.UpdateTexture(turn);
-					ms += "Turn high card: " + bt.turnHighCard + "\r\n"
+					message += "Turn high card: " + bt.turnHighCard + "\r\n"
 					      + "Turn second high card: " + bt.turnSecondHighCard + "\r\n"
 					      + "Turn third high card: " + bt.turnThirdHighCard + "\r\n"
 					      + "Turn flush draws: " + bt.TurnflushDraw + "\r\n"
@@ -60,7 +60,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 
 				if (river != "") {
 					bt.UpdateTexture(river);
-					ms += "River high card: " + bt.riverHighCard + "\r\n"
+					message += "River high card: " + bt.riverHighCard + "\r\n"
 					      + "River second high card: " + bt.riverSecondHighCard + "\r\n"
 					      + "River third high card: " + bt.riverThirdHighCard + "\r\n"
 					      + "River flush draws: " + bt.RiverflushDraw + "\r\n"
@@ -69,7 +69,7 @@ namespace DorbeRex.Contents.NoteDefinitions {
 						;
 				}
 
-				MessageBox.Show(ms);
+				MessageBox.Show(message);
 			}
 			catch (System.Exception ex) {
 				MessageBox.Show(ex.Message);
