@@ -497,7 +497,7 @@ namespace DorbeRex.Contents.NoteDefinitions
 
                     // Selection is matched by description text, so a type that has been renamed or
                     // deactivated drops out of a saved filter.
-                    if (selected.Count == 0 || selected.Contains(d.Description.ToString()))
+                    if (selected.Count == 0 || selected.Contains(d.Description))
                     {
                         item.IsSelected = true;
                         cbPlayerTypes.SelectedItems.Add(item);
@@ -1066,11 +1066,11 @@ namespace DorbeRex.Contents.NoteDefinitions
                     return;
                 }
 
-                foreach (PlayerActionFilterCollection cfg in filters)
+                foreach (PlayerActionFilterCollection sequence in filters)
                 {
-                    if (cfg.Description == txtSequenceDescription.Text.Trim())
+                    if (sequence.Description == txtSequenceDescription.Text.Trim())
                     {
-                        MessageBox.Show("You already have an action sequence named " + cfg.Description);
+                        MessageBox.Show("You already have an action sequence named " + sequence.Description);
                         return;
                     }
                 }
@@ -1166,11 +1166,11 @@ namespace DorbeRex.Contents.NoteDefinitions
                 }
 
 
-                foreach (PlayerActionFilter cfg in  filters[lvSequences.SelectedIndex].ActionSequence)
+                foreach (PlayerActionFilter action in  filters[lvSequences.SelectedIndex].ActionSequence)
                 {
-                    if (cfg.Description == txtActionDescription.Text.Trim())
+                    if (action.Description == txtActionDescription.Text.Trim())
                     {
-                        MessageBox.Show("You already have an action named " + cfg.Description);
+                        MessageBox.Show("You already have an action named " + action.Description);
                         return;
                     }
                 }
@@ -1316,13 +1316,13 @@ namespace DorbeRex.Contents.NoteDefinitions
 
         }
 
-        private void image1_MouseDown(object sender, MouseButtonEventArgs e)
+        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
-                System.Diagnostics.Process tmp = new System.Diagnostics.Process();
-                tmp.StartInfo.FileName = @"http://help.example/Filtering-player-actions.ashx";
-                tmp.Start();
+                System.Diagnostics.Process process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = @"http://help.example/Filtering-player-actions.ashx";
+                process.Start();
             }
             catch { }
         }

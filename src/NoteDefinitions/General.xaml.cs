@@ -28,8 +28,8 @@ namespace DorbeRex.Contents.NoteDefinitions
             // hidden and allBadges stays null.
             if (GlobalController.ApplicationMode == ApplicationMode.DorbeRexpo)
             {
-                this.image13.Visibility = System.Windows.Visibility.Visible;
-                this.image16.Visibility = System.Windows.Visibility.Visible;
+                this.imgCyborgNote.Visibility = System.Windows.Visibility.Visible;
+                this.imgSngWizard.Visibility = System.Windows.Visibility.Visible;
                 this.rbSngWizard.Visibility = System.Windows.Visibility.Visible;
                 this.cbCyborgNote.Visibility = System.Windows.Visibility.Visible;
                 this.imgPriority.Visibility = System.Windows.Visibility.Visible;
@@ -43,12 +43,12 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
             else
             {
-                this.image13.Visibility = System.Windows.Visibility.Hidden;
+                this.imgCyborgNote.Visibility = System.Windows.Visibility.Hidden;
                 this.cbCyborgNote.Visibility = System.Windows.Visibility.Hidden;
                 this.imgPriority.Visibility = System.Windows.Visibility.Hidden;
                 this.txtPriority.Visibility = System.Windows.Visibility.Hidden;
                 this.lblPriority.Visibility = System.Windows.Visibility.Hidden;
-                this.image16.Visibility = System.Windows.Visibility.Hidden;
+                this.imgSngWizard.Visibility = System.Windows.Visibility.Hidden;
                 this.rbSngWizard.Visibility = System.Windows.Visibility.Hidden;
                 this.cbBadge.Visibility = System.Windows.Visibility.Hidden;
                 this.lblBadge.Visibility = System.Windows.Visibility.Hidden;
@@ -118,7 +118,7 @@ namespace DorbeRex.Contents.NoteDefinitions
 
         private void SetLongToolTips()
         {
-            this.image3.ToolTip = "Missed opportunities are when the final action or range is not correct.  So if you specify that a player must raise pre flop\r\n" +
+            this.imgMissedOpportunities.ToolTip = "Missed opportunities are when the final action or range is not correct.  So if you specify that a player must raise pre flop\r\n" +
                                   "and bet flop, it is not considered a missed opportunity if the player doesn't raise preflop but it is considered an opportunity\r\n" +
                                   "if he missed the flop bet.  This concept is the same for ranges.  If a player needs to have AA pre flop and top set on the flop\r\n" +
                                   "it is only a missed opportunity if the player does have AA but missed top set";
@@ -128,10 +128,6 @@ namespace DorbeRex.Contents.NoteDefinitions
         {
             var vars = new Variables();
             vars.Show();
-        }
-
-        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
-        {
         }
 
         /// <summary>
@@ -147,9 +143,9 @@ namespace DorbeRex.Contents.NoteDefinitions
                     this.anyChange(this, new RoutedEventArgs());
                 }
                 // The item just selected; the "File..." entry is recognised by its text alone.
-                Badge cb = (Badge)e.AddedItems[0];
+                Badge badge = (Badge)e.AddedItems[0];
 
-                if (cb.Text == "File...")
+                if (badge.Text == "File...")
                 {
                     System.Windows.Forms.OpenFileDialog fd = new System.Windows.Forms.OpenFileDialog();
                     fd.Filter = "PNG Files (.png)|*.png|All Files (*.*)|*.*";
@@ -158,8 +154,8 @@ namespace DorbeRex.Contents.NoteDefinitions
                     {
                         // The bitmap is opened only to check its size; a file that cannot be read
                         // as an image throws here and is reported by the catch below.
-                        var b = new System.Drawing.Bitmap(fd.FileName);
-                        if (b.Height > 16 || b.Width > 16)
+                        var bitmap = new System.Drawing.Bitmap(fd.FileName);
+                        if (bitmap.Height > 16 || bitmap.Width > 16)
                         {
                             // The too-large message is shown by the catch below, and BadgeFile and
                             // the list stay unchanged.
@@ -207,7 +203,7 @@ namespace DorbeRex.Contents.NoteDefinitions
             }
         }
 
-        private void imgHelp_MouseDown_1(object sender, MouseButtonEventArgs e)
+        private void imgHelp_MouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {

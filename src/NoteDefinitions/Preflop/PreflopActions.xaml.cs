@@ -285,7 +285,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         CheckBox cb = (CheckBox)child;
 
                         if (cb.Name.StartsWith("cb") && cb.Name != "cbNone")
-                            ((CheckBox)child).IsChecked = true;
+                            cb.IsChecked = true;
                     }
 
                     cbNone.IsChecked = false;
@@ -303,7 +303,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         CheckBox cb = (CheckBox)child;
 
                         if(cb.Name.StartsWith("cb"))
-                            ((CheckBox)child).IsChecked = false;
+                            cb.IsChecked = false;
                     }
                 }
 
@@ -327,7 +327,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
 
             // Stays true only if every visible action checkbox is checked. Unchecked boxes whose
             // caption contains "fold" (cbNone) and collapsed boxes don't count.
-            bool foldOnly = true;
+            bool allSelected = true;
 
             foreach (UIElement child in MainGrid.Children)
             {
@@ -345,7 +345,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                         }
 
                         else if(cb.Visibility==Visibility.Visible && cb.Content.ToString().ToLower().Contains("fold")==false)
-                            foldOnly=false;
+                            allSelected=false;
                     }
                 }
             }
@@ -353,7 +353,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
             // When every visible action is checked, the list is cleared, so "everything" is stored
             // as an empty list, or just None if cbNone is checked. SetSelectedActions reads an
             // empty list back as "check all".
-            if (foldOnly)
+            if (allSelected)
             {
                 actions.Clear();
 
@@ -375,7 +375,7 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
                 // Strips the "img" prefix, so each image must share its suffix with its checkbox
                 // and enum member. Any failure in the parse, lookup or tab creation is swallowed
                 // by the catch, so the click does nothing.
-                string action = ((Image)sender).Name.ToString().Substring(3);
+                string action = ((Image)sender).Name.Substring(3);
 
                 RennoRio.Business.PreflopActions selectedAction = (RennoRio.Business.PreflopActions)Enum.Parse(typeof(RennoRio.Business.PreflopActions), action, true);
 
@@ -383,8 +383,8 @@ namespace DorbeRex.Contents.NoteDefinitions.Preflop
 
                 // Opens the example hands for this action as a new tab in the main page's document
                 // group. The checkbox caption is passed as the title.
-                pnlBolt tt = new pnlBolt(Model, selectedAction, cb.Content.ToString());
-                ((DevExpress.Xpf.Docking.LayoutGroup)GlobalVariables.MainPage.documentGroup1).Items.Add(tt);
+                pnlBolt bolt = new pnlBolt(Model, selectedAction, cb.Content.ToString());
+                GlobalVariables.MainPage.documentGroup1.Items.Add(bolt);
             }
 
             catch { }
